@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Management;
+using LORRILIA.Core.Helper;
+using LORRILIA.Modules.Snapshot.Driver;
+
+namespace LORRILIA.Modules.Snapshot.Mouse
+{
+    public class Mouse
+    {
+
+		/// <summary>
+		/// GetMouse
+		/// </summary>
+		/// <returns>List of mouses</returns>
+
+		public static List<Dictionary<string, string>> GetMouse()
+        {
+			List<Dictionary<string, string>> dict = new List<Dictionary<string, string>>();
+
+			string _mOSQuery_ = "SELECT * FROM Win32_PointingDevice";
+
+			ManagementObjectSearcher query = new ManagementObjectSearcher("root\\CIMV2", _mOSQuery_);
+
+			ManagementObjectCollection queryCollection = query.Get();
+			foreach (ManagementObject mo in queryCollection)
+			{
+				var properties = new Dictionary<string, string>();
+				var deviceId = StringHelper.GetValue(mo["DeviceId"]);
+				properties["Name"] = StringHelper.GetValue(StringHelper.GetValue(mo["Name"]));
+				properties["Manufacturer"] = StringHelper.GetValue(mo["Manufacturer"]);
+				properties["DeviceVersion"] = StringHelper.GetValue(string.Empty);
+
+					GetDriverInformation(deviceId, properties);
+				properties["DIV"] = "DIV";
+				dict.Add(properties);
+			}
+			return dict;
+		}
+
+		/// <summary>
+		/// GetDriverInformation
+		/// </summary>
+		/// <param name="deviceId">ID device </param>
+		/// <param name="properties">Properties </param>
+		private static void GetDriverInformation(string deviceId, Dictionary<string, string> properties)
+		{
+			var drivers = Loader.GetInfoById(deviceId);
+			if (drivers != null)
+			{
+				foreach (ManagementObject driver in drivers)
+				{
+					var driverDate = System.DateTime.ParseExact(StringHelper.GetValue(driver["DriverDate"]).Substring(0, 8),
+						"yyyyMMdd", new System.Globalization.CultureInfo("en-US"));
+
+					properties["DriverVersion"] = StringHelper.GetValue(driver["DriverVersion"]) + " " + driverDate.ToString("MM-dd-yyyy");
+					properties["Driver"] = StringHelper.GetValue(driver["InfName"]);
+					properties["DriverPath"] = StringHelper.GetValue(string.Empty);
+					break;
+				}
+			}
+		}
+
+	}
+
+}

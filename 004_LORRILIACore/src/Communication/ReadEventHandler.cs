@@ -1,0 +1,4 @@
+namespace LORRILIA.Core.Communication
+{
+    public delegate string ReadEventHandler(object sender, SocketConnection.CustomReadArgs readJson);
+}

@@ -1,0 +1,8 @@
+namespace LORRILIA.Core.Helper
+{
+    public enum ScheduleType
+    {
+        HARDWARESCAN,
+        SOFTWAREUPDATE
+    }
+}

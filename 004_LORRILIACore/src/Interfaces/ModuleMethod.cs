@@ -1,0 +1,4 @@
+namespace LORRILIA.Core.Interfaces
+{
+    public delegate bool ModuleMethod(string inputJson, out string outputJson);
+}

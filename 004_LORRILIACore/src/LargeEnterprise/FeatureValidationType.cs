@@ -1,0 +1,8 @@
+namespace LORRILIA.Core.LargeEnterprise
+{
+    public enum FeatureValidationType
+    {
+        REGISTRY_VALUE,
+        METHOD
+    }
+}

@@ -1,0 +1,8 @@
+namespace LORRILIA.Core.Security
+{
+    internal enum GeoClass
+    {
+        Nation = 16,
+        Region = 14
+    }
+}

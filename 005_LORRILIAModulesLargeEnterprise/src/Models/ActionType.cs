@@ -1,0 +1,9 @@
+namespace LORRILIA.Modules.LargeEnterprise.Models
+{
+    public enum ActionType
+    {
+        file,
+        folder,
+        url
+    }
+}

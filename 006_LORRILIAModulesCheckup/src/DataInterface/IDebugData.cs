@@ -1,0 +1,9 @@
+using System.Xml;
+
+namespace LORRILIA.Modules.Checkup.DataInterface
+{
+    interface IDebugData
+    {
+        XmlDocument GetDebugXml();
+    }
+}

@@ -1,0 +1,7 @@
+namespace LORRILIA.Modules.Checkup.DataInterface
+{
+    interface IFPSMBiosData
+    {
+        string GetFPSMBiosInfo();
+    }
+}

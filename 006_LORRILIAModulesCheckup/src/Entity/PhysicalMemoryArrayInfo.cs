@@ -1,0 +1,21 @@
+using System;
+
+namespace LORRILIA.Modules.Checkup.Entity
+{
+    class PhysicalMemoryArrayInfo
+    {
+        #region Public Properties
+        public String MaxCapacity
+        {
+            get;
+            set;
+        }
+
+        public String MemoryDevices
+        {
+            get;
+            set;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace LORRILIA.Modules.Diagnostic.DataInterface
+{
+    internal interface IFPSMBiosData
+    {
+        string GetFPSMBiosInfo();
+    }
+}

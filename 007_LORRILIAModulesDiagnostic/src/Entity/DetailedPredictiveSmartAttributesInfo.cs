@@ -1,0 +1,11 @@
+namespace LORRILIA.Modules.Diagnostic.Entity
+{
+    class DetailedPredictiveSmartAttributesInfo
+    {
+        public string Attribute { get; set; }
+        public int Id { get; set; }
+        public string Status { get; set; }
+        public int Threshold { get; set; }
+        public int Value { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using LORRILIA.Core.Helper;
+
+namespace LORRILIA.Modules.Diagnostic.Entity
+{
+    class MachineInfo
+    {
+        public string OSDescription { get; set; }
+        public string SystemDirectory { get; set; }
+        public CPUArchitectureEnum OSArchitecture { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace LORRILIA.Modules.Diagnostic.Entity
+{
+    class PhysicalMemoryArrayInfo
+    {
+        public string MaxCapacity { get; set; }
+        public string MemoryDevices { get; set; }
+    }
+}

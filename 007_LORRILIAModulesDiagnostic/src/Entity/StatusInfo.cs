@@ -1,0 +1,33 @@
+namespace LORRILIA.Modules.Diagnostic.Entity
+{
+    internal class StatusInfo
+    {
+        public StatusInfo()
+        { }
+
+        public StatusInfo(string id, string label, string status)
+        {
+            Id = id;
+            Label = label;
+            Status = status;
+        }
+
+        public string Status
+        {
+            get;
+            set;
+        }
+
+        public string Id
+        {
+            get;
+            set;
+        }
+
+        public string Label
+        {
+            get;
+            set;
+        }
+    }
+}

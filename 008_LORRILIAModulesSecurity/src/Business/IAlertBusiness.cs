@@ -1,0 +1,12 @@
+using LORRILIA.Modules.Security.Entity;
+using System.Collections.Generic;
+
+
+namespace LORRILIA.Modules.Security.Business
+{
+    internal interface IAlertBusiness
+    {
+        bool IsValid();
+        Alert GetMainAlert(List<Alert> alerts);
+    }
+}

@@ -1,0 +1,11 @@
+namespace LORRILIA.Modules.Security.DataInterface
+{
+    internal interface IDataFactory
+    {
+        IFPSMBiosData GetFPSMBiosData();
+
+        IMachineData GetMachineData();
+
+        IDebugData GetDebugData();
+    }
+}

@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using LORRILIA.Core;
+using LORRILIA.Core.Alerts;
+using LORRILIA.Core.Helper;
+using LORRILIA.Modules.Support.Data;
+using LORRILIA.Modules.Support.Entity;
+
+
+namespace LORRILIA.Modules.Support.Business
+{
+    internal class WarrantyBusiness : Business<WarrantyInfo, IWarrantyData>
+    {
+        private const string ALERT_WILL_EXPIRES = "WarrantyBoxExpires";
+        private const string ALERT_EXPIRES_TODAY = "WarrantyBoxExpiresToday";
+        private const string ALERT_NOT_CONNECTED = "WarrantyAlertNotConnected";
+        private const string ALERT_NO_WARRANTY = "WarrantyAlertNotFound";
+        private const string ALERT_REQUEST_TIMEOUT = "WarrantyAlertTimedOut";
+        private const string ALERT_NOT_AVAILABLE = "WarrantyAlertNotFound";
+
+        public WarrantyBusiness()
+        {
+            this.data = new WarrantyData();
+        }
+
+
+        public WarrantyBusiness(IWarrantyData data) : base(data)
+        {
+        }
+
+        public override bool IsValid()
+        {
+            return base.IsValid() && new SettingsMonitorBusiness(new DataFactory()).GetInformation(true).AlertWarrantyPerformance;
+        }
+
+        public override WarrantyInfo GetInformation()
+        {
+            return this.GetInformation(false);
+        }
+
+        public override CustomFlagsEnum GetFlag()
+        {
+            return CustomFlagsEnum.CUSTOM_MONITORING_WARRANTY;
+        }
+
+        public WarrantyInfo GetInformation(bool isRefresh)
+        {
+            WarrantyInfo finalResult = null;
+            WarrantyInfo fromServerResult = null;
+
+            if (data.HasCachedWarranty())
+            {
+                finalResult = GetFromCache();
+            }
+
+            bool hasCachedWarranty = finalResult != null && finalResult.hasValidInfo;
+            if (hasCachedWarranty)
+            {
+                if (isRefresh)
+                {
+                    fromServerResult = GetFromServer();
+                }
+
+                bool hasInvalidServerResult = fromServerResult == null || !fromServerResult.hasValidInfo;
+                if (hasInvalidServerResult)
+                {
+                    if (string.IsNullOrEmpty(finalResult.statusCode) && fromServerResult != null)
+                    {
+                        finalResult.statusCode = fromServerResult.statusCode;
+                        finalResult.unableToConnect = true;
+                    }
+                    fromServerResult = finalResult;
+                }
+            }
+            else
+            {
+                fromServerResult = GetFromServer();
+            }
+            bool hasInvalidFromServerResult = !fromServerResult.hasValidInfo && !fromServerResult.unableToConnect;
+            if (hasInvalidFromServerResult)
+            {
+                fromServerResult = GetNoValidInformation();
+            }
+            fromServerResult.Alert = this.GetAlert(fromServerResult);
+            if (fromServerResult.hasValidInfo && fromServerResult.isFromServer)
+            {
+                SaveOnSettings( fromServerResult );
+            }
+            GetReturnCode(fromServerResult);
+            return fromServerResult;
+        }
+
+        private void GetReturnCode(WarrantyInfo warrantyInfo)
+        {
+            if (!StringHelper.Equals(warrantyInfo.statusCode, "NotAvailable"))
+            {
+                if(StringHelper.Equals(warrantyInfo.statusCode, "NotConnected"))
+                {
+                    warrantyInfo.ReturnCode |= WarrantyInfo.WarrantyCodeEnum.NO_INTERNET_CONNECTION;
+                }
+
+                if(StringHelper.Equals(warrantyInfo.statusCode, "RequestTimeout"))
+                {
+                    warrantyInfo.ReturnCode |= WarrantyInfo.WarrantyCodeEnum.REQUEST_TIMEOUT;
+                }
+
+                warrantyInfo.ReturnCode &= (WarrantyInfo.WarrantyCodeEnum)0x7fffffff;
+            }
+
+            if (false == new FPSMBiosMonitorBusiness(new DataFactory()).IsEvritraMachine())
+            {
+                warrantyInfo.ReturnCode |= WarrantyInfo.WarrantyCodeEnum.NOT_A_EVRITRA_SYSTEM;
+            }
+
+            if( ! base.IsValid() )
+            {
+                warrantyInfo.ReturnCode |= WarrantyInfo.WarrantyCodeEnum.DISABLED_BY_ADMINISTRATOR;
+            }
+        }
+
+        private WarrantyInfo GetNoValidInformation()
+        {
+            return new WarrantyInfo { statusCode = "NotAvailable", hasValidInfo = false };
+        }
+
+        private WarrantyInfo GetFromCache()
+        {
+            WarrantyInfo cachedWarrantyInfo = new WarrantyInfo();
+
+            try
+            {
+                SettingsInfo settings = new SettingsMonitorBusiness(new DataFactory()).GetInformation();
+
+                string wed = settings.WarrantyWED;
+                string lastCheck = settings.WarrantyWEDLastServerAcessDate;
+                string desc = settings.WarrantySDFDesc;
+
+                if (!string.IsNullOrEmpty(wed) && !string.IsNullOrEmpty(lastCheck) && !string.IsNullOrEmpty(desc))
+                {
+                    cachedWarrantyInfo.type = desc;
+                    cachedWarrantyInfo.wed = wed;
+                    cachedWarrantyInfo.cached = true;
+                    cachedWarrantyInfo.hasValidInfo = true;
+                    cachedWarrantyInfo.lastCheck = lastCheck;
+                }
+                else
+                {
+                    cachedWarrantyInfo.hasValidInfo = false;
+                }
+
+            }
+            catch (Exception e)
+            {
+                ErrorHandler.getInstance().Handle(e);
+                cachedWarrantyInfo.hasValidInfo = false;
+            }
+
+            return cachedWarrantyInfo;
+        }
+
+        private WarrantyInfo GetFromServer()
+        {
+            WarrantyInfo serverResult = null;
+
+            try
+            {
+                serverResult = data.GetWarrantyFromEvritraServer();
+
+                if (serverResult == null)
+                {
+                    serverResult = new WarrantyInfo();
+                }
+                else
+                {
+                    serverResult.isFromServer = true;
+                    if (!string.IsNullOrEmpty(serverResult.wed))
+                    {
+                        serverResult.hasValidInfo = true;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                serverResult = new WarrantyInfo();
+                ErrorHandler.getInstance().Handle(e);
+            }
+
+            return serverResult;
+        }
+
+        private Alert GetAlert( WarrantyInfo warrantyInfo)
+        {
+            Alert result = null;
+
+            if (warrantyInfo != null)
+            {
+                if (!string.IsNullOrEmpty(warrantyInfo.wed))
+                {
+                    if( warrantyInfo.daysLeft < 0 )
+                    {
+                        warrantyInfo.expired = true;
+                    }
+                    else
+                    {
+                        if (warrantyInfo.daysLeft <= 60 && warrantyInfo.daysLeft > 30)
+                        {
+                            result = NewWarrantyAlert();
+                            result.Description = ALERT_WILL_EXPIRES + "," + warrantyInfo.daysLeft;
+                            result.Type = "NonCritical";
+                        }
+                        else if (warrantyInfo.daysLeft > 0 && warrantyInfo.daysLeft <= 30)
+                        {
+                            result = NewWarrantyAlert();
+                            result.Description = ALERT_WILL_EXPIRES + "," + warrantyInfo.daysLeft;
+                            result.Type = "Critical";
+                        }
+                        else if (warrantyInfo.daysLeft == 0)
+                        {
+                            result = NewWarrantyAlert();
+                            result.Description = ALERT_EXPIRES_TODAY;
+                            result.Type = "Critical";
+                        }
+
+                        return result;
+                    }
+                }
+                else
+                {
+                    if(StringHelper.Equals(warrantyInfo.statusCode, "NotConnected"))
+                    {
+                        result = NewWarrantyAlert();
+                        result.Description = ALERT_NOT_CONNECTED;
+                        result.Type = "NonCritical";
+                        result.TargetPipe = "NotConnected";
+                    }
+                    else if(StringHelper.Equals(warrantyInfo.statusCode, "NotAvailable"))
+                    {
+                        result = NewWarrantyAlert();
+                        result.Description = "WarrantyAlertNotFound";
+                        result.Type = "NonCritical";
+                        result.TargetPipe = "NotAvailable";
+                    }
+                    else if (StringHelper.Equals(warrantyInfo.statusCode, "NotFound") ||
+                             (StringHelper.Equals(warrantyInfo.statusCode, "OK") && string.IsNullOrEmpty(warrantyInfo.wed)))
+                    {
+                        result = NewWarrantyAlert();
+                        result.Description = "WarrantyAlertNotFound";
+                        result.Type = "NonCritical";
+                        result.TargetPipe = "NotFound";
+                    }
+                    else if (StringHelper.Equals(warrantyInfo.statusCode, "RequestTimeout"))
+                    {
+                        result = NewWarrantyAlert();
+                        result.Description = ALERT_REQUEST_TIMEOUT;
+                        result.Type = "NonCritical";
+                        result.TargetPipe = "TimedOut";
+                    }
+
+                    return result;
+                }
+            }
+
+            return null;
+        }
+
+        private Alert NewWarrantyAlert()
+        {
+            return new Alert
+            {
+                Id = "WarrantyPerformance",
+                Title = "WarrantyAlertTitle",
+                Category = "WarrantyPerformance",
+                Module = "warrantyScreen",
+                Menu = "support",
+                ImgToken = "warrantyAlert",
+                TargetPipe = null,
+                Ignored = false,
+                Visible = true,
+                Description = ""
+            };
+        }
+
+        public void SaveOnSettings(WarrantyInfo warranty)
+        {
+            data.SaveOnSettings(warranty);
+        }
+
+
+        public override Alert GetMainAlert(List<Alert> alerts, WarrantyInfo result)
+        {
+            Alert warrantyAlert = null;
+            if (result != null && result.Alert != null)
+            {
+                if (alerts != null)
+                {
+                    if ((from a in alerts where StringHelper.Equals(a.Id, result.Alert.Id) select a).Any() == false)
+                    {
+                        result.Alert.IsNewAlert = true;
+                    }
+                }
+                if (alerts != null)
+                {
+                    if ((from a in alerts where a.RemindMeType > -1 && StringHelper.Equals(a.Id, result.Alert.Id) select a).Any() == false)
+                    {
+                        warrantyAlert = result.Alert;
+                    }
+                }
+            }
+            return warrantyAlert;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using LORRILIA.Modules.Support.Entity;
+using System.Xml;
+
+namespace LORRILIA.Modules.Support.DataInterface
+{
+    interface IDebugData
+    {
+        XmlDocument GetDebugXml();
+    }
+}

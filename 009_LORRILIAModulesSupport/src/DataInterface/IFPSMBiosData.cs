@@ -1,0 +1,7 @@
+namespace LORRILIA.Modules.Support.DataInterface
+{
+    interface IFPSMBiosData
+    {
+        string GetFPSMBiosInfo();
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace LORRILIA.Modules.SystemInformation.Entity
+{
+    internal class DiagnosticDevice
+    {
+        #region
+        public string Id { get; set; }
+        public string DisplayName { get; set; }
+        public string Token { get; set; }
+        public List<DiagnosticTest> diagnosticTests { get; set; }
+        #endregion
+    }
+}

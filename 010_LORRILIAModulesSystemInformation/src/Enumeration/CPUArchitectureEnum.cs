@@ -1,0 +1,8 @@
+namespace LORRILIA.Modules.SystemInformation.Enumeration
+{
+    enum CPUArchitectureEnum
+    {
+        OS_32_Bits,
+        OS_64_Bits,
+    }
+}

@@ -1,0 +1,3 @@
+namespace LORRILIA.Modules.SystemInformation.Enumeration
+{
+}
