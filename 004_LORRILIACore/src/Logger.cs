@@ -25,7 +25,7 @@ namespace LORRILIA.Core
         private static String LORRILIA_LOG_BASE_PATH = Util.ProgramDataLORRILIAPath + @"\log";
         private static String LORRILIA_LOG_EXTENSION = ".log";
         private static String LORRILIA_LOG_NAME_FORMAT = "yyyy-MM-dd";
-        private static String LORRILIA_LOG_MESSAGE_FORMAT = "yyyy/MM/dd HH:mm:ss:ms";
+        private static String LORRILIA_LOG_MESSAGE_FORMAT = "yyyy/MM/dd HH:mm:ss:fff";
         private static String LORRILIA_LOG_PREFIX = "[BACK]";
         private String appName;
         private static Logger instance = null;
@@ -71,6 +71,31 @@ namespace LORRILIA.Core
 
             }
             return instance;
+        }
+
+        public static Logger GetInstance()
+        {
+            return getInstance();
+        }
+
+        public void Info(params object[] args)
+        {
+            info(args);
+        }
+
+        public void Info(bool forceWriteLog, params object[] args)
+        {
+            info(forceWriteLog, args);
+        }
+
+        public void Warn(params object[] args)
+        {
+            warn(args);
+        }
+
+        public void Error(params object[] args)
+        {
+            error(args);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ namespace LORRILIA.Core
     using System.IO;
     using System.Reflection;
 
-    using LORRILIA.Core.Logging;
     using LORRILIA.Core.Security;
     using LORRILIA.Core.Windows.Registry;
 

@@ -31,7 +31,7 @@ namespace LORRILIA.Core
                         version.Major.ToString().PadLeft(2, ZERO),
                         version.Minor.ToString().PadLeft(2, ZERO),
                         version.Build.ToString().PadLeft(3, ZERO));
-                    Logging.Logger.GetInstance().Info("LORRILIA version detected = " + Version.lorriliaVersion);
+                    Logger.GetInstance().Info("LORRILIA version detected = " + Version.lorriliaVersion);
                 }
 
                 return lorriliaVersion;

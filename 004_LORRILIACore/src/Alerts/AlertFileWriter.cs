@@ -1,4 +1,3 @@
-using LORRILIA.Core.EntityDefs.xml;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,7 +97,7 @@ namespace LORRILIA.Core.Alerts
         }
         public static bool IsValidAlertProperty(string name)
         {
-            List<string> validProperties = new List<string> { "Id", "Type", "Title", "Description", "Menu", "Category", "Module", "targetPipe", "ImgToken", "RemindMeDate", "RemindMeType", "Visible", "Ignored" };
+            List<string> validProperties = new List<string> { "Id", "Type", "Title", "Description", "Menu", "Category", "Module", "TargetPipe", "ImgToken", "RemindMeDate", "RemindMeType", "Visible", "Ignored" };
             return validProperties.Contains(name);
         }
 

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.ServiceProcess;
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.Logging;
 
 namespace LORRILIA.Core.Helper
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using LORRILIA.Core.Helper.Xml;
-using LORRILIA.Core.Logging;
 
 namespace LORRILIA.Core.Image
 {

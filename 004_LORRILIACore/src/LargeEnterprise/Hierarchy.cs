@@ -292,7 +292,7 @@ namespace LORRILIA.Core.LargeEnterprise
                 {
                     switch (this.ValidationType)
                     {
-                        case FeatureValidationType.REGISTRY:
+                        case FeatureValidationType.REGISTRY_VALUE:
                             {
                                 this._enabled = GetValueFromRegKey();;
                                 break;

@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 
 using System.IO;
 using System.Xml;
-using LORRILIA.Core.Logging;
 
 namespace LORRILIA.Core.LargeEnterprise
 {

@@ -8,13 +8,13 @@ namespace LORRILIA.Core.LargeEnterprise
         {
             try
             {
-                return GenericKey<Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoNormal;
+                return GenericKey<Registry.Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoNormal;
             }
             catch
             {
                 try
                 {
-                    return GenericKey<Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoNormal;
+                    return GenericKey<Registry.Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoNormal;
                 }
                 catch
                 {
@@ -27,13 +27,13 @@ namespace LORRILIA.Core.LargeEnterprise
         {
             try
             {
-                return GenericKey<Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastWhite;
+                return GenericKey<Registry.Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastWhite;
             }
             catch
             {
                 try
                 {
-                    return GenericKey<Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastWhite;
+                    return GenericKey<Registry.Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastWhite;
                 }
                 catch
                 {
@@ -46,13 +46,13 @@ namespace LORRILIA.Core.LargeEnterprise
         {
             try
             {
-                return GenericKey<Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastBlack;
+                return GenericKey<Registry.Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastBlack;
             }
             catch
             {
                 try
                 {
-                    return GenericKey<Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastBlack;
+                    return GenericKey<Registry.Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationLogoHighContrastBlack;
                 }
                 catch
                 {
@@ -65,13 +65,13 @@ namespace LORRILIA.Core.LargeEnterprise
         {
             try
             {
-                return GenericKey<Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationTitle;
+                return GenericKey<Registry.Key>.LocalMachine.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationTitle;
             }
             catch
             {
                 try
                 {
-                    return GenericKey<Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationTitle;
+                    return GenericKey<Registry.Key>.CurrentUser.Software.Policies.Evritra.EvritraSolutionCenter.Customizations.ApplicationTitle;
                 }
                 catch
                 {

@@ -627,7 +627,7 @@ namespace LORRILIA.Core.Scheduler
 
                     currentDate = new DateTime(next.Year, next.Month, dayValue, next.Hour, next.Minute, next.Second);
                     break;
-                case (int)ScheduleFrequency.MONTHLY_LAST_DAY:
+                case (int)ScheduleFrequency.LAST_DAY:
                     var currentMonth = new DateTime(currentDate.Year, currentDate.Month, 1);
                     var nextMonth = currentMonth.AddMonths(1);
                     currentDate = nextMonth.AddDays(-1);

@@ -1,4 +1,3 @@
-using LORRILIA.Core.Logging;
 using System;
 using System.Linq;
 using System.Net.Security;

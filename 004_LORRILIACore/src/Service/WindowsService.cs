@@ -1,4 +1,3 @@
-using LORRILIA.Core.Logging;
 using System;
 using System.Diagnostics;
 using System.ServiceProcess;

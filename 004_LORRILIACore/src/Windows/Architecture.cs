@@ -1,4 +1,3 @@
-using LORRILIA.Core.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +55,7 @@ namespace LORRILIA.Core.Windows
         {
             OsArchitecture osArchitecture = OsArchitecture.UNKNOWN;
             WMI wmi = new WMI(WMI_TABLE);
-            List<Dictionary<string, object>> result = wmi.Query(WMI_ARCHITECTURE);
+            List<Dictionary<string, object>> result = wmi.Query(new[] { WMI_ARCHITECTURE });
             if (result.Count > 0)
             {
                 object value = result[0][WMI_ARCHITECTURE];

@@ -1,4 +1,3 @@
-using LORRILIA.Core.Logging;
 using System.Collections.Generic;
 
 namespace LORRILIA.Core.Windows

@@ -1,4 +1,3 @@
-using LORRILIA.Core.Logging;
 using System;
 using System.Collections.Generic;
 using System.Management;

@@ -1,5 +1,4 @@
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.Logging;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,8 +1,6 @@
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.Logging;
 using LORRILIA.Core.Security;
 using System;
-using System.Threading.Tasks;
 
 namespace LORRILIA.Core.Windows.Scheduler
 {

@@ -1,6 +1,5 @@
 using LORRILIA.Core.Helper;
 using System;
-using System.Threading.Tasks;
 
 namespace LORRILIA.Core.Windows.Scheduler
 {
