@@ -5,7 +5,7 @@ using LORRILIA.Core.Helper;
 using System.Xml;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using LORRILIA.Core.Logging;
+using LORRILIA.Core;
 
 static class CheckDlls
 {
@@ -52,8 +52,8 @@ static class CheckDlls
         {
             if (StringHelper.Equals(GetDebugXmlVerifyFile(), "1"))
             {
-                var strDirectory = AppDomain.CurrentDomain.BaseDirectory.Replace("\\App", "");
-                string fileConfigStraight = strDirectory + "\\lorriliaConfig.xml";
+                var strDirectory = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+                string fileConfigStraight = Path.Combine(strDirectory, "lorriliaConfig.xml");
                 bool fileConfigExists = File.Exists(fileConfigStraight);
                 if (fileConfigExists == true)
                 {
