@@ -3,7 +3,6 @@ using LORRILIA.Core.Interfaces;
 using LORRILIA.Core.Validation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PostSharp.Aspects;
 using System;
 using System.Collections.Generic;
 
@@ -65,11 +64,18 @@ namespace LORRILIA.Modules.LargeEnterprise
         /// Return <c>true</c> if it was executed successfully, or <c>false</c>
         /// in case of a fatal error.
         /// </returns>
-        [PolicyValidation(ErrorSeverity.NormalWarning)]
+        [PolicyValidation(Category = "CustomActions", Policy = "ShowCustomActions")]
         public bool GetCustomActions(string jsonInput, out string outputJson)
         {
             try
             {
+                // PolicyValidation is not woven in: the method checks the policy as the aspect would.
+                if (!ValidationHelper.UserHasAccess("CustomActions", "ShowCustomActions", new[] { PolicyState.Enabled, PolicyState.Undefined }))
+                {
+                    outputJson = new JObject { { "Message", PolicyValidation.MESSAGE_DISABLED } }.ToString();
+                    return false;
+                }
+
                 var manager = Manager.Create();
                 JObject jsonReturn;
                 bool isSuccess = manager.GetCustomActions(out jsonReturn);

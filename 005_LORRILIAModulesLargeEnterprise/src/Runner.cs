@@ -1,7 +1,6 @@
 using LORRILIA.Core;
 using LORRILIA.Core.Image;
 using LORRILIA.Core.LargeEnterprise;
-using LORRILIA.Core.Logging;
 using LORRILIA.Modules.LargeEnterprise.Models;
 using Newtonsoft.Json.Linq;
 using System;
