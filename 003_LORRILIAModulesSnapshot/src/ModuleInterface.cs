@@ -1,6 +1,7 @@
 using LORRILIA.Core.Interfaces;
 using System.Collections.Generic;
 using LORRILIA.Core.Helper;
+using LORRILIA.Core.Validation;
 using Newtonsoft.Json.Linq;
 
 namespace LORRILIA.Modules.Snapshot
@@ -43,6 +44,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 manager.AssertBaselineUserExists();
                 success = true;
             }            
@@ -65,6 +67,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 manager.AssertBaselineAdminExists();
                 success = true;
             }
@@ -87,6 +90,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 manager.UpdateBaselineUser();
                 success = true;
             }
@@ -109,6 +113,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 manager.UpdateBaselineAdmin();
                 success = true;
             }
@@ -134,6 +139,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.HardDrives);
@@ -168,6 +174,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.Programs);
@@ -202,6 +209,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.VideoCards);
@@ -235,6 +243,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.Processors);
@@ -268,6 +277,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.Memory);
@@ -301,6 +311,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.Motherboard);
@@ -335,6 +346,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline(true);
 
                 loader.LoadInformation(devInfo.Network);
@@ -368,6 +380,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.SoundCards);
@@ -403,6 +416,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.StartupPrograms );
@@ -436,6 +450,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.DisplayDevices);
@@ -469,6 +484,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.Keyboards );                             
@@ -502,6 +518,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.Printers );                                            
@@ -535,6 +552,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.MouseDevices);
@@ -568,6 +586,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.WebBrowsers );
@@ -601,6 +620,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
                
                 loader.LoadInformation(devInfo.CdRomDrives );
@@ -636,6 +656,7 @@ namespace LORRILIA.Modules.Snapshot
 
             try
             {
+                AssertShowSnapshot();
                 devInfo = manager.GetFromBaseline();
 
                 loader.LoadInformation(devInfo.OperatingSystems);
@@ -657,6 +678,16 @@ namespace LORRILIA.Modules.Snapshot
             }
 
             return success;
+        }
+
+        // Snapshot/ShowSnapshot of Core's Hierarchy governs this screen. PolicyValidation is not woven in,
+        // so each method checks the policy as the aspect would; the refusal becomes the method's message.
+        private static void AssertShowSnapshot()
+        {
+            if (!ValidationHelper.UserHasAccess("Snapshot", "ShowSnapshot", new[] { PolicyState.Enabled, PolicyState.Undefined }))
+            {
+                throw new System.UnauthorizedAccessException(PolicyValidation.MESSAGE_DISABLED);
+            }
         }
     }
 }

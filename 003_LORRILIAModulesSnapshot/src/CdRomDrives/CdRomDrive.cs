@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Management;
-using LORRILIA.Core.Components.ComponentReader;
 using LORRILIA.Core.Helper;
 using LORRILIA.Modules.Snapshot.Driver;
 
@@ -43,13 +42,13 @@ namespace LORRILIA.Modules.Snapshot.CdRomDrives
         }
         private static void GetDriverInformation(string deviceId, Dictionary<string, string> properties)
         {
-            ManagementObjectCollection informations = Loader.GetInfoById(deviceId);
+            ManagementObjectCollection informations = Driver.Loader.GetInfoById(deviceId);
             if (informations != null)
             {
                 foreach (ManagementObject information in informations)
                 {
                     string driverDateRead = StringHelper.GetValue(information ["DriverDate"]);
-                    var date = driverDateRead.Length > 8? DateTime.ParseExact(driverDateRead.Substring(0, 8), "yyyyMMdd", new System.Globalization.CultureInfo("en-US")) : DateTime.Now;
+                    var date = driverDateRead.Length >= 8? DateTime.ParseExact(driverDateRead.Substring(0, 8), "yyyyMMdd", new System.Globalization.CultureInfo("en-US")) : DateTime.Now;
                     properties["SpecificationVersion"] =
                         StringHelper.GetValue(information ["DriverVersion"])  + " " + date.ToString("MM-dd-yyyy")  ;
                     return;

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using System.Management;
-using LORRILIA.Core.SystemInfo.Mem;
 using LORRILIA.Core;
-using LORRILIA.Core.Components.ComponentReader;
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.SAM;
 using LORRILIA.Core.SystemInfo.Display;
-using LORRILIA.Core.SystemInfo.Hdd;
 using LORRILIA.Modules.Snapshot.Driver;
 
 namespace LORRILIA.Modules.Snapshot.DisplayDevices

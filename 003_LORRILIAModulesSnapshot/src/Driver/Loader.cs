@@ -1,9 +1,7 @@
 using System.Management;
 using System.Text.RegularExpressions;
 using LORRILIA.Core;
-using LORRILIA.Core.Commons;
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.Logging;
 
 namespace LORRILIA.Modules.Snapshot.Driver
 {

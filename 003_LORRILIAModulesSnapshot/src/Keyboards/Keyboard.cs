@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management;
 using LORRILIA.Modules.Snapshot.Driver;
-using LORRILIA.Core.Logging;
+using LORRILIA.Core;
 using System.Globalization;
-using LORRILIA.Core.Components.ComponentReader;
 using LORRILIA.Core.Helper;
 
 namespace LORRILIA.Modules.Snapshot.Keyboards
@@ -43,7 +42,7 @@ namespace LORRILIA.Modules.Snapshot.Keyboards
         }
         private static void GetDriverInformation(string deviceId, Dictionary<string, string> properties)
         {
-            ManagementObjectCollection informations = Loader.GetInfoById(deviceId);
+            ManagementObjectCollection informations = Driver.Loader.GetInfoById(deviceId);
             if (informations != null)
             {
                 try

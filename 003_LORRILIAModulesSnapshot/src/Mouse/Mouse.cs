@@ -26,6 +26,7 @@ namespace LORRILIA.Modules.Snapshot.Mouse
 			{
 				var properties = new Dictionary<string, string>();
 				var deviceId = StringHelper.GetValue(mo["DeviceId"]);
+				properties["DeviceId"] = deviceId;
 				properties["Name"] = StringHelper.GetValue(StringHelper.GetValue(mo["Name"]));
 				properties["Manufacturer"] = StringHelper.GetValue(mo["Manufacturer"]);
 				properties["DeviceVersion"] = StringHelper.GetValue(string.Empty);
@@ -44,7 +45,7 @@ namespace LORRILIA.Modules.Snapshot.Mouse
 		/// <param name="properties">Properties </param>
 		private static void GetDriverInformation(string deviceId, Dictionary<string, string> properties)
 		{
-			var drivers = Loader.GetInfoById(deviceId);
+			var drivers = Driver.Loader.GetInfoById(deviceId);
 			if (drivers != null)
 			{
 				foreach (ManagementObject driver in drivers)

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using LORRILIA.Core.Windows;
+using LORRILIA.Core.Windows.Registry;
 
 namespace LORRILIA.Modules.Snapshot.NetworkDevices
 {
 	public class BluetoothRfCommAdapter
 	{
-		private sealed class Registry : LORRILIA.Core.Windows.Registry
+		private sealed class Registry
 		{
 			public class Key : GenericKey<Key>
 			{
@@ -66,22 +66,22 @@ namespace LORRILIA.Modules.Snapshot.NetworkDevices
 
 				public string FriendlyName
 				{
-					get { return LORRILIA.Core.Windows.Registry.GetValue<string>(GetPath(), "FriendlyName"); }
+					get { return GetValue<string>("FriendlyName"); }
 				}
 
 				public string Driver
 				{
-					get { return LORRILIA.Core.Windows.Registry.GetValue<string>(GetPath(), "Driver"); }
+					get { return GetValue<string>("Driver"); }
 				}
 
 				public string ProviderName
 				{
-					get { return LORRILIA.Core.Windows.Registry.GetValue<string>(GetPath(), "ProviderName"); }
+					get { return GetValue<string>("ProviderName"); }
 				}
 
 				public string DriverVersion
 				{
-					get { return LORRILIA.Core.Windows.Registry.GetValue<string>(GetPath(), "DriverVersion"); }
+					get { return GetValue<string>("DriverVersion"); }
 				}
 
 				#endregion

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LORRILIA.Core.Logging;
+using LORRILIA.Core;
 
 namespace LORRILIA.Modules.Snapshot.NetworkDevices
 {

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace LORRILIA.Modules.Snapshot
+{
+    internal class SnapshotHardDriveInfo : SnapshotDeviceInfo
+    {
+        public List<SnapshotDeviceInfo> Partitions { get; set; }
+    }
+}
