@@ -93,12 +93,22 @@ namespace LORRILIA.Modules.Snapshot
         private static string ReadMachine()
         {
             SnapshotInfo info = new SnapshotInfo { DateOfCreation = Util.GetFormattedDate(DateTime.Now) };
+            Read(() => new StorageDevices.Loader().LoadInformation(info.HardDrives, true));
+            Read(() => new InstalledPrograms.Loader().LoadInformation(info.Programs, true));
+            Read(() => new VideoCards.Loader().LoadInformation(info.VideoCards, true));
+            Read(() => new Processors.Loader().LoadInformation(info.Processors, true));
+            Read(() => new MemoryDevices.Loader().LoadInformation(info.Memory, true));
+            Read(() => new Motherboards.Loader().LoadInformation(info.Motherboard, true));
             Read(() => new NetworkDevices.Loader(null).LoadInformation(info.Network, true));
+            Read(() => new SoundCards.Loader().LoadInformation(info.SoundCards, true));
+            Read(() => new StartupPrograms.Loader().LoadInformation(info.StartupPrograms, true));
             Read(() => new DisplayDevices.Loader().LoadInformation(info.DisplayDevices, true));
             Read(() => new Keyboards.Loader().LoadInformation(info.Keyboards, true));
             Read(() => new Printers.Loader().LoadInformation(info.Printers, true));
             Read(() => new Mouse.Loader().LoadInformation(info.MouseDevices, true));
+            Read(() => new WebBrowsers.Loader().LoadInformation(info.WebBrowsers, true));
             Read(() => new CdRomDrives.Loader().LoadInformation(info.CdRomDrives, true));
+            Read(() => new OperatingSystem.Loader().LoadInformation(info.OperatingSystems, true));
             return JsonHelper.ToJson(info);
         }
 
