@@ -8,7 +8,8 @@ using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Helper;
 using LORRILIA.Modules.Diagnostic.DataInterface;
 using LORRILIA.Modules.Diagnostic.Entity;
-using StatusEnum = LORRILIA.Core.Helper.BatteryStatusEnum;
+using LORRILIA.Modules.Diagnostic.Enumeration;
+using StatusEnum = LORRILIA.Modules.Diagnostic.Enumeration.BatteryStatusEnum;
 
 namespace LORRILIA.Modules.Diagnostic.Business
 {
@@ -62,12 +63,12 @@ namespace LORRILIA.Modules.Diagnostic.Business
             alert.Visible = true;
 
             StatusEnum condition = battery.Condition;
-            if (!battery.BatterySoftwareInstalled && condition != StatusEnum.NOT_INSTALLED)   // Power Manager is not installed.
+            if (!battery.BatterySoftwareInstalled && condition != StatusEnum.Not_Installed)   // Power Manager is not installed.
             {
                 alert.Type = "NonCritical";
                 alert.Description = "BatterySoftwareNotInstalled";
             }
-            else if (!battery.IsEvritraBattery && condition != StatusEnum.NOT_INSTALLED)  // Generic battery is installed.
+            else if (!battery.IsEvritraBattery && condition != StatusEnum.Not_Installed)  // Generic battery is installed.
             {
                 alert.Type = "Critical";
                 alert.Description = "BatteryAlertInvalid";
@@ -76,46 +77,46 @@ namespace LORRILIA.Modules.Diagnostic.Business
             {
                 switch (condition)
                 {
-                    case StatusEnum.BATTERY_OKAY:
-                    case StatusEnum.BATTERY_GOOD:
-                    case StatusEnum.NOT_INSTALLED:
+                    case StatusEnum.Good:
+                    case StatusEnum.Normal:
+                    case StatusEnum.Not_Installed:
                         break;
-                    case StatusEnum.BATTERY_POOR:
+                    case StatusEnum.Poor:
                         alert.Type = "Critical";
                         alert.Description = "BatteryConditionValuePoor";
                         break;
-                    case StatusEnum.BATTERY_FAIR:
+                    case StatusEnum.Fair:
                         alert.Type = "NonCritical";
                         alert.Description = "BatteryConditionValueFair";
                         break;
-                    case StatusEnum.BATTERY_DAMAGE:
+                    case StatusEnum.Damage:
                         alert.Type = "Critical";
                         alert.Description = "BatteryConditionValueDamage";
                         break;
-                    case StatusEnum.BATTERY_WEAK:
+                    case StatusEnum.Weak:
                         alert.Type = "NonCritical";
                         alert.Description = "BatteryConditionValueWeak";
                         break;
-                    case StatusEnum.BATTERY_UNAUTHORIZED:
+                    case StatusEnum.Unauthorized:
                         alert.Type = "Critical";
                         alert.Description = "BatteryConditionValueUnauthorized";
                         break;
-                    case StatusEnum.NOT_DETERMINED:
-                    case StatusEnum.NOT_DETERMINED_NO_BATTERY_SW:
+                    case StatusEnum.Not_Determined:
+                    case StatusEnum.Error:
                         alert.Type = "NonCritical";
                         alert.Description = "BatteryNotDetermined";
-                        battery.Condition = StatusEnum.NOT_DETERMINED;
+                        battery.Condition = StatusEnum.Not_Determined;
                         break;
-                    case StatusEnum.INVALID:
+                    case StatusEnum.Invalid:
                         alert.Type = "Critical";
                         alert.Description = "BatteryAlertInvalid";
-                        battery.Condition = StatusEnum.INVALID;
+                        battery.Condition = StatusEnum.Invalid;
                         break;
                     default:
                         alert.Type = "NonCritical";
                         alert.Description = "BatterySoftwareNotInstalled";
                         battery.BatterySoftwareInstalled = false;
-                        battery.Condition = StatusEnum.NOT_INSTALLED;
+                        battery.Condition = StatusEnum.Not_Installed;
                         break;
                 }
             }
@@ -167,9 +168,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
         }
 
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.BATTERYID;
+            return CustomFlags.System_ShowBattery;
         }
 
         protected override List<BatteryInfo> GetInfo()
@@ -219,7 +220,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
                 foreach (BatteryInfo battery in batteryInfoList)
                 {
-                    if (battery.Condition == StatusEnum.NOT_INSTALLED)
+                    if (battery.Condition == StatusEnum.Not_Installed)
                     {
                         battery.ReturnCode = BatteryInfo.BatteryReturnCodesEnum.NO_BATTERY_INSTALLED;
                         battery.IsEvritraBattery = false;
@@ -353,7 +354,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
             }
             else
             {
-                primaryBattery.Condition = StatusEnum.NOT_INSTALLED;
+                primaryBattery.Condition = StatusEnum.Not_Installed;
                 listResult.Add(primaryBattery);
             }
 
@@ -385,23 +386,23 @@ namespace LORRILIA.Modules.Diagnostic.Business
         /// </summary>
         public StatusEnum GetPrimaryBatteryStatus(Int64 statusCode)
         {
-            StatusEnum batterystatus = StatusEnum.NOT_CONFIGURED;
+            StatusEnum batterystatus = StatusEnum.None;
 
             if ((statusCode & 128) == 128)
             {
-                batterystatus = StatusEnum.BATTERY_UNAUTHORIZED;
+                batterystatus = StatusEnum.Unauthorized;
             }
             else if ((statusCode & 256) == 256)
             {
-                batterystatus = StatusEnum.BATTERY_WEAK;
+                batterystatus = StatusEnum.Weak;
             }
             else if ((statusCode & 8) == 8)
             {
-                batterystatus = StatusEnum.BATTERY_DAMAGE;
+                batterystatus = StatusEnum.Damage;
             }
             else
             {
-                batterystatus = StatusEnum.BATTERY_GOOD;
+                batterystatus = StatusEnum.Normal;
             }
 
             return batterystatus;
@@ -412,23 +413,23 @@ namespace LORRILIA.Modules.Diagnostic.Business
         /// </summary>
         public StatusEnum GetSecondaryBatteryStatus(Int64 statusCode)
         {
-            StatusEnum batterystatus = StatusEnum.NOT_CONFIGURED;
+            StatusEnum batterystatus = StatusEnum.None;
 
             if ((statusCode & 1024) == 1024)
             {
-                batterystatus = StatusEnum.BATTERY_UNAUTHORIZED;
+                batterystatus = StatusEnum.Unauthorized;
             }
             else if ((statusCode & 8192) == 8192)
             {
-                batterystatus = StatusEnum.BATTERY_WEAK;
+                batterystatus = StatusEnum.Weak;
             }
             else if ((statusCode & 16) == 16)
             {
-                batterystatus = StatusEnum.BATTERY_DAMAGE;
+                batterystatus = StatusEnum.Damage;
             }
             else
             {
-                batterystatus = StatusEnum.BATTERY_GOOD;
+                batterystatus = StatusEnum.Normal;
             }
 
             return batterystatus;
@@ -472,14 +473,14 @@ namespace LORRILIA.Modules.Diagnostic.Business
                 {
                     BatteryInfo primaryBattery = new BatteryInfo();
                     primaryBattery.BatterySoftwareInstalled = false;
-                    primaryBattery.Condition = StatusEnum.NOT_DETERMINED;
+                    primaryBattery.Condition = StatusEnum.Not_Determined;
                     listResult.Add(primaryBattery);
                 }
             }
             else
             {
                 BatteryInfo battery = new BatteryInfo();
-                battery.Condition = StatusEnum.NOT_INSTALLED;
+                battery.Condition = StatusEnum.Not_Installed;
                 listResult.Add(battery);
             }
 
@@ -490,9 +491,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
         {
             bool isValid = true;
 
-            if (battery.Condition.Equals(StatusEnum.NOT_INSTALLED) ||
-                (battery.Condition.Equals(StatusEnum.NOT_DETERMINED_NO_BATTERY_SW) && batterySlotNumber != 1 ||
-                battery.Condition.Equals(StatusEnum.NOT_CONFIGURED)))
+            if (battery.Condition.Equals(StatusEnum.Not_Installed) ||
+                (battery.Condition.Equals(StatusEnum.Error) && batterySlotNumber != 1 ||
+                battery.Condition.Equals(StatusEnum.None)))
             {
                 isValid = false;
             }
@@ -558,8 +559,8 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
                             if (conditionText != NOT_INSTALLED)
                             {
-                                battery.ID = battery.BarCodingNumber + thinkData.GetName() + batterySlotNumber;
                                 battery.BarCodingNumber = thinkData.GetBarCode();
+                                battery.ID = battery.BarCodingNumber + thinkData.GetName() + batterySlotNumber;
                                 battery.IsEvritraBattery = thinkData.IsEvritraBattery();
                                 battery.BatterySlotNumber = batterySlotNumber;
                                 battery.IsRemovable = !thinkData.IsNonReplaceableBattery();
@@ -582,7 +583,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
                                 if (!battery.IsEvritraBattery)
                                 {
-                                    battery.Condition = StatusEnum.INVALID;
+                                    battery.Condition = StatusEnum.Invalid;
                                 }
                             }
 
@@ -590,12 +591,12 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
                         case 5: // Computer doesn't have this battery
                             {
-                                battery.Condition = StatusEnum.NOT_INSTALLED;
+                                battery.Condition = StatusEnum.Not_Installed;
                                 break;
                             }
                         case 7://Out of specification
                             {
-                                battery.Condition = StatusEnum.NOT_DETERMINED_NO_BATTERY_SW;
+                                battery.Condition = StatusEnum.Error;
                                 break;
                             }
                         case 6: //No battery - Not installed.
@@ -606,7 +607,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                         case 8:
                         default:
                             {
-                                battery.Condition = StatusEnum.NOT_DETERMINED;
+                                battery.Condition = StatusEnum.Not_Determined;
                                 break;
                             }
                     }
@@ -615,7 +616,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
             catch (Exception e)
             {
                 battery.SoftwarePath = strAPP;
-                battery.Condition = StatusEnum.NOT_DETERMINED;
+                battery.Condition = StatusEnum.Not_Determined;
                 ErrorHandler.getInstance().Handle(e);
             }
 
@@ -711,23 +712,23 @@ namespace LORRILIA.Modules.Diagnostic.Business
         {
             if (StringHelper.Equals(condition, "RED"))
             {
-                return StatusEnum.BATTERY_POOR;
+                return StatusEnum.Poor;
             }
             else if (StringHelper.Equals(condition, "YELLOW"))
             {
-                return StatusEnum.BATTERY_FAIR;
+                return StatusEnum.Fair;
             }
             else if (StringHelper.Equals(condition, "GREEN"))
             {
-                return StatusEnum.BATTERY_OKAY;
+                return StatusEnum.Good;
             }
             else if (StringHelper.Equals(condition, "NOTINSTALLED") || StringHelper.Equals(condition, NOT_INSTALLED))
             {
-                return StatusEnum.NOT_INSTALLED;
+                return StatusEnum.Not_Installed;
             }
             else  //For case Not determined
             {
-                return StatusEnum.NOT_DETERMINED;
+                return StatusEnum.Not_Determined;
             }
         }
 
@@ -756,7 +757,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                 BatteryInfo battery;
                 int i = 0;
                 bool oneIteration = true;
-                List<string> uniqueIDs = ideaData.GetBatteryDataFromWmi();
+                IEnumerable<string> uniqueIDs = ideaData.GetBatteryDataFromWmi();
 
                 foreach (string id in uniqueIDs)
                 {
@@ -770,15 +771,15 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
                     if (batteryInformation.BAT_FAILURE)
                     {
-                        battery.Condition = StatusEnum.BATTERY_FAIR;
+                        battery.Condition = StatusEnum.Fair;
                     }
                     else if (batteryInformation.MAIN_BAT_BAD)
                     {
-                        battery.Condition = StatusEnum.BATTERY_POOR;
+                        battery.Condition = StatusEnum.Poor;
                     }
                     else
                     {
-                        battery.Condition = StatusEnum.BATTERY_OKAY;
+                        battery.Condition = StatusEnum.Good;
                     }
 
                     battery.SoftwarePath = softwarePath;
@@ -789,11 +790,11 @@ namespace LORRILIA.Modules.Diagnostic.Business
                     battery.IsRemovable = isRemovable;
                     PopulateBatteryWarrantyFromCache(battery);
 
-                    if (!isEvritraBattery)
+                    if (!battery.IsEvritraBattery)
                     {
                         if (batterySoftwareInstalled)
                         {
-                            battery.Condition = StatusEnum.INVALID;
+                            battery.Condition = StatusEnum.Invalid;
                         }
                     }
 
@@ -803,7 +804,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                 if (oneIteration && IsEmptyBatteryInformation(batteryInformation))
                 {
                     battery = new BatteryInfo();
-                    battery.Condition = StatusEnum.NOT_INSTALLED;
+                    battery.Condition = StatusEnum.Not_Installed;
                     battery.SoftwarePath = softwarePath;
 
                     battery.BatterySoftwareInstalled = batterySoftwareInstalled;

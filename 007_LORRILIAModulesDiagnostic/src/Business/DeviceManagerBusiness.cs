@@ -15,13 +15,6 @@ namespace LORRILIA.Modules.Diagnostic.Business
         /// </summary>
         private const string ALERT = "DeviceManagerAlertProblem";
 
-        #region Properties
-        /// <summary>
-        /// Device Manager data.
-        /// </summary>
-        DeviceManagerData data;
-        #endregion
-
         #region Entry Points
         /// <summary>
         /// Constructor.
@@ -48,9 +41,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
         /// Geta flag of this monitor.
         /// </summary>
         /// <returns>The flag.</returns>
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return (CustomFlagsEnum)DiagnosticEnum.DEVICE_MANAGER;
+            return CustomFlags.Checkup_ShowDeviceManager;
         }
 
         /// <summary>
@@ -115,7 +108,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                     device.ReturnCode |= DeviceManagerInfo.DeviceManagerReturnCode.DISABLED_BY_ADMINISTRATOR;
 
                 //Remove the ready alert
-                device.ReturnCode &= ~DeviceManagerInfo.DeviceManagerReturnCode.NONE_RESULT;
+                device.ReturnCode &= ~DeviceManagerInfo.DeviceManagerReturnCode.INVALID;
             }
         }
         /// <summary>

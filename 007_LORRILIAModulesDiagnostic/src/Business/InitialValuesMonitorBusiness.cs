@@ -1,7 +1,6 @@
 using System;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
-using LORRILIA.Modules.Diagnostic.Crosscutting;
 using LORRILIA.Modules.Diagnostic.DataInterface;
 using LORRILIA.Modules.Diagnostic.Entity;
 
@@ -39,7 +38,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
             DebugInfo debug = new DebugMonitorBusiness(DataFactory).GetInformation();
             string BIOSVersion = GetBIOSVersion();
 
-            if (machine.OSArchitecture == CPUArchitectureEnum.WOW)
+            if (machine.OSArchitecture == CPUArchitecture.OS_32_Bits)
             {
                 initialValues.Platform = "x86";
             }

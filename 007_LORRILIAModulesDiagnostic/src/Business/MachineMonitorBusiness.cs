@@ -44,7 +44,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
         internal bool Is64Bits()
         {
             var is64Bits = false;
-            if (GetInformation().OSArchitecture == CPUArchitectureEnum.BIT64)
+            if (GetInformation().OSArchitecture == CPUArchitecture.OS_64_Bits)
             {
                 Logger.getInstance().info("LORRILIA detected system as 64 bits");
                 is64Bits = true;
@@ -61,19 +61,19 @@ namespace LORRILIA.Modules.Diagnostic.Business
             return ErrorHandler.getInstance().TryExecute(() => { return machineData.GetOperatingSystem(); }) ?? new WMIOperatingSystem();
         }
 
-        private CPUArchitectureEnum GetOSArchitecture()
+        private CPUArchitecture GetOSArchitecture()
         {
             if (machineData.Is64BitProcess())
             {
-                return CPUArchitectureEnum.BIT64;
+                return CPUArchitecture.OS_64_Bits;
             }
 
             if (ModuleContainsFunction("kernel32.dll", "IsWow64Process") && IsWow64Process())
             {
-                return CPUArchitectureEnum.BIT64;
+                return CPUArchitecture.OS_64_Bits;
             }
 
-            return CPUArchitectureEnum.BIT32;
+            return CPUArchitecture.OS_32_Bits;
         }
 
         private bool IsWow64Process()

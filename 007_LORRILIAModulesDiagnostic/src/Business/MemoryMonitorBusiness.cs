@@ -1,7 +1,5 @@
 using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.Monitor;
-using LORRILIA.Modules.Diagnostic.DataAccess;
 using LORRILIA.Modules.Diagnostic.DataInterface;
 using LORRILIA.Modules.Diagnostic.Entity;
 using System;
@@ -150,9 +148,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
             return alert;
         }
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.MEMORY_TEST;
+            return CustomFlags.System_ShowMemory;
         }
 
         /// <summary>
@@ -233,7 +231,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
             if (memoryInfo.lstPhysicalMemories.Count > 0)
             {
-                memoryInfo.ReturnCode &= ~MemoryInfo.MemoryInfoReturnCode.UNKNOWN_FAILURE;
+                memoryInfo.ReturnCode &= ~MemoryInfo.MemoryInfoReturnCode.INVALID;
             }
         }
       
@@ -261,7 +259,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                 info.ReturnCode |= PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode.UNABLE_TO_READ_SPEED;
             }
 
-            info.ReturnCode &= ~PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode.UNKNOWN_FAILURE;
+            info.ReturnCode &= ~PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode.INVALID;
         }
 
         private bool CheckOnboardMemory(FPSMBiosMemoryDevice device)

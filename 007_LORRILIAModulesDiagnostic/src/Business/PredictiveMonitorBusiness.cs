@@ -50,7 +50,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 		public override Alert GetMainAlert(List<Alert> alerts, PredictiveInfo result)
 		{
 			Alert mainAlert = null;
-			using (List<PredictiveDeviceInfo>.Enumerator enumerator = result.Devices.GetEnumerator())
+			using (List<PredictiveDeviceInfo>.Enumerator enumerator = (result.Devices ?? new List<PredictiveDeviceInfo>()).GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
@@ -78,9 +78,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
 			return false;
 		}
 
-		public override CustomFlagsEnum GetFlag()
+		public override CustomFlags GetFlag()
 		{
-			return CustomFlagsEnum.NTF_ALERTS_PREDICTIVE;
+			return CustomFlags.Checkup_ShowPredictiveMonitoring;
 		}
 
 		public bool UpdatePredictiveInformation(bool waitForCLI)

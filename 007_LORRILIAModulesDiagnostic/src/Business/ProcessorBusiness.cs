@@ -7,7 +7,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 	{
 		public ProcessorBusiness()
 		{
-			Data = new ProcessorData();
+			data = new ProcessorData();
 		}
 
 		public ProcessorBusiness(IProcessorData data)
@@ -17,7 +17,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
 		public override List<CPUInfo> GetInformation()
 		{
-			return Data.GetCPU();
+			return data.GetCPU();
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
     {
         public StatusBusiness()
         {
-            _data = new StatusData();
+            data = new StatusData();
         }
 
         public StatusBusiness(IStatusData data)
@@ -20,52 +20,52 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
         public void ReplaceXMLInMemoryWithNewStatusList(List<StatusInfo> list)
         {
-            _data.ReplaceXMLInMemoryWithNewStatusList(list);
+            data.ReplaceXMLInMemoryWithNewStatusList(list);
         }
 
         public override List<StatusInfo> GetInformation()
         {
-            return _data.GetInformation();
+            return data.GetInformation();
         }
 
         public List<StatusInfo> GetNewStatus()
         {
-            return _data.NewStatusList();
+            return data.NewStatusList();
         }
 
         public StatusInfo GetStatusValue(string id)
         {
-            return _data.GetStatusValue(id);
+            return data.GetStatusValue(id);
         }
 
         public void SetStatusValue(StatusInfo status)
         {
-            _data.SetStatusValue(status);
+            data.SetStatusValue(status);
         }
 
         public void SaveStatusInfo(List<StatusInfo> listStatus)
         {
-            _data.SaveStatusInfo(listStatus);
+            data.SaveStatusInfo(listStatus);
         }
 
         public string TranslateFromId(string id)
         {
-            return _data.TranslateFromId(id);
+            return data.TranslateFromId(id);
         }
 
         public void Delete()
         {
-            _data.Delete();
+            data.Delete();
         }
 
         public void UpdateXMLInMemory(StatusInfo status)
         {
-            _data.UpdateXMLInMemory(status);
+            data.UpdateXMLInMemory(status);
         }
 
         public void DumpXMLInMemoryToFile()
         {
-            _data.DumpXMLInMemoryToFile();
+            data.DumpXMLInMemoryToFile();
         }
 
         public bool RemoveStatusByBusiness(IList<StatusInfo> statusList, Type businessType)

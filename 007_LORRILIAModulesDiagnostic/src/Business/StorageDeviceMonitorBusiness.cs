@@ -86,9 +86,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
             return mainAlert;
         }
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.StorageDevices;
+            return CustomFlags.System_ShowStorageDevices;
         }
 
         public String ConvertToGBs(String size)
@@ -470,13 +470,13 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
             switch (partition.PartitionStyle)
             {
-                case PartitionStyle.Mbr:
+                case PartitionStyle.MBR:
                     specialPartitionDescription = GetSpecialPartitionDescFromMBR(partition);
                     break;
-                case PartitionStyle.Gpt:
+                case PartitionStyle.GPT:
                     specialPartitionDescription = GetSpecialPartitionDescFromGPT(partition);
                     break;
-                case PartitionStyle.Raw:
+                case PartitionStyle.RAW:
                 default:
                     break;
             }
@@ -488,13 +488,13 @@ namespace LORRILIA.Modules.Diagnostic.Business
         {
             switch (partition.GPTPartitionType)
             {
-                case GPTPartitionType.EFISystemPartition:
+                case GPTPartitionType.EFISystem:
                     return "EFI_System_Partition";
-                case GPTPartitionType.BIOSBootPartition:
+                case GPTPartitionType.BiosBoot:
                     return "BIOS_Boot_Partition";
-                case GPTPartitionType.HibernationPartition:
+                case GPTPartitionType.IntelFastFlash:
                     return "Hibernation_Partition";
-                case GPTPartitionType.MicrosoftReservedPartition:
+                case GPTPartitionType.MicrosoftReserved:
                     // If the partition is at least 200MB, we associate it with express cache
                     // If it's smaller than 200MB, we associate it with the Microsoft Reserved Partition
                     if (partition.PartitionLength >= EXPRESS_CACHE_PARTITION_MIN_SIZE)
@@ -502,13 +502,13 @@ namespace LORRILIA.Modules.Diagnostic.Business
                         return "ExpressCache_partition";
                     }
                     return "Microsoft_Reserved_Partition";
-                case GPTPartitionType.LogicalDiskManagerMetadataPartition:
+                case GPTPartitionType.LDMMetadata:
                     return "Logical_Disk_Manager_Metadata_Partition";
-                case GPTPartitionType.LogicalDiskManagerDataPartition:
+                case GPTPartitionType.LDMData:
                     return "Logical_Disk_Manager_Data_Partition";
-                case GPTPartitionType.WindowsRecoveryEnvironment:
+                case GPTPartitionType.MicrosoftRecovery:
                     return "Windows_Recovery_Environment";
-                case GPTPartitionType.IBMGeneralParallelFileSystemPartition:
+                case GPTPartitionType.IBMGeneralParallelFS:
                     return "IBM_General_Parallel_File_System_Partition";
                 default:
                     return null;
@@ -517,17 +517,11 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
         private String GetSpecialPartitionDescFromMBR(DiskPartitionInterface.Partition partition)
         {
+            // 001's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
             switch (partition.MBRPartitionType)
             {
-                case MBRPartitionType.EvritraFactoryRecoveryPartition:
-                    return "Evritra_Factory_Recovery_Partition";
-                case MBRPartitionType.EvritraRecoveryPartition:
-                case MBRPartitionType.EvritraRecoveryPartitionAlt:
-                    return "Rescue_and_Recovery_Partition";
-                case MBRPartitionType.IBMThinkPadRecoveryPartition:
+                case MBRPartitionType.HibernatePartition:
                     return "Hibernation_Partition";
-                case MBRPartitionType.ExpressCachePartition:
-                    return "ExpressCache_Partition";
                 default:
                     return null;
             }

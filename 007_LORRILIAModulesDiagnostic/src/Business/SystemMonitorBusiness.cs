@@ -176,9 +176,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
             return foundClass;
         }
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.SH_SYSTEMMONITOR;
+            return CustomFlags.Checkup_ShowSystemMonitor;
         }
 
         public override Alert GetMainAlert(List<Alert> alerts, SystemMonitorInfo result)

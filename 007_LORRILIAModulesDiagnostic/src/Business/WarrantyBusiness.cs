@@ -41,9 +41,9 @@ namespace LORRILIA.Modules.Diagnostic.Business
             return GetInformation(false);
         }
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.SH_WARRANTY;
+            return CustomFlags.Support_ShowWarranty;
         }
 
         public WarrantyInfo GetInformation(bool isRefresh)

@@ -5,7 +5,7 @@ using System.Management;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
 using LORRILIA.Core.Security;
-using LORRILIA.Modules.Diagnostic.DataInterface;
+using LORRILIA.Modules.Diagnostic.Business;
 using LORRILIA.Modules.Diagnostic.Entity;
 using Microsoft.Win32;
 using System.IO;
@@ -18,7 +18,7 @@ using WlanClient = NativeWifi.WlanClient;
 
 namespace LORRILIA.Modules.Diagnostic.Data
 {
-    internal class InternetConnectionData : Data, IInternetConnectionData
+    internal class InternetConnectionData : Business.Data, IInternetConnectionData
     {
         #region Constructors and Destructors
 

@@ -1,6 +1,6 @@
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
-using LORRILIA.Modules.Diagnostic.API;
+using LORRILIA.Modules.Diagnostic.Business;
 using LORRILIA.Modules.Diagnostic.Entity;
 using Microsoft.Win32;
 using System;
@@ -15,7 +15,7 @@ namespace LORRILIA.Modules.Diagnostic.Data
     /// <summary>
     /// Large Enterprise data factory
     /// </summary>
-    internal class LargeEnterpriseData : Data, ILargeEnterpriseData
+    internal class LargeEnterpriseData : Business.Data, ILargeEnterpriseData
     {
         #region Const
         /// <summary>
@@ -177,11 +177,11 @@ namespace LORRILIA.Modules.Diagnostic.Data
         {
             long customFlags = 0;
             //Define flags to show
-            string[] customFlagsNames = Enum.GetNames(typeof(CustomFlagsEnum));
+            string[] customFlagsNames = Enum.GetNames(typeof(CustomFlags));
             foreach (string customFlagName in customFlagsNames)
             {
                 bool isPolicy = false;
-                long current = (long)Enum.Parse(typeof(CustomFlagsEnum), customFlagName);
+                long current = (long)Enum.Parse(typeof(CustomFlags), customFlagName);
 
                 bool isShowing = true;
                 if (!customFlagName.Contains("_SA"))

@@ -200,7 +200,7 @@ namespace LORRILIA.Modules.Diagnostic.Data
             if (!File.Exists(monitorPath))
                 return;
                 
-            Util.RunApplicationAndWaitForExit(monitorPath, " –sync", true);
+            Util.RunApplicationAndWaitForExit(monitorPath, " -sync", true);
         }
         
         private static DateTime? StringToDateTime(string dateTimeStr)

@@ -1,5 +1,5 @@
 using System;
-using LORRILIA.Core.Helper;
+using LORRILIA.Modules.Diagnostic.Enumeration;
 
 namespace LORRILIA.Modules.Diagnostic.DataInterface
 {

@@ -1,5 +1,5 @@
 using LORRILIA.Core.Alerts;
-using LORRILIA.Core.Helper;
+using LORRILIA.Modules.Diagnostic.Enumeration;
 using System;
 
 namespace LORRILIA.Modules.Diagnostic.Entity
@@ -23,7 +23,7 @@ namespace LORRILIA.Modules.Diagnostic.Entity
             this.BatterySoftwareInstalled = false;
             this.ID = "";
             this.BarCodingNumber = "";
-            this.Condition = BatteryStatusEnum.NotAvailable;
+            this.Condition = BatteryStatusEnum.None;
             this.Warranty = "";
             this.ValidWarranty = false;
             this.OriginalBattery = false;
@@ -31,7 +31,7 @@ namespace LORRILIA.Modules.Diagnostic.Entity
             this.IsRemovable = true;
             this.BatteryWarrantyMessage = "";
             this.BatterySlotNumber = 1;
-            this.ChargeStatus = BatteryChargeStatusEnum.UNKNOWN;
+            this.ChargeStatus = BatteryChargeStatusEnum.StatusError;
             this.RemainingPercent = 0;
             this.RemainingCapacity = 0;
             this.FullChargeCapacity = 0;

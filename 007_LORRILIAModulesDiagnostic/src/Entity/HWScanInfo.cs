@@ -1,5 +1,5 @@
 using LORRILIA.Core.Alerts;
-using LORRILIA.Core.Helper;
+using LORRILIA.Modules.Diagnostic.Enumeration;
 using System;
 
 namespace LORRILIA.Modules.Diagnostic.Entity

@@ -6,6 +6,6 @@ namespace LORRILIA.Modules.Diagnostic.Entity
     {
         public string OSDescription { get; set; }
         public string SystemDirectory { get; set; }
-        public CPUArchitectureEnum OSArchitecture { get; set; }
+        public CPUArchitecture OSArchitecture { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 
 using LORRILIA.Core.Alerts;
-using LORRILIA.Core.Resources;
 using LORRILIA.Core.Helper;
 
 namespace LORRILIA.Modules.Diagnostic.Entity

@@ -1,0 +1,14 @@
+namespace LORRILIA.Modules.Diagnostic.Business
+{
+    /// <summary>
+    /// The backupScreen is served by module 010's BackupBusiness; the status list here only asks whether that screen is
+    /// valid, and 010's BackupBusiness.IsValid() answers false.
+    /// </summary>
+    internal class BackupBusiness
+    {
+        public bool IsValid()
+        {
+            return false;
+        }
+    }
+}
