@@ -21,7 +21,7 @@ namespace LORRILIA.Modules.Checkup.Business
         [CanExecute]
         public abstract T GetInformation();
 
-        public CPUArchitectureEnum GetCPUArchitecture()
+        public CPUArchitecture GetCPUArchitecture()
         {
             return new MachineMonitorBusiness(new DataFactory()).GetInformation().OSArchitecture;
         }
@@ -67,7 +67,7 @@ namespace LORRILIA.Modules.Checkup.Business
             return GetMainAlert(alerts, result);
         }
 
-        public virtual CustomFlagsEnum GetFlag()
+        public virtual CustomFlags GetFlag()
         {
             throw new System.NotSupportedException();
         }

@@ -8,7 +8,6 @@ using LORRILIA.Core.Helper;
 using System.Xml.Serialization;
 using LORRILIA.Modules.Checkup.Aspect;
 using System.Collections.Generic;
-using LORRILIA.Modules.Checkup.Utility;
 using System.Globalization;
 using LORRILIA.Core;
 using System.Management;
@@ -166,6 +165,7 @@ namespace LORRILIA.Modules.Checkup.Business
                         ComparePropertiesChanged(oldSoftwareChange, newSoftwareChange, log);
 
                         log.Command = "Update";
+                        log.Date = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));
                     }
                     else if (lstCurrentSoftwareChange.FirstOrDefault(c => StringHelper.Equals(c.Name, item.Name)) != null)      //atual
                     {
@@ -186,7 +186,7 @@ namespace LORRILIA.Modules.Checkup.Business
                     //adiciona no arquivo de log
                     if (!lstProgramSoftwareChange.Exists(l => StringHelper.Equals(l.IdentifyingNumber, log.IdentifyingNumber)
                                                           && StringHelper.Equals(l.Command, log.Command) 
-                                                          && StringHelper.Equals(l.Date.ToString("ddMMyyyyHHMM"), log.Date.ToString("ddMMyyyyHHMM"))))
+                                                          && StringHelper.Equals(l.Date.ToString("ddMMyyyyHHmm"), log.Date.ToString("ddMMyyyyHHmm"))))
                     {
                         lstProgramSoftwareChange.Add(log);
                     }
@@ -590,7 +590,7 @@ namespace LORRILIA.Modules.Checkup.Business
                                     if (System.Text.RegularExpressions.Regex.IsMatch(date, @"^\d{8}$"))
                                     {
                                         // The install date is sometimes stored in a format other than MM/dd/yyyy
-                                        objSw.InstallDate = DateTime.ParseExact(date, "yyyyMMdd", new CultureInfo("en-US")).ToString("dd/MM/yyyy");
+                                        objSw.InstallDate = DateTime.ParseExact(date, "yyyyMMdd", new CultureInfo("en-US")).ToString("MM/dd/yyyy");
                                     }
                                 }
 
@@ -627,7 +627,7 @@ namespace LORRILIA.Modules.Checkup.Business
 
     #region Class
     [Serializable]
-    internal class SoftwareChange
+    public class SoftwareChange
     {
         public string Name { get; set; }
         public string Description { get; set; }
@@ -656,7 +656,7 @@ namespace LORRILIA.Modules.Checkup.Business
     }
 
     [Serializable]
-    internal class SoftwareChangeLOG
+    public class SoftwareChangeLOG
     {
         public string Name { get; set; }
         public string IdentifyingNumber { get; set; }

@@ -37,7 +37,7 @@ namespace LORRILIA.Modules.Checkup.Business
         private long TimeFromLast24Hours { get { return 24L * 60 * 60 * 1000; } }
         private long TimeFromPresentDay { get { return (long)DateTime.Now.TimeOfDay.TotalMilliseconds; } }
         private long TimeFromYesterday00h { get { return this.TimeFromLast24Hours + this.TimeFromPresentDay; } }
-        private long TimeFromToday00h { get { return this.TimeFromLast24Hours - this.TimeFromPresentDay; } }
+        private long TimeFromToday00h { get { return this.TimeFromPresentDay; } }
 
         private IEventLogData eventLogData;
 

@@ -42,7 +42,7 @@ namespace LORRILIA.Modules.Checkup.Business
                 string[] separator_fpsmdmp = { ":::" };
                 string[] lineSeparator = new[] { System.Environment.NewLine };
 
-                FPSMBiosMemoryDevice narmdinfo = null;
+                FPSMBiosMemoryDevice narmdinfo = new FPSMBiosMemoryDevice(); // memory keys before the first MemoryDevice line fill no device
                 foreach (string line in returnedContent.Split(lineSeparator, StringSplitOptions.RemoveEmptyEntries))
                 {
                     var keyValue = line.Split(separator_fpsmdmp, 2, StringSplitOptions.RemoveEmptyEntries);

@@ -35,7 +35,7 @@ namespace LORRILIA.Modules.Checkup.Business
 
             string staBiosVersion = GetBIOSVersion();
 
-            if (objMachine.OSArchitecture == CPUArchitectureEnum.x86)
+            if (objMachine.OSArchitecture == CPUArchitecture.OS_32_Bits)
             {
                 info.Platform = "x86";
             }

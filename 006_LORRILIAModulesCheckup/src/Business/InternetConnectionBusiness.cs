@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LORRILIA.Modules.Checkup.BusinessInterface;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
 using LORRILIA.Modules.Checkup.Entity;
@@ -40,9 +39,9 @@ namespace LORRILIA.Modules.Checkup.Business
         /// return the flag uses on init methods
         /// </summary>
         /// <returns></returns>
-		public override CustomFlagsEnum GetFlag()
+		public override CustomFlags GetFlag()
 		{
-			return CustomFlagsEnum.Checkup;
+			return CustomFlags.Security_ShowInternetConnection;
 		}
 
 		[CanExecute]

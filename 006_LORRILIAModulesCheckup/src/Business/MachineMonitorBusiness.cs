@@ -51,7 +51,7 @@ namespace LORRILIA.Modules.Checkup.Business
         internal bool Is64Bits()
         {
             bool is64bits = false;
-            if (this.GetInformation().OSArchitecture == CPUArchitectureEnum.CPU_64_BITS)
+            if (this.GetInformation().OSArchitecture == CPUArchitecture.OS_64_Bits)
             {
                 Logger.getInstance().info("LORRILIA detected system as 64 bits");
                 is64bits = true;
@@ -68,15 +68,15 @@ namespace LORRILIA.Modules.Checkup.Business
             }) ?? new WMIOperatingSystem();
         }
 
-        private CPUArchitectureEnum GetOSArchitecture()
+        private CPUArchitecture GetOSArchitecture()
         {
             if (this.machineData.Is64BitProcess())
-                return CPUArchitectureEnum.CPU_64_BITS;
+                return CPUArchitecture.OS_64_Bits;
 
             if (this.ModuleContainsFunction("kernel32.dll", "IsWow64Process") && this.IsWow64Process())
-                return CPUArchitectureEnum.CPU_64_BITS;
+                return CPUArchitecture.OS_64_Bits;
 
-            return CPUArchitectureEnum.CPU_32_BITS;
+            return CPUArchitecture.OS_32_Bits;
         }
 
         private bool ModuleContainsFunction(string moduleName, string methodName)

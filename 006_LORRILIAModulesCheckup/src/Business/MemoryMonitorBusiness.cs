@@ -2,7 +2,6 @@ using LORRILIA.Core.Alerts;
 using LORRILIA.Modules.Checkup.DataInterface;
 using LORRILIA.Modules.Checkup.Entity;
 using LORRILIA.Modules.Checkup.Entity.Attribute;
-using LORRILIA.Modules.Checkup.Entity.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -150,9 +149,9 @@ namespace LORRILIA.Modules.Checkup.Business
         /// <summary>
         /// Gets the CustomFlags object to be the main alert
         /// </summary>
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.MEMORY;
+            return CustomFlags.System_ShowMemory;
         }
 
         /// <summary>

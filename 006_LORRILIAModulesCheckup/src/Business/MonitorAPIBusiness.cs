@@ -7,7 +7,7 @@ namespace LORRILIA.Modules.Checkup.Business
 {
     internal abstract class MonitorAPIBusiness<T> : MonitorBusiness<T> where T : class
     {
-        public abstract CustomFlagsEnum GetFlag();
+        public abstract CustomFlags GetFlag();
 
         protected MonitorAPIBusiness(IDataFactory dataFactory) : base(dataFactory)
         {

@@ -13,7 +13,7 @@ namespace LORRILIA.Modules.Checkup.Business
 
 		}
 
-		public virtual bool IsValid()
+		public override bool IsValid()
 		{
 			return true;
 		}

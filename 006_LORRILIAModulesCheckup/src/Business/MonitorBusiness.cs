@@ -6,7 +6,6 @@ using LORRILIA.Modules.Checkup.Entity.Attribute;
 using System;
 using System.IO;
 using System.Reflection;
-using System.Web.Script.Serialization;
 
 namespace LORRILIA.Modules.Checkup.Business
 {
@@ -32,6 +31,7 @@ namespace LORRILIA.Modules.Checkup.Business
         [CanExecuteAttribute]
         public T GetInformation(bool resetCache)
         {
+            bool wasResetingCache = CacheManager.Current.IsResetingCache;
             CacheManager.Current.IsResetingCache = resetCache;
 
             string cacheKey = GenerateCacheKey();
@@ -72,6 +72,7 @@ namespace LORRILIA.Modules.Checkup.Business
                 Logger.getInstance().info("Unlocking " + GetType().Name);
             }
 
+            CacheManager.Current.IsResetingCache = wasResetingCache;
             return info;
         }
 

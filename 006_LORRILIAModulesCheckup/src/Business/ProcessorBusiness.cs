@@ -1,6 +1,4 @@
 using LORRILIA.Modules.Checkup.Entity;
-using LORRILIA.Modules.Checkup.ConnectorFactory;
-using LORRILIA.Modules.Checkup.Business.Exceptions;
 using System.Collections.Generic;
 using LORRILIA.Modules.Checkup.Aspect;
 using LORRILIA.Modules.Checkup.Entity.Attribute;

@@ -3,10 +3,8 @@ using LORRILIA.Modules.Checkup.Entity;
 using System;
 using System.Xml;
 using System.Reflection;
-using LORRILIA.Modules.Checkup.DataAccess;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
-using LORRILIA.Modules.Checkup.Entity.Core;
 using LORRILIA.Modules.Checkup.Aspect;
 using LORRILIA.Modules.Checkup.Entity.Attribute;
 

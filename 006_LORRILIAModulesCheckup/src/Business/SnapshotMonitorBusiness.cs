@@ -37,9 +37,9 @@ namespace LORRILIA.Modules.Checkup.Business
             this.snapshotData = dataFactory.GetSnapshotData();
         }
 
-        public override Core.Helper.CustomFlagsEnum GetFlag()
+        public override Core.Helper.CustomFlags GetFlag()
         {
-            return Core.Helper.CustomFlagsEnum.SNAPSHOT;
+            return Core.Helper.CustomFlags.Checkup_ShowSnapshot;
         }
         #endregion
 

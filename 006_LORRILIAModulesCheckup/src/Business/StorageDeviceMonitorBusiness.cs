@@ -63,7 +63,7 @@ namespace LORRILIA.Modules.Checkup.Business
                         {
                             if (alerts != null && !alerts.Any(a => a.RemindMeType > -1 && StringHelper.Equals(a.Id, logicalDisk.Alert.Id)))
                             {
-                                if (logicalDisk.Alert.Type == Core.Map.AlertType.Critical.ToString())
+                                if (logicalDisk.Alert.Type == Core.Helper.AlertType.CRITICAL)
                                 {
                                     myAlert = logicalDisk.Alert;
                                     break2 = true;
@@ -83,9 +83,9 @@ namespace LORRILIA.Modules.Checkup.Business
             return myAlert;
         }
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.CHECKUP;
+            return CustomFlags.System_ShowStorageDevices;
         }
 
         public string ConvertToGBs(string size)
@@ -464,15 +464,15 @@ namespace LORRILIA.Modules.Checkup.Business
         {
             switch (partition.GPTPartitionType)
             {
-                case GPTPartitionType.EFI:
+                case GPTPartitionType.EFISystem:
                     {
                         return "EFI_System_Partition";
                     }
-                case GPTPartitionType.BIOS:
+                case GPTPartitionType.BiosBoot:
                     {
                         return "BIOS_Boot_Partition";
                     }
-                case GPTPartitionType.Hibernation:
+                case GPTPartitionType.IntelFastFlash:
                     {
                         return "Hibernation_Partition";
                     }
@@ -487,19 +487,19 @@ namespace LORRILIA.Modules.Checkup.Business
                             return "Microsoft_Reserved_Partition";
                         }
                     }
-                case GPTPartitionType.WindowsDynamicMetadata:
+                case GPTPartitionType.LDMMetadata:
                     {
                         return "Logical_Disk_Manager_Metadata_Partition";
                     }
-                case GPTPartitionType.WindowsDynamicData:
+                case GPTPartitionType.LDMData:
                     {
                         return "Logical_Disk_Manager_Data_Partition";
                     }
-                case GPTPartitionType.Recovery:
+                case GPTPartitionType.MicrosoftRecovery:
                     {
                         return "Windows_Recovery_Environment";
                     }
-                case GPTPartitionType.HPUXDataPartition:
+                case GPTPartitionType.IBMGeneralParallelFS:
                     {
                         return "IBM_General_Parallel_File_System_Partition";
                     }
@@ -512,24 +512,12 @@ namespace LORRILIA.Modules.Checkup.Business
 
         private string GetSpecialPartitionDescFromMBR(Partition partition)
         {
+            // 001's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
             switch (partition.MBRPartitionType)
             {
-                case MBRPartitionType.EvritraFactoryRecoveryPartition:
-                    {
-                        return "Evritra_Factory_Recovery_Partition";
-                    }
-                case MBRPartitionType.RescueAndRecoveryPartition:
-                case MBRPartitionType.RescueAndRecoveryHiddenPartition:
-                    {
-                        return "Rescue_and_Recovery_Partition";
-                    }
-                case MBRPartitionType.Hibernation:
+                case MBRPartitionType.HibernatePartition:
                     {
                         return "Hibernation_Partition";
-                    }
-                case MBRPartitionType.ExpressCache:
-                    {
-                        return "ExpressCache_Partition";
                     }
                 default:
                     {
@@ -582,12 +570,12 @@ namespace LORRILIA.Modules.Checkup.Business
                     if (freeSpacePercent <= FULL)
                     {
                         alert.Description = ALERT_FULL_HD;
-                        alert.Type = Core.Map.AlertType.Critical.ToString();
+                        alert.Type = Core.Helper.AlertType.CRITICAL;
                     }
                     else
                     {
                         alert.Description = ALERT_ALMOST_FULL_HD;
-                        alert.Type = Core.Map.AlertType.NonCritical.ToString();
+                        alert.Type = Core.Helper.AlertType.NON_CRITICAL;
                     }
                 }
             }

@@ -1,6 +1,5 @@
 using LORRILIA.Modules.Checkup.DataInterface;
 using LORRILIA.Core;
-using LORRILIA.Core.LanguageRes;
 using LORRILIA.Modules.Checkup.Entity;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using LORRILIA.Core.Alerts;
-using LORRILIA.Core.LanguageRes;
 
 namespace LORRILIA.Modules.Checkup.Entity
 {

@@ -18,7 +18,7 @@ namespace LORRILIA.Modules.Checkup.Entity
             set;
         }
 
-        public CPUArchitectureEnum OSArchitecture
+        public CPUArchitecture OSArchitecture
         {
             get;
             set;

@@ -1,7 +1,6 @@
 using System;
 using System.Management;
 using LORRILIA.Core.Alerts;
-using LORRILIA.Core.LanguageRes;
 
 namespace LORRILIA.Modules.Checkup.Entity
 {

@@ -1,5 +1,4 @@
 using System;
-using LORRILIA.Core.LanguageRes;
 
 namespace LORRILIA.Modules.Checkup.Entity
 {
