@@ -78,26 +78,26 @@ namespace LORRILIA.Tests.Diagnostic
             Assert.Equal(0, (int)devices[0]["ReturnCode"]);
         }
 
+        // The policy table is cached once per process (ValidationHelper), so the system monitor runs the start as a process.
         [Fact]
         public void SystemMonitorShowsTheSuperIOEventsUntilTheyAreMarkedRead()
         {
             File.Copy(Path.Combine(Data, "SuperIOCodes.xml"), Path.Combine(install.Root, "App", "SuperIOCodes.xml"));
             Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", Path.Combine(Data, "sio-events.txt"));
 
-            JObject info = (JObject)Call("GetSystemMonitorInfo");
+            JToken info = Start("GetSystemMonitorInfo");
             Assert.Equal(new[] { "0C01", "A1B2" }, info["Messages"].Select(m => (string)m["Code"]));
             Assert.Equal(new[] { "02/03/2024 08:05:59", "01/15/2024 10:30:00" }, info["Messages"].Select(m => (string)m["Time"]));
             Assert.All(info["Messages"], m => Assert.False((bool)m["WasRead"]));
             Assert.Equal("Critical", (string)info["Alert"]["Type"]);
 
-            Call("MarkEventAsRead");
+            Start("MarkEventAsRead");
 
-            info = (JObject)Call("GetSystemMonitorInfo", "{\"resetCache\":true}");
+            info = Start("GetSystemMonitorInfo");
             Assert.All(info["Messages"], m => Assert.True((bool)m["WasRead"]));
             Assert.Equal(JTokenType.Null, info["Alert"].Type);
         }
 
-        // The policy table is cached once per process (ValidationHelper), so this runs the start as a process.
         [Fact]
         public void SystemMonitorIsDisabledByItsPolicy()
         {
@@ -231,6 +231,14 @@ namespace LORRILIA.Tests.Diagnostic
             string output;
             Assert.True(new ModuleInterface().GetMethods()[method](input, out output), output);
             return JToken.Parse(output);
+        }
+
+        // The start prints the method's output on its last line (the programs it starts may print before).
+        private JToken Start(string method)
+        {
+            string output, error;
+            Assert.Equal(0, install.Run("Diagnostic " + method + " {}", out output, out error));
+            return JToken.Parse(output.Trim().Split('\n').Last());
         }
 
         private static void WriteSettings(string values)
