@@ -58,7 +58,6 @@ namespace DiagCli
             Directory.CreateDirectory(logPath);
             File.WriteAllText(Path.Combine(logPath, "predictive.log"), devices.ToString(Formatting.None));
             File.WriteAllText(Path.Combine(logPath, "predictive_data.log"), details.ToString(Formatting.None));
-            Console.WriteLine("Predictive (SMART) check: " + devices.Count + " device(s), results in " + logPath);
             return 0;
         }
     }

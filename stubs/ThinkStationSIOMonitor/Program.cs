@@ -34,7 +34,6 @@ namespace ThinkStationSIOMonitor
             }
             var logged = new EventLog(SIO_EVENT_LOG_NAME).Entries.Cast<EventLogEntry>()
                 .Select(e => BitConverter.ToString(e.Data ?? new byte[0])).ToList();
-            int written = 0;
             foreach (string line in File.ReadAllLines(dataFile))
             {
                 string[] fields = line.Trim().Split(new[] { ' ' }, 2);
@@ -54,10 +53,8 @@ namespace ThinkStationSIOMonitor
                 {
                     EventLog.WriteEntry(SIO_EVENT_SOURCE, fields[0], EventLogEntryType.Information, SIO_EVENT_ID, 0, data);
                     logged.Add(BitConverter.ToString(data));
-                    written++;
                 }
             }
-            Console.WriteLine(written + " Super-I/O event(s) synchronized to " + SIO_EVENT_LOG_NAME);
             return 0;
         }
     }
