@@ -233,12 +233,11 @@ namespace LORRILIA.Tests.Diagnostic
             return JToken.Parse(output);
         }
 
-        // The start prints the method's output on its last line (the programs it starts may print before).
         private JToken Start(string method)
         {
             string output, error;
             Assert.Equal(0, install.Run("Diagnostic " + method + " {}", out output, out error));
-            return JToken.Parse(output.Trim().Split('\n').Last());
+            return JToken.Parse(output);
         }
 
         private static void WriteSettings(string values)
