@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using LORRILIA.Core.Helper;
 using LORRILIA.Core.Security;
-using LORRILIA.Modules.Security.Entity;
+using LORRILIA.Core.Alerts;
 using LORRILIA.Modules.Security.Entity.Attribute;
-using LORRILIA.Core.Extensions;
 using LORRILIA.Core;
-using LORRILIA.Modules.Security.Logic;
-using LORRILIA.Modules.Security.Helper;
-using LORRILIA.Modules.Security.Resources;
 
 namespace LORRILIA.Modules.Security.Business
 {
@@ -30,7 +26,7 @@ namespace LORRILIA.Modules.Security.Business
             this.data = data;
         }
 
-        public CPUArchitectureEnum GetCPUArchitecture()
+        public CPUArchitecture GetCPUArchitecture()
         {
             var mmb = new MachineMonitorBusiness(new Data.DataFactory());
             return mmb.GetInformation().OSArchitecture;
@@ -69,18 +65,18 @@ namespace LORRILIA.Modules.Security.Business
             return true;
         }
 
-        public virtual Alert GetMainAlert(System.Collections.Generic.List<Entity.Alert> alerts, T result)
+        public virtual Alert GetMainAlert(System.Collections.Generic.List<Alert> alerts, T result)
         {
             throw new NotImplementedException();
         }
 
-        public virtual Alert GetMainAlert(System.Collections.Generic.List<Entity.Alert> alerts)
+        public virtual Alert GetMainAlert(System.Collections.Generic.List<Alert> alerts)
         {
             T result = GetInformation();
             return GetMainAlert(alerts,result);
         }
 
-        public virtual CustomFlagsEnum GetFlag()
+        public virtual CustomFlags GetFlag()
         {
             throw new NotImplementedException();
         }

@@ -1,4 +1,4 @@
-using LORRILIA.Modules.Security.Entity;
+using LORRILIA.Core.Alerts;
 using System.Collections.Generic;
 
 

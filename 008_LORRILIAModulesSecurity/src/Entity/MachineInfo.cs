@@ -11,6 +11,6 @@ namespace LORRILIA.Modules.Security.Entity
 
         public string SystemDirectory { get; set; }
 
-        public CPUArchitectureEnum OSArchitecture { get; set; }
+        public CPUArchitecture OSArchitecture { get; set; }
     }
 }

@@ -4,6 +4,7 @@ using System.Management;
 using System.Text.RegularExpressions;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
+using LORRILIA.Core.SystemInfo.Smbios;
 using LORRILIA.Modules.Support.Entity;
 using LORRILIA.Modules.Support.DataInterface;
 
@@ -47,7 +48,7 @@ namespace LORRILIA.Modules.Support.Business
             } );
             if ( !string.IsNullOrEmpty( result ) )
             {
-                FPSMBiosMemoryDevice memoryDevice = null;
+                FPSMBiosMemoryDevice memoryDevice = new FPSMBiosMemoryDevice(); // memory fields before the first MemoryDevice line go to no device
                 string[] splitWords = { ":::" };
                 foreach ( string line in result.Split( new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries ) )
                 {

@@ -44,7 +44,7 @@ namespace LORRILIA.Modules.Support.Business {
         internal bool Is64Bits() {
             bool is64bits = false;
 
-            if (GetInformation().OSArchitecture == CPUArchitectureEnum.CPUArchitecture_x64) {
+            if (GetInformation().OSArchitecture == CPUArchitecture.OS_64_Bits) {
                 Logger.getInstance().info("LORRILIA detected system as 64 bits");
                 is64bits = true;
             }
@@ -67,16 +67,16 @@ namespace LORRILIA.Modules.Support.Business {
             return wmiOperatingSystem;
         }
 
-        private CPUArchitectureEnum GetOSArchitecture() {
+        private CPUArchitecture GetOSArchitecture() {
             if (this.machineData.Is64BitProcess()) {
-                return CPUArchitectureEnum.CPUArchitecture_x64;
+                return CPUArchitecture.OS_64_Bits;
             }
 
             if (ModuleContainsFunction("kernel32.dll", "IsWow64Process") && IsWow64Process()) {
-                return CPUArchitectureEnum.CPUArchitecture_x64;
+                return CPUArchitecture.OS_64_Bits;
             }
 
-            return CPUArchitectureEnum.CPUArchitecture_x86;
+            return CPUArchitecture.OS_32_Bits;
         }
 
         private bool IsWow64Process() {

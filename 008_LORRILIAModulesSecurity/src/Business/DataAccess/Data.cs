@@ -1,6 +1,5 @@
 using System.Management;
 using LORRILIA.Core;
-using LORRILIA.Core.Extensions;
 namespace LORRILIA.Modules.Security.Business.DataAccess
 {
     /// <summary>

@@ -11,6 +11,7 @@ namespace LORRILIA.Modules.Security.Business.DataAccess
     using LORRILIA.Core.Security;
     using LORRILIA.Modules.Security.Entity;
     using Microsoft.Win32;
+    using NativeWifi;
 
 
     internal class InternetConnectionData : Data, Interfaces.IInternetConnectionData
@@ -220,7 +221,7 @@ namespace LORRILIA.Modules.Security.Business.DataAccess
 
             using (RegistryKey key = RegistryClass.GetRegistry(KeyWindowsRegistry))
             {
-                if (key != null)
+                if (key != null && key.GetValue("Path") != null)
                 {
                     string tmpValue = key.GetValue("Path").ToString();
                     ret = Path.Combine(tmpValue, "Access Connections.exe");
