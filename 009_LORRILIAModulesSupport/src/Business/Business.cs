@@ -23,7 +23,7 @@ namespace LORRILIA.Modules.Support.Business
         }
 
         #region IAlertBusiness Members
-        public CPUArchitectureEnum GetCPUArchitecture()
+        public CPUArchitecture GetCPUArchitecture()
         {
             MachineMonitorBusiness machineMonitorBusiness = new MachineMonitorBusiness( new DataFactory() );
             return machineMonitorBusiness.GetInformation().OSArchitecture;
@@ -70,7 +70,7 @@ namespace LORRILIA.Modules.Support.Business
             return GetMainAlert( alerts, result );
         }
 
-        public virtual CustomFlagsEnum GetFlag()
+        public virtual CustomFlags GetFlag()
         {
             throw new NotImplementedException();
         }

@@ -3,6 +3,7 @@ using LORRILIA.Modules.Support.DataInterface;
 using LORRILIA.Modules.Support.Entity;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
+using LORRILIA.Core.SystemInfo.Smbios;
 
 namespace LORRILIA.Modules.Support.Business
 {
@@ -33,7 +34,7 @@ namespace LORRILIA.Modules.Support.Business
             string biosVersion = GetBIOSVersion( );
 
             //判断OS是64位还是32位
-            if (machineInfo.OSArchitecture == CPUArchitectureEnum.X86)
+            if (machineInfo.OSArchitecture == CPUArchitecture.OS_32_Bits)
                 info.Platform = "x86";
             else
                 info.Platform = "x64";

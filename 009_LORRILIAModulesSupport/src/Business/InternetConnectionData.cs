@@ -1,6 +1,7 @@
 using LORRILIA.Core;
 using LORRILIA.Modules.Support.Entity;
 using Microsoft.Win32;
+using NativeWifi;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +11,7 @@ using System.Runtime.InteropServices;
 
 namespace LORRILIA.Modules.Support.Business
 {
-    internal class InternetConnectionData : LORRILIA.Core.Data, IInternetConnectionData
+    internal class InternetConnectionData : Data, IInternetConnectionData
     {
         private string KeyWindowsRegistry = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Access Connections.exe";
 

@@ -9,6 +9,6 @@ namespace LORRILIA.Modules.Support.Business {
             return true;
         }
 
-        public abstract CustomFlagsEnum GetFlag();
+        public abstract CustomFlags GetFlag();
     }
 }

@@ -32,8 +32,8 @@ namespace LORRILIA.Modules.Support.Business {
             : base(data) {
         }
 
-        public override CustomFlagsEnum GetFlag() {
-            return CustomFlagsEnum.CUSTOM_FLAGS_Ignore_Alert_Product_Registration;
+        public override CustomFlags GetFlag() {
+            return CustomFlags.Support_ShowProductRegistration;
         }
 
         public override bool IsValid() {
@@ -116,11 +116,11 @@ namespace LORRILIA.Modules.Support.Business {
 
         private void GetReturnCode(ProductRegistrationInfo productRegistrationInfo, InternetConnectionData internet) {
             if (!internet.IsConnectedToInternet()) {
-                productRegistrationInfo.ReturnCode = ProductRegistrationInfo.ProductRegistrationEnum.NO_INTERNET_CONNECTION;
+                productRegistrationInfo.ReturnCode |= ProductRegistrationInfo.ProductRegistrationEnum.NO_INTERNET_CONNECTION;
             }
 
             if ((data.GetOnlineRegisterResponseStatus() == System.Net.HttpStatusCode.RequestTimeout)) {
-                productRegistrationInfo.ReturnCode = ProductRegistrationInfo.ProductRegistrationEnum.REQUEST_TIMEOUT;
+                productRegistrationInfo.ReturnCode |= ProductRegistrationInfo.ProductRegistrationEnum.REQUEST_TIMEOUT;
             }
 
             if ((data.GetOnlineRegisterResponseStatus() == System.Net.HttpStatusCode.ServiceUnavailable)) {
@@ -128,7 +128,7 @@ namespace LORRILIA.Modules.Support.Business {
             }
 
             if (!(new FPSMBiosMonitorBusiness(new DataFactory()).IsEvritraMachine())) {
-                productRegistrationInfo.ReturnCode = ProductRegistrationInfo.ProductRegistrationEnum.NOT_A_EVRITRA_SYSTEM;
+                productRegistrationInfo.ReturnCode |= ProductRegistrationInfo.ProductRegistrationEnum.NOT_A_EVRITRA_SYSTEM;
             }
 
             if (!base.IsValid()) {
@@ -213,7 +213,7 @@ namespace LORRILIA.Modules.Support.Business {
             string registrationLaunchFile = @"{0}\Lenovo Registration\EvritraReg.exe";
             
             String registryKey = "ProgramFilesDir";
-            if (GetCPUArchitecture() == CPUArchitectureEnum.CPUArchitecture_x86) {
+            if (GetCPUArchitecture() == CPUArchitecture.OS_32_Bits) {
                 registryKey = "ProgramFilesDir";
             }
             else {

@@ -37,8 +37,10 @@ namespace LORRILIA.Modules.Support.Business {
 
                 if (e.Message.Contains("404")) {
                     statusCode = HttpStatusCode.NotFound;
-                } else if (e.Message.Contains("503") || e.Message.Contains("The operation has timed out")) {
+                } else if (e.Message.Contains("503")) {
                     statusCode = HttpStatusCode.ServiceUnavailable;
+                } else if (e.Message.Contains("The operation has timed out")) {
+                    statusCode = HttpStatusCode.RequestTimeout;
                 }
             }
 

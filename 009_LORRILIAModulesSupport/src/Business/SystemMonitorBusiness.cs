@@ -190,9 +190,9 @@ namespace LORRILIA.Modules.Support.Business
             return hasSuperIO;
         }
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.CUSTOM_MONITORING_SYSTEM_MONITOR;
+            return CustomFlags.Checkup_ShowSystemMonitor;
         }
 
         public override Alert GetMainAlert(System.Collections.Generic.List<Alert> alerts, SystemMonitorInfo result)

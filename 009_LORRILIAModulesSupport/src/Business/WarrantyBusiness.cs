@@ -40,9 +40,9 @@ namespace LORRILIA.Modules.Support.Business
             return this.GetInformation(false);
         }
 
-        public override CustomFlagsEnum GetFlag()
+        public override CustomFlags GetFlag()
         {
-            return CustomFlagsEnum.CUSTOM_MONITORING_WARRANTY;
+            return CustomFlags.Support_ShowWarranty;
         }
 
         public WarrantyInfo GetInformation(bool isRefresh)
