@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using LORRILIA.Core.Helper;
 using LORRILIA.Core.Interfaces;
@@ -19,26 +20,22 @@ namespace LORRILIA.Modules.Security
 
         public bool GetInternetConnectionsInfo(string inputJson, out string outputJson)
         {
-            try
-            {
-                outputJson = JsonHelper.ToJson(new InternetConnectionBusiness().GetInformation());
-                return true;
-            }
-            catch (System.Exception ex)
-            {
-                outputJson = new JObject { { "Message", ex.Message } }.ToString();
-                return false;
-            }
+            return Run(out outputJson, () => new InternetConnectionBusiness().GetInformation());
         }
 
         public bool IsConnectedToInternet(string inputJson, out string outputJson)
         {
+            return Run(out outputJson, () => new InternetConnectionBusiness().IsConnectedToInternet());
+        }
+
+        private static bool Run(out string outputJson, Func<object> job)
+        {
             try
             {
-                outputJson = JsonHelper.ToJson(new InternetConnectionBusiness().IsConnectedToInternet());
+                outputJson = JsonHelper.ToJson(job());
                 return true;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 outputJson = new JObject { { "Message", ex.Message } }.ToString();
                 return false;
