@@ -136,8 +136,7 @@ namespace LORRILIA.Tests.Support
         {
             string output, error;
             Assert.Equal(exitCode, install.Run("Support " + method + " \"" + input.Replace("\"", "\\\"") + "\"", out output, out error));
-            // The SIO monitor stand-in, which the module starts, writes a line of its own before the answer.
-            return JToken.Parse(output.Substring(output.IndexOfAny(new[] { '{', '[' })));
+            return JToken.Parse(output);
         }
     }
 }
