@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Management;
 using System.Security.Principal;
-using System.Text.RegularExpressions;
 
 namespace LORRILIA.Core
 {
@@ -146,7 +145,7 @@ namespace LORRILIA.Core
 
         public static ManagementObjectCollection GetDriverInformationById(string deviceId)
         {
-            string escapedId = Regex.Replace(deviceId, @"(^|[^\\])\\([^\\]|$)", @"$1\\$2").Replace("'", "\\'");
+            string escapedId = deviceId.Replace("\\", "\\\\").Replace("'", "\\'");
             string query = string.Format("SELECT * FROM Win32_PnPSignedDriver WHERE DeviceId = '{0}'", escapedId);
             return ErrorHandler.getInstance().TryExecute(() => new ManagementObjectSearcher(@"root\CIMV2", query).Get());
         }
