@@ -100,9 +100,6 @@ namespace PostSharp.Serialization
     {
         public SerializerAttribute(Type serializerType)
         {
-            SerializerType = serializerType;
         }
-
-        public Type SerializerType { get; private set; }
     }
 }
