@@ -8,6 +8,7 @@ using LORRILIA.Core.Interfaces;
 using LORRILIA.Modules.Checkup;
 using LORRILIA.Modules.Checkup.Data;
 using LORRILIA.Modules.Checkup.Entity;
+using LORRILIA.Tests.Start;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -25,8 +26,7 @@ namespace LORRILIA.Tests.Checkup
         private const string SIO_LOG = "Evritra-ThinkStation SIO";
         private static readonly string[] VARIABLES = { "LORRILIA_WMI_REPOSITORY", "LORRILIA_SMBIOS_DATA", "LORRILIA_PLA_PATH", "LORRILIA_SYSFS_NET", "MONO_EVENTLOG_TYPE" };
 
-        // tests/LORRILIA.Tests/bin/Debug -> the repository.
-        private static readonly string repository = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(CheckupTests).Assembly.Location), "../../../.."));
+        private static readonly string repository = Install.RepositoryRoot;
         private static readonly string data = Path.Combine(repository, "tests/LORRILIA.Tests/Checkup");
         private readonly string root = Path.Combine(TestEnvironment.Root, "checkup");
         private readonly IDictionary<string, ModuleMethod> methods = new ModuleInterface().GetMethods();

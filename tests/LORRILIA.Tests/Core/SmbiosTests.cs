@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using LORRILIA.Core.SystemInfo.Smbios;
+using LORRILIA.Tests.Start;
 using Microsoft.Win32;
 using Xunit;
 
@@ -13,8 +14,8 @@ namespace LORRILIA.Tests.Core
         [Fact]
         public void SmbiosInfoReadsProductAndSerialNumberFromFpSmbios()
         {
-            // tests/LORRILIA.Tests/bin/Debug -> the repository, whose build/ holds App/fp_smbios.exe.
-            string repository = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(SmbiosTests).Assembly.Location), "../../../.."));
+            // The repository's build/ holds App/fp_smbios.exe.
+            string repository = Install.RepositoryRoot;
             using (RegistryKey appPaths = TestEnvironment.LocalMachineKey(APP_PATHS))
             {
                 appPaths.SetValue("Path", Path.Combine(repository, "build"));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using DiskPartitionInterface;
+using LORRILIA.Tests.Start;
 using Xunit;
 
 namespace LORRILIA.Tests.DiskPartitionInterface
@@ -11,8 +12,7 @@ namespace LORRILIA.Tests.DiskPartitionInterface
         [Fact]
         public void GetDisksReadsDisksPartitionsAndVolumesFromWmi()
         {
-            // tests/LORRILIA.Tests/bin/Debug -> tests/LORRILIA.Tests/DiskPartitionInterface/storage.json
-            string repository = Path.Combine(Path.GetDirectoryName(typeof(DiskInterfaceTests).Assembly.Location), "../../DiskPartitionInterface/storage.json");
+            string repository = Path.Combine(Install.RepositoryRoot, "tests/LORRILIA.Tests/DiskPartitionInterface/storage.json");
             Environment.SetEnvironmentVariable("LORRILIA_WMI_REPOSITORY", repository);
             try
             {
