@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using LORRILIA.Modules.Diagnostic;
 using LORRILIA.Modules.Diagnostic.Business;
 using LORRILIA.Tests.Start;
@@ -120,7 +118,7 @@ namespace LORRILIA.Tests.Diagnostic
         [Fact]
         public void GetPredictiveInfoReadsTheLogsOfTheDiagnosticsTool()
         {
-            StartWebServices();
+            webServices = install.StartWebServices(Path.Combine(Data, "webservices.xml"));
             Environment.SetEnvironmentVariable("LORRILIA_PREDICTIVE_DATA", Path.Combine(Data, "predictive-devices.json"));
             WriteSettings("<PredictiveMonitoring>1</PredictiveMonitoring>");
 
@@ -250,23 +248,6 @@ namespace LORRILIA.Tests.Diagnostic
         {
             WriteSettings("<WarrantyWED>" + DateTime.Today.AddDays(daysLeft).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "</WarrantyWED>"
                 + "<WarrantyWEDLastServerAcessDate>01/02/2025 10:00:00</WarrantyWEDLastServerAcessDate><WarrantySDFDesc>3 year onsite</WarrantySDFDesc>");
-        }
-
-        // The web services stand-in on a free port, which the install's lorriliaUrls.xml names.
-        private void StartWebServices()
-        {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string urls = Path.Combine(install.Root, "lorriliaUrls.xml");
-            File.WriteAllText(urls, File.ReadAllText(urls).Replace(":8765/", ":" + port + "/"));
-            webServices = Process.Start(new ProcessStartInfo("mono", Path.Combine(install.Root, "App", "LORRILIA.WebServices.exe") + " " + Path.Combine(Data, "webservices.xml") + " " + port)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            webServices.StandardOutput.ReadLine();
         }
     }
 }

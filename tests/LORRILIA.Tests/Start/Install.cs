@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 
 namespace LORRILIA.Tests.Start
 {
@@ -40,6 +42,27 @@ namespace LORRILIA.Tests.Start
                 process.WaitForExit();
                 return process.ExitCode;
             }
+        }
+
+        /// <summary>
+        /// Starts the web-services stand-in on a free port with the given data file, and points this install's
+        /// lorriliaUrls.xml at it.
+        /// </summary>
+        public Process StartWebServices(string dataFile)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string urls = Path.Combine(Root, "lorriliaUrls.xml");
+            File.WriteAllText(urls, File.ReadAllText(urls).Replace(":8765/", ":" + port + "/"));
+            Process webServices = Process.Start(new ProcessStartInfo("mono", Path.Combine(Root, "App", "LORRILIA.WebServices.exe") + " " + dataFile + " " + port)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            webServices.StandardOutput.ReadLine(); // "Listening on ..."
+            return webServices;
         }
 
         private static string FindRepositoryRoot()

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using LORRILIA.Tests.Start;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
@@ -36,15 +34,7 @@ namespace LORRILIA.Tests.Support
 
         public SupportTests()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            string urls = Path.Combine(install.Root, "lorriliaUrls.xml");
-            File.WriteAllText(urls, File.ReadAllText(urls).Replace(":8765/", ":" + port + "/"));
-            webServices = Process.Start(new ProcessStartInfo("mono", Path.Combine(install.Root, "App", "LORRILIA.WebServices.exe") + " "
-                + Path.Combine(Stubs, "WebServices", "webservices-data.xml") + " " + port) { UseShellExecute = false, RedirectStandardOutput = true });
-            webServices.StandardOutput.ReadLine(); // "Listening on ..."
+            webServices = install.StartWebServices(Path.Combine(Stubs, "WebServices", "webservices-data.xml"));
 
             File.Copy(Path.Combine(Install.RepositoryRoot, "tests", "LORRILIA.Tests", "Support", "SuperIOCodes.xml"), Path.Combine(install.Root, "App", "SuperIOCodes.xml"));
             string repository = Path.Combine(install.Root, "wmi-repository.json");
