@@ -29,5 +29,20 @@ namespace LORRILIA.Tests
         {
             Registry.LocalMachine.DeleteSubKeyTree(path, false);
         }
+
+        /// <summary>
+        /// Puts a file of the shared program data back as a test found it: its former text, or no file when it had none.
+        /// </summary>
+        public static void RestoreFile(string path, string formerText)
+        {
+            if (formerText == null)
+            {
+                File.Delete(path);
+            }
+            else
+            {
+                File.WriteAllText(path, formerText);
+            }
+        }
     }
 }

@@ -187,14 +187,7 @@ namespace LORRILIA.Tests.Checkup
             }
             finally
             {
-                if (original == null)
-                {
-                    File.Delete(settings);
-                }
-                else
-                {
-                    File.WriteAllText(settings, original);
-                }
+                TestEnvironment.RestoreFile(settings, original);
             }
         }
 

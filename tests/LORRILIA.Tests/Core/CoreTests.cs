@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using LORRILIA.Core;
 using LORRILIA.Core.Alerts;
 using LORRILIA.Core.LargeEnterprise;
 using LORRILIA.Core.Validation;
@@ -46,20 +48,29 @@ namespace LORRILIA.Tests.Core
         [Fact]
         public void AlertFileIsWrittenAndReadBack()
         {
-            AlertFileWriter.CreateAlertFile(new List<Alert>
+            string alertsFile = Path.Combine(Util.ProgramDataLORRILIAPath, "alerts.xml");
+            string former = File.Exists(alertsFile) ? File.ReadAllText(alertsFile) : null;
+            try
             {
-                new Alert { Id = "HDFreeSpace", Type = "Critical", Title = "t1", Description = "d1", Menu = "checkup", Category = "HardDrive", Module = "checkup", ImgToken = "hd", RemindMeType = -1, Visible = true, TargetPipe = "pipe1" },
-                new Alert { Id = "Memory", Type = "NonCritical", Title = "t2", Description = "d2", Menu = "system", Category = "Memory", ImgToken = "mem", RemindMeType = 2, Ignored = true }
-            });
+                AlertFileWriter.CreateAlertFile(new List<Alert>
+                {
+                    new Alert { Id = "HDFreeSpace", Type = "Critical", Title = "t1", Description = "d1", Menu = "checkup", Category = "HardDrive", Module = "checkup", ImgToken = "hd", RemindMeType = -1, Visible = true, TargetPipe = "pipe1" },
+                    new Alert { Id = "Memory", Type = "NonCritical", Title = "t2", Description = "d2", Menu = "system", Category = "Memory", ImgToken = "mem", RemindMeType = 2, Ignored = true }
+                });
 
-            List<Alert> alerts = AlertFileWriter.GetAlertList();
+                List<Alert> alerts = AlertFileWriter.GetAlertList();
 
-            Assert.Equal(2, alerts.Count);
-            Assert.Equal(new[] { "HDFreeSpace", "Memory" }, alerts.ConvertAll(alert => alert.Id));
-            Assert.True(alerts[0].Visible);
-            Assert.Equal("pipe1", alerts[0].TargetPipe);
-            Assert.True(alerts[1].Ignored);
-            Assert.Equal(2, alerts[1].RemindMeType);
+                Assert.Equal(2, alerts.Count);
+                Assert.Equal(new[] { "HDFreeSpace", "Memory" }, alerts.ConvertAll(alert => alert.Id));
+                Assert.True(alerts[0].Visible);
+                Assert.Equal("pipe1", alerts[0].TargetPipe);
+                Assert.True(alerts[1].Ignored);
+                Assert.Equal(2, alerts[1].RemindMeType);
+            }
+            finally
+            {
+                TestEnvironment.RestoreFile(alertsFile, former);
+            }
         }
 
         [Fact]

@@ -56,14 +56,7 @@ namespace LORRILIA.Tests.Diagnostic
             File.Delete(Path.Combine(ProgramData, "LORRILIA", "SIOLog.txt"));
             File.Delete(Path.Combine(ProgramData, "ldiag", "predictive.log"));
             File.Delete(Path.Combine(ProgramData, "ldiag", "predictive_data.log"));
-            if (settings == null)
-            {
-                File.Delete(Settings);
-            }
-            else
-            {
-                File.WriteAllText(Settings, settings);
-            }
+            TestEnvironment.RestoreFile(Settings, settings);
         }
 
         [Fact]
