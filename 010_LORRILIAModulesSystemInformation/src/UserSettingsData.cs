@@ -25,7 +25,7 @@ namespace LORRILIA.Modules.SystemInformation
     /*
     * this class is to access this custom settings data 
     */
-    internal class UserSettingsData : Data, IUserSettingsData
+    internal class UserSettingsData : Data.Data, IUserSettingsData
     {
         public enum DeviceCap
         {

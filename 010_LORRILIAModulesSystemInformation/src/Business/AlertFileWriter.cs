@@ -112,7 +112,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 "Menu",
                 "Category",
                 "Module",
-                "targetPipe",
+                "TargetPipe",
                 "ImgToken",
                 "RemindMeDate",
                 "RemindMeType",

@@ -17,6 +17,7 @@ using LORRILIA.Core.Security;
 using LORRILIA.Core.Scheduler;
 using LORRILIA.Modules.SystemInformation.Data;
 using LORRILIA.Modules.SystemInformation.Entity;
+using LORRILIA.Modules.SystemInformation.Enumeration;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {
@@ -125,7 +126,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         /// <returns>CustomFlagsEnum.</returns>
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.Backup;
+            return CustomFlagsEnum.System_ShowBackup;
         }
 
         /// <summary>
@@ -386,7 +387,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
                     if (returnDictionary["oneKeyPath"].Length == 0)
                     {
-                        returnDictionary.Add("rnrInstaled", "false");
+                        returnDictionary.Add("rnrInstalled", "false");
                         returnDictionary.Add("rnrApp", string.Empty);
                         returnDictionary.Add("rnrLastBackup", string.Empty);
                         returnDictionary.Add("rnrCanceled", string.Empty);
@@ -397,7 +398,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     else
                     {
                         // Is OneKey Installed 
-                        returnDictionary.Add("rnrInstaled", "false");
+                        returnDictionary.Add("rnrInstalled", "false");
                         returnDictionary.Add("rnrApp", string.Empty);
 
                         IniFile OneKeyFile = new IniFile(@"C:\ProgramData\OneKey Recovery\SSStatus.ini");
@@ -422,7 +423,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     return returnDictionary;
                 }
 
-                returnDictionary.Add("rnrInstaled", "true");
+                returnDictionary.Add("rnrInstalled", "true");
                 returnDictionary.Add("oneKeyPath", GetPathOneKey(KeyWindowsRegistryOneKey));
 
                 #region Recupera o caminho da instalação
@@ -487,13 +488,13 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
                             // e só mostre caso não exista nada que possua prioridade sobre o Local.
                             if (InfoBR.GetValue("BackupSecond") != null && StringHelper.Equals(InfoBR.GetValue("BackupSecond").ToString(), "1"))
-                                returnDictionary.Add("rnrBackupLocation", "Second Hard Drive");
+                                returnDictionary["rnrBackupLocation"] = "Second Hard Drive";
                             else
                                 if (InfoBR.GetValue("BackupNetwork") != null && StringHelper.Equals(InfoBR.GetValue("BackupNetwork").ToString(), "1"))
-                                    returnDictionary.Add("rnrBackupLocation", "Network");
+                                    returnDictionary["rnrBackupLocation"] = "Network";
                                 else
                                     if (InfoBR.GetValue("BackupUSB") != null && StringHelper.Equals(InfoBR.GetValue("BackupUSB").ToString(), "1"))
-                                        returnDictionary.Add("rnrBackupLocation", "USB Hard Drive");
+                                        returnDictionary["rnrBackupLocation"] = "USB Hard Drive";
                         }
                     }
                 }
@@ -559,7 +560,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     if (!testProgram.Exists)
                     {
                         returnDictionary = new Dictionary<string, string>();
-                        returnDictionary.Add("rnrInstaled", "false");
+                        returnDictionary.Add("rnrInstalled", "false");
                         returnDictionary.Add("oneKeyPath", "");
                         returnDictionary.Add("rnrApp", string.Empty);
                         returnDictionary.Add("rnrLastBackup", string.Empty);
@@ -613,9 +614,9 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     }
 
                     Dictionary<string, string> taskInformation = Task.GetTaskInformation(BackupBusiness.FolderRnr, BackupBusiness.TaskBackupRnr);
-                    DateTime dataTarefa = Convert.ToDateTime(taskInformation.ElementAt(2).Value, CultureUSIng);
-                    if (taskInformation.ElementAt(2).Value != null && dataTarefa.Year > 1950)
-                        returnDictionary.Add("rnrNextBackup", taskInformation.ElementAt(2).Value.ToString().Replace("-", "/"));
+                    DateTime dataTarefa = Convert.ToDateTime(taskInformation.ElementAtOrDefault(1).Value, CultureUSIng);
+                    if (taskInformation.ElementAtOrDefault(1).Value != null && dataTarefa.Year > 1950)
+                        returnDictionary.Add("rnrNextBackup", taskInformation.ElementAtOrDefault(1).Value.ToString().Replace("-", "/"));
                     else
                         returnDictionary.Add("rnrNextBackup", string.Empty);
 
@@ -685,7 +686,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 else
                 {
                     returnDictionary.Add("rnrStatus", "false");
-                    returnDictionary.Add("rnrBackupLocation", "");
+                    returnDictionary["rnrBackupLocation"] = "";
                     returnDictionary.Add("rnrNextBackup", "");
                 }
 

@@ -1,7 +1,6 @@
 using LORRILIA.Core;
 using LORRILIA.Core.Configuration;
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.Logging;
 using LORRILIA.Core.Scheduler;
 using LORRILIA.Core.Security;
 using LORRILIA.Modules.SystemInformation.Entity;
@@ -19,7 +18,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
     /// <summary>
     /// Business layer class for System Information Backup Device
     /// </summary>
-    class BackupData : Data, IBackupData
+    class BackupData : Data.Data, IBackupData
     {
         public const string FolderWindowsBackup = @"\Microsoft\Windows\WindowsBackup";
         public const string FolderRnr = @"\TVT";
@@ -59,8 +58,8 @@ namespace LORRILIA.Modules.SystemInformation.Business
             if (!string.IsNullOrEmpty(firstBackupDate))
             {
                 // get backup date from task scheduler
-                KeyValuePair<string, string> keyValuePair = dicTask.ElementAt(2);
-                DateTime date2 = DateTime.ParseExact(keyValuePair.Value, "MM/dd/yyyy HH:mm:ss", ci);
+                KeyValuePair<string, string> keyValuePair = dicTask.ElementAtOrDefault(2);
+                DateTime date2 = keyValuePair.Value == null ? DateTime.MinValue : DateTime.ParseExact(keyValuePair.Value, "MM/dd/yyyy HH:mm:ss", ci);
                 DateTime firstBackup = DateTime.ParseExact(firstBackupDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
 
                 if ((date2 > firstBackup) && (FileHistoryEnabled || !isWin8)) //get the last backup attempt
@@ -301,11 +300,11 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     //get LaunchRnR Task info
                     dicTask = Task.GetTaskInformation(FolderRnr, TaskBackupRnr);
 
-                    DateTime paramTimeTask = Convert.ToDateTime(dicTask.ElementAt(2).Value, ci);
+                    DateTime paramTimeTask = Convert.ToDateTime(dicTask.ElementAtOrDefault(1).Value, ci);
 
-                    if (dicTask.ElementAt(2).Value != null && paramTimeTask.Year > 1950)
+                    if (dicTask.ElementAtOrDefault(1).Value != null && paramTimeTask.Year > 1950)
                     {
-                        backupInfo.rnrNextBackup = dicTask.ElementAt(2).Value.ToString().Replace("-", "/");
+                        backupInfo.rnrNextBackup = dicTask.ElementAtOrDefault(1).Value.ToString().Replace("-", "/");
                     }
                     else
                     {
@@ -636,7 +635,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         public bool IsUsingAnotherTool()
         {
             SettingsMonitorBusiness mbSettingsMonitorBusiness = new SettingsMonitorBusiness(new LORRILIA.Modules.SystemInformation.Data.DataFactory());
-            SettingsMonitorInfo msiSeetingsMonitorInfo = mbSettingsMonitorBusiness.GetInformation(true);
+            SettingsInfo msiSeetingsMonitorInfo = mbSettingsMonitorBusiness.GetInformation(true);
             return msiSeetingsMonitorInfo.BackupOther;
         }
 
@@ -666,7 +665,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             }
             catch (Exception ex)
             {
-                return ex.Message;
+                ErrorHandler.getInstance().Handle(ex);
             }
 
             return retDate;

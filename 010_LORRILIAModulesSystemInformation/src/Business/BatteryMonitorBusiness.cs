@@ -631,8 +631,8 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
                                 if (condition != NOT_INSTALLED)
                                 {
-                                    battery.ID = battery.BarCodingNumber + thinkData.GetName() + batterySlotNumber;
                                     battery.BarCodingNumber = thinkData.GetBarCode();
+                                    battery.ID = battery.BarCodingNumber + thinkData.GetName() + batterySlotNumber;
                                     battery.IsEvritraBattery = thinkData.IsEvritraBattery();
                                     battery.BatterySlotNumber = batterySlotNumber;
                                     battery.IsRemovable = !thinkData.IsNonReplaceableBattery();
@@ -891,7 +891,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     batteryInfo.IsEvritraBattery = !batteryInformation.ILLEGAL_BAT;
                     batteryInfo.IsRemovable = isRemovable;
                     PopulateBatteryWarrantyFromCache(batteryInfo);
-                    if (!isEvritraBattery)
+                    if (!batteryInfo.IsEvritraBattery)
                     {
                         if (batterySoftwareInstalled)
                         {

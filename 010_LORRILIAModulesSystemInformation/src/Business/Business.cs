@@ -1,6 +1,7 @@
 using LORRILIA.Core;
 using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Helper;
+using LORRILIA.Modules.SystemInformation.Enumeration;
 using System.Collections.Generic;
 
 namespace LORRILIA.Modules.SystemInformation.Business

@@ -4,9 +4,7 @@ using LORRILIA.Modules.SystemInformation.DataInterface;
 using LORRILIA.Core;
 using System.Xml;
 using System.Reflection;
-using LORRILIA.Core.EventBus;
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.Exceptions;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {

@@ -12,11 +12,9 @@ namespace LORRILIA.Modules.SystemInformation.Business
     {
         private const string ALERT = "DeviceManagerAlertProblem";
 
-        private DeviceManagerData data;
-
         public DeviceManagerBusiness()
         {
-            this.data = new DeviceManagerData();
+            this.bs = new DeviceManagerData();
         }
 
         public DeviceManagerBusiness(IDeviceManagerData dmData)
@@ -28,9 +26,9 @@ namespace LORRILIA.Modules.SystemInformation.Business
             return false;
         }
 
-        public override LORRILIA.Core.Helper.CustomFlagsEnum GetFlag()
+        public override Enumeration.CustomFlagsEnum GetFlag()
         {
-            return LORRILIA.Core.Helper.CustomFlagsEnum.DeviceManagerConfigurationFlag;
+            return Enumeration.CustomFlagsEnum.Checkup_ShowDeviceManager;
         }
 
         public override Alert GetMainAlert(List<Alert> alerts, List<DeviceManagerInfo> result)
@@ -50,7 +48,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public override List<DeviceManagerInfo> GetInformation()
         {
-            List<DeviceManagerInfo> dmInfo = ErrorHandler.getInstance().TryExecute(this.data.GetDeviceManager, new List<DeviceManagerInfo>());
+            List<DeviceManagerInfo> dmInfo = ErrorHandler.getInstance().TryExecute(this.bs.GetDeviceManager, new List<DeviceManagerInfo>());
             foreach (DeviceManagerInfo dm in dmInfo)
             {
                 this.GetAlert(dm);

@@ -9,7 +9,7 @@ using LORRILIA.Modules.SystemInformation.Entity;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {
-    class DeviceManagerData : Data, IDeviceManagerData
+    class DeviceManagerData : Data.Data, IDeviceManagerData
     {
         public List<DeviceManagerInfo> GetDeviceManager()
         {

@@ -48,7 +48,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         {
             get
             {
-                return TimeFromLast24Hours - TimeFromPresentDay;
+                return TimeFromPresentDay;
             }
         }
 

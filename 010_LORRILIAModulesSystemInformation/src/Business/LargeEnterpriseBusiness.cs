@@ -64,12 +64,13 @@ namespace LORRILIA.Modules.SystemInformation.Business
         public LargeEnterpriseBusiness(string culture)
         {
 
-            this.data = new LargeEnterpriseData(culture);
+            this.bs = this.data = new LargeEnterpriseData(culture);
         }
 
         public LargeEnterpriseBusiness(ILargeEnterpriseData data)
             : base(data)
         {
+            this.data = data;
         }
 
         public override LargeEnterpriseInfo GetInformation()
@@ -200,6 +201,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 }
 
                 largeEnterprise.customFlags = customFlags;
+                largeEnterprise.policies = policies;
             }
         }
 

@@ -11,7 +11,7 @@ using LORRILIA.Modules.SystemInformation.Enumeration;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {
-    class LargeEnterpriseData : Data, ILargeEnterpriseData
+    class LargeEnterpriseData : Data.Data, ILargeEnterpriseData
     {
         #region Constants
 

@@ -31,14 +31,14 @@ namespace LORRILIA.Modules.SystemInformation.Business
                                            ?? new WMIOperatingSystem();
         }
 
-        private Helper.CPUArchitectureEnum GetOSArchitecture()
+        private Enumeration.CPUArchitectureEnum GetOSArchitecture()
         {
             if (machineData.Is64BitProcess())
-                return Helper.CPUArchitectureEnum.CPU_64_BITS;
+                return Enumeration.CPUArchitectureEnum.OS_64_Bits;
             else if (ModuleContainsFunction("kernel32.dll", "IsWow64Process") && IsWow64Process())
-                return Helper.CPUArchitectureEnum.CPU_64_BITS;
+                return Enumeration.CPUArchitectureEnum.OS_64_Bits;
             else
-                return Helper.CPUArchitectureEnum.CPU_32_BITS;
+                return Enumeration.CPUArchitectureEnum.OS_32_Bits;
         }
 
         private bool IsWow64Process()
@@ -95,7 +95,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         internal bool Is64Bits()
         {
             bool result = false;
-            if (GetInformation().OSArchitecture == Helper.CPUArchitectureEnum.CPU_64_BITS)
+            if (GetInformation().OSArchitecture == Enumeration.CPUArchitectureEnum.OS_64_Bits)
             {
                 Logger.getInstance().info("LORRILIA detected system as 64 bits");
                 result = true;

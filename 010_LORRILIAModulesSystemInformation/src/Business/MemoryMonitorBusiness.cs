@@ -6,7 +6,6 @@ using LORRILIA.Modules.SystemInformation.Entity;
 using System.Text.RegularExpressions;
 using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Helper;
-using LORRILIA.Modules.SystemInformation.Util;
 using System.Xml.Serialization;
 using System.Management;
 using System.Security.Cryptography;
@@ -216,7 +215,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
             if ( memoryInfo.lstPhysicalMemories.Count > 0 )
             {
-                memoryInfo.ReturnCode &= MemoryInfo.MemoryInfoReturnCode.ALL_SUCCESFULL;
+                memoryInfo.ReturnCode &= (MemoryInfo.MemoryInfoReturnCode)0x7FFFFFFF;
             }
         }
 
@@ -265,7 +264,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 info.ReturnCode |= PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode.UNABLE_TO_READ_SPEED;
             }
 
-            info.ReturnCode &= PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode.ALL_SUCCESFULL;
+            info.ReturnCode &= (PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode)0x7FFFFFFF;
         }
 
         private bool CheckOnboardMemory(FPSMBiosMemoryDevice device)

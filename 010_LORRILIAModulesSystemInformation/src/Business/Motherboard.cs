@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Management;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;
-using LORRILIA.Modules.SystemInformation.Util;
 using System.Security.Cryptography;
 
 using System.Globalization;

@@ -17,7 +17,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public ProcessorBusiness()
         {
-            data = new ProcessorData();
+            bs = new ProcessorData();
         }
 
         public ProcessorBusiness(IProcessorData data)
@@ -31,7 +31,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public override List<CPUInfo> GetInformation()
         {
-            return data.GetCPU();
+            return bs.GetCPU();
         }
 
         #endregion

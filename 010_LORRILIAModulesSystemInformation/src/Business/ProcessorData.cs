@@ -13,7 +13,7 @@ using LORRILIA.Modules.SystemInformation.DataInterface;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {
-    class ProcessorData : Data, IProcessorData
+    class ProcessorData : Data.Data, IProcessorData
     {
         #region Public Methods
 

@@ -11,6 +11,7 @@ using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Helper;
 using LORRILIA.Modules.SystemInformation.Data;
 using LORRILIA.Modules.SystemInformation.Entity;
+using LORRILIA.Modules.SystemInformation.Enumeration;
 using Microsoft.Win32;
 
 #endregion
@@ -56,7 +57,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public override CustomFlagsEnum GetFlag()
         {
-			CustomFlagsEnum flagLSRegistration = CustomFlagsEnum.FLAG_PRODUCT_REGISTRATION;
+			CustomFlagsEnum flagLSRegistration = CustomFlagsEnum.Support_ShowProductRegistration;
 			return flagLSRegistration;
         }
 
@@ -137,11 +138,11 @@ namespace LORRILIA.Modules.SystemInformation.Business
         {
             if (!internet.IsConnectedToInternet())
             {
-                productRegistrationInfo.ReturnCode = ProductRegistrationInfo.ProductRegistrationEnum.NO_INTERNET_CONNECTION;
+                productRegistrationInfo.ReturnCode |= ProductRegistrationInfo.ProductRegistrationEnum.NO_INTERNET_CONNECTION;
             }
             if (bs.GetOnlineRegisterResponseStatus() == HttpStatusCode.RequestTimeout)
             {
-                productRegistrationInfo.ReturnCode = ProductRegistrationInfo.ProductRegistrationEnum.REQUEST_TIMEOUT;
+                productRegistrationInfo.ReturnCode |= ProductRegistrationInfo.ProductRegistrationEnum.REQUEST_TIMEOUT;
             }
             if (bs.GetOnlineRegisterResponseStatus() == HttpStatusCode.ServiceUnavailable)
             {
@@ -149,7 +150,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             }
             if (!new FPSMBiosMonitorBusiness(new LORRILIA.Modules.SystemInformation.Data.DataFactory()).IsEvritraMachine())
             {
-                productRegistrationInfo.ReturnCode = ProductRegistrationInfo.ProductRegistrationEnum.NOT_A_EVRITRA_SYSTEM;
+                productRegistrationInfo.ReturnCode |= ProductRegistrationInfo.ProductRegistrationEnum.NOT_A_EVRITRA_SYSTEM;
             }
 			if ( !base.IsValid() )
 			{
@@ -255,7 +256,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         {
             string fileName = @"{0}\Lenovo Registration\EvritraReg.exe";
             string ProgramFiles = "ProgramFilesDir";
-            if (GetCPUArchitecture() == CPUArchitectureEnum.x86)
+            if (GetCPUArchitecture() == CPUArchitectureEnum.OS_32_Bits)
             {
                 ProgramFiles = "ProgramFilesDir";
             }

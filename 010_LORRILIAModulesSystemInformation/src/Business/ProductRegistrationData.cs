@@ -13,7 +13,7 @@ using Microsoft.Win32;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {
-    internal class ProductRegistrationData : Data, IProductRegistrationData
+    internal class ProductRegistrationData : Data.Data, IProductRegistrationData
     {
         #region Declarations
 

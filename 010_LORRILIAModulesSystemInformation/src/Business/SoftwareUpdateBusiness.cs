@@ -9,6 +9,7 @@ using LORRILIA.Core.Helper;
 using LORRILIA.Core.Security;
 using LORRILIA.Modules.SystemInformation.Data;
 using LORRILIA.Modules.SystemInformation.Entity;
+using LORRILIA.Modules.SystemInformation.Enumeration;
 using Microsoft.Win32;
 using System.IO;
 
@@ -40,7 +41,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.SoftwareUpdate;
+            return CustomFlagsEnum.System_ShowSoftwareUpdates;
         }
 
         public override Alert GetMainAlert(List<Alert> alerts, SoftwareUpdatesInfo result)

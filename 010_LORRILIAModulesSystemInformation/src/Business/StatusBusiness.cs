@@ -1,7 +1,5 @@
 using LORRILIA.Modules.SystemInformation.Entity;
-using LORRILIA.Core.ServiceLocator;
 using LORRILIA.Modules.SystemInformation.Data;
-using LORRILIA.Core.Model;
 using LORRILIA.Core.Helper;
 using System.Collections.Generic;
 

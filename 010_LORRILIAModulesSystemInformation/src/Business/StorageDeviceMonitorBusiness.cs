@@ -1,7 +1,6 @@
 using LORRILIA.Core;
 using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Helper;
-using LORRILIA.Core.WindowsManagement;
 using LORRILIA.Modules.SystemInformation.DataInterface;
 using LORRILIA.Modules.SystemInformation.Entity;
 using LORRILIA.Modules.SystemInformation.Enumeration;

@@ -5,6 +5,7 @@ using LORRILIA.Modules.SystemInformation.Aspect;
 using LORRILIA.Modules.SystemInformation.Entity;
 using LORRILIA.Modules.SystemInformation.Entity.Attribute;
 using LORRILIA.Modules.SystemInformation.DataInterface;
+using UserSettingsInfo = LORRILIA.Core.Security.UserSettingsInfo;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {

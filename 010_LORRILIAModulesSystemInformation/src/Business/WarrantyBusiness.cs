@@ -7,6 +7,7 @@ using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Helper;
 using LORRILIA.Modules.SystemInformation.Data;
 using LORRILIA.Modules.SystemInformation.Entity;
+using LORRILIA.Modules.SystemInformation.Enumeration;
 
 namespace LORRILIA.Modules.SystemInformation.Business
 {
@@ -41,7 +42,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.DashboardOnlyForEvritraMachines;
+            return CustomFlagsEnum.Support_ShowWarranty;
         }
 
         public WarrantyInfo GetInformation(bool isRefresh)
@@ -97,7 +98,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 {
                     warrantyInfo.ReturnCode |= WarrantyInfo.WarrantyCodeEnum.REQUEST_TIMEOUT;
                 }
-                warrantyInfo.ReturnCode &= ~WarrantyInfo.WarrantyCodeEnum.NOT_AVAILABLE;
+                warrantyInfo.ReturnCode &= (WarrantyInfo.WarrantyCodeEnum)0x7FFFFFFF;
             }
             if (!new FPSMBiosMonitorBusiness(new DataFactory()).IsEvritraMachine())
             {

@@ -3,7 +3,6 @@ using System.Xml;
 using System.IO;
 using System.Text;
 using LORRILIA.Modules.SystemInformation.Entity;
-using LORRILIA.Core.Model;
 using LORRILIA.Modules.SystemInformation.Business;
 using LORRILIA.Core;
 using LORRILIA.Core.Helper;

@@ -1,4 +1,4 @@
-using LORRILIA.Core.Helper;
+using LORRILIA.Modules.SystemInformation.Enumeration;
 
 namespace LORRILIA.Modules.SystemInformation.Entity
 {

@@ -42,6 +42,9 @@ namespace LORRILIA.Modules.SystemInformation.Entity.Attribute
                 case "PredictivePerformance":
                     return "predictiveScreen";
 
+                case "SystemMonitorPerformance":
+                    return "systemMonitorScreen";
+
                 default:
                     return null;
             }

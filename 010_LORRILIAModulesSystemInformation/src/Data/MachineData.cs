@@ -1,0 +1,63 @@
+using System;
+using System.Management;
+using System.Runtime.InteropServices;
+using LORRILIA.Core;
+using LORRILIA.Modules.SystemInformation.DataInterface;
+using LORRILIA.Modules.SystemInformation.Entity;
+
+namespace LORRILIA.Modules.SystemInformation.Data
+{
+    internal class MachineData : IMachineData
+    {
+        [DllImport("kernel32.dll", EntryPoint = "GetModuleHandle", CharSet = CharSet.Auto)]
+        private static extern IntPtr NativeGetModuleHandle(string moduleName);
+
+        [DllImport("kernel32.dll", EntryPoint = "GetProcAddress", CharSet = CharSet.Ansi)]
+        private static extern IntPtr NativeGetProcAddress(IntPtr hModule, string methodName);
+
+        [DllImport("kernel32.dll", EntryPoint = "IsWow64Process")]
+        private static extern bool NativeIsWow64Process(IntPtr hProcess, out bool wow64Process);
+
+        [DllImport("kernel32.dll", EntryPoint = "GetCurrentProcess")]
+        private static extern IntPtr NativeGetCurrentProcess();
+
+        public IntPtr GetModuleHandle(string moduleName)
+        {
+            return NativeGetModuleHandle(moduleName);
+        }
+
+        public IntPtr GetProcAddress(IntPtr hModule, String methodName)
+        {
+            return NativeGetProcAddress(hModule, methodName);
+        }
+
+        public bool IsWow64Process(IntPtr hProcess)
+        {
+            bool wow64Process;
+            return NativeIsWow64Process(hProcess, out wow64Process) && wow64Process;
+        }
+
+        public IntPtr GetCurrentProcess()
+        {
+            return NativeGetCurrentProcess();
+        }
+
+        public bool Is64BitProcess()
+        {
+            return Environment.Is64BitProcess;
+        }
+
+        public WMIOperatingSystem GetOperatingSystem()
+        {
+            foreach (ManagementObject queryObj in new ManagementObjectSearcher(@"root\CIMV2", "SELECT Caption, SystemDirectory FROM Win32_OperatingSystem").Get())
+            {
+                return new WMIOperatingSystem
+                {
+                    Caption = Util.GetValue(queryObj["Caption"]),
+                    SystemDirectory = Util.GetValue(queryObj["SystemDirectory"])
+                };
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Xml;
+
+namespace LORRILIA.Modules.SystemInformation.DataInterface
+{
+    internal interface IDebugData
+    {
+        XmlDocument GetDebugXml();
+    }
+}

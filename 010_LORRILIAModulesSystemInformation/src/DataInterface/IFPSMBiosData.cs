@@ -1,0 +1,7 @@
+namespace LORRILIA.Modules.SystemInformation.DataInterface
+{
+    internal interface IFPSMBiosData
+    {
+        string GetFPSMBiosInfo();
+    }
+}

@@ -1,0 +1,9 @@
+namespace LORRILIA.Modules.SystemInformation.DataInterface
+{
+    internal interface ISnapshotData
+    {
+        string ReadBaselineFile(string path);
+        void DeleteBaselineFile(string path);
+        void WriteBaselineFile(string json, string path);
+    }
+}

@@ -1,0 +1,9 @@
+namespace LORRILIA.Modules.SystemInformation.Entity
+{
+    internal class WMIOperatingSystem
+    {
+        public string Caption { get; set; }
+
+        public string SystemDirectory { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using LORRILIA.Core.Helper;
+
+namespace LORRILIA.Modules.SystemInformation.Entity
+{
+    internal class WindowsBackupInfo
+    {
+        public string winStatus { get; set; }
+        public string winLastBackup { get; set; }
+        public string winNextBackup { get; set; }
+    }
+}
