@@ -485,26 +485,26 @@ namespace LORRILIA.Modules.SystemInformation.Business
         {
             switch (partition.GPTPartitionType)
             {
-                case GPTPartitionType.EFI_System_Partition:
+                case GPTPartitionType.EFISystem:
                     return "EFI_System_Partition";
-                case GPTPartitionType.BIOS_Boot_Partition:
+                case GPTPartitionType.BiosBoot:
                     return "BIOS_Boot_Partition";
-                case GPTPartitionType.Hibernation_Partition:
+                case GPTPartitionType.IntelFastFlash:
                     return "Hibernation_Partition";
-                case GPTPartitionType.Microsoft_Reserved_Partition:
+                case GPTPartitionType.MicrosoftReserved:
                     // Could be ExpressCache_partition on Intel Smart Response Technology #734399
                     if (partition.PartitionLength >= 200 * 1024 * 1024)
                     {
                         return "ExpressCache_partition";
                     }
                     return "Microsoft_Reserved_Partition";
-                case GPTPartitionType.Logical_Disk_Manager_Metadata_Partition:
+                case GPTPartitionType.LDMMetadata:
                     return "Logical_Disk_Manager_Metadata_Partition";
-                case GPTPartitionType.Logical_Disk_Manager_Data_Partition:
+                case GPTPartitionType.LDMData:
                     return "Logical_Disk_Manager_Data_Partition";
-                case GPTPartitionType.Recovery_Partition:
+                case GPTPartitionType.MicrosoftRecovery:
                     return "Windows_Recovery_Environment";
-                case GPTPartitionType.IBM_General_Parallel_File_System_Partition:
+                case GPTPartitionType.IBMGeneralParallelFS:
                     return "IBM_General_Parallel_File_System_Partition";
                 default:
                     // Handle it as a regular partition
@@ -516,15 +516,8 @@ namespace LORRILIA.Modules.SystemInformation.Business
         {
             switch (partition.MBRPartitionType)
             {
-                case MBRPartitionType.ECI_Evritra_unknown:
-                    return "Evritra_Factory_Recovery_Partition";
-                case MBRPartitionType.ECI_TXE:
-                case MBRPartitionType.ESXI_microkernel_bootbank:
-                    return "Rescue_and_Recovery_Partition";
-                case MBRPartitionType.OnTrack_Disk_Manager:
+                case MBRPartitionType.HibernatePartition:
                     return "Hibernation_Partition";
-                case MBRPartitionType.ESXI_VMKCORE_kernel_coredump:
-                    return "ExpressCache_Partition";
                 default:
                     // Handle it as a regular partition
                     return null;
