@@ -272,12 +272,11 @@ namespace LORRILIA.Tests.SystemInformation
             return JToken.Parse(output);
         }
 
-        // The output's JSON: the SIO monitor stand-in, which the job starts, writes a line of its own before it.
         private static JToken Start(string method, int exitCode = 0)
         {
             string output, error;
             Assert.Equal(exitCode, install.Run("SystemInformation " + method + " {}", out output, out error));
-            return JToken.Parse(output.Substring(output.IndexOfAny(new[] { '{', '[' })));
+            return JToken.Parse(output);
         }
 
         private static void SetLocalMachineValue(string key, string name, object value)
