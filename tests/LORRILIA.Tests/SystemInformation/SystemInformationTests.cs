@@ -25,15 +25,14 @@ namespace LORRILIA.Tests.SystemInformation
         private static readonly string Data = Path.Combine(Install.RepositoryRoot, "tests", "LORRILIA.Tests", "SystemInformation");
         private static readonly Install install = new Install();
         private static readonly string[] SharedFiles = { "settings.xml", "alerts.xml", "SIOLog.txt" };
+        private static readonly string[] Variables = { "LORRILIA_WMI_REPOSITORY", "LORRILIA_SMBIOS_DATA", "LORRILIA_SIO_DATA", "LORRILIA_PLA_PATH", "LORRILIA_TASKS_PATH", "MONO_EVENTLOG_TYPE" };
 
-        private readonly string saved = Path.Combine(TestEnvironment.Root, "saved-" + Guid.NewGuid().ToString("N"));
+        // This test's own folder: the files it keeps aside, its event log store, data collector sets and tasks.
+        private readonly string root = Path.Combine(TestEnvironment.Root, "sysinfo-" + Guid.NewGuid().ToString("N"));
 
         static SystemInformationTests()
         {
             File.Copy(Path.Combine(Data, "SuperIOCodes.xml"), Path.Combine(install.Root, "App", "SuperIOCodes.xml"));
-            Environment.SetEnvironmentVariable("LORRILIA_PLA_PATH", Path.Combine(TestEnvironment.Root, "pla"));
-            Environment.SetEnvironmentVariable("LORRILIA_TASKS_PATH", Path.Combine(TestEnvironment.Root, "tasks"));
-            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(TestEnvironment.Root, "eventlog"));
         }
 
         // The files the module shares with the machine (ProgramData) are kept aside and put back afterwards.
@@ -45,11 +44,14 @@ namespace LORRILIA.Tests.SystemInformation
             }
             Environment.SetEnvironmentVariable("LORRILIA_WMI_REPOSITORY", Path.Combine(Data, "wmi.json"));
             Environment.SetEnvironmentVariable("LORRILIA_SMBIOS_DATA", Path.Combine(Data, "..", "Data", "fp_smbios.txt"));
+            Environment.SetEnvironmentVariable("LORRILIA_PLA_PATH", Path.Combine(root, "pla"));
+            Environment.SetEnvironmentVariable("LORRILIA_TASKS_PATH", Path.Combine(root, "tasks"));
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(root, "eventlog"));
             CacheManager.Current.Clear();
-            Directory.CreateDirectory(saved);
+            Directory.CreateDirectory(root);
             foreach (string file in SharedFiles.Where(f => File.Exists(Path.Combine(Util.ProgramDataLORRILIAPath, f))))
             {
-                File.Move(Path.Combine(Util.ProgramDataLORRILIAPath, file), Path.Combine(saved, file));
+                File.Move(Path.Combine(Util.ProgramDataLORRILIAPath, file), Path.Combine(root, file));
             }
             WriteSettings("");
         }
@@ -59,17 +61,18 @@ namespace LORRILIA.Tests.SystemInformation
             foreach (string file in SharedFiles)
             {
                 File.Delete(Path.Combine(Util.ProgramDataLORRILIAPath, file));
-                if (File.Exists(Path.Combine(saved, file)))
+                if (File.Exists(Path.Combine(root, file)))
                 {
-                    File.Move(Path.Combine(saved, file), Path.Combine(Util.ProgramDataLORRILIAPath, file));
+                    File.Move(Path.Combine(root, file), Path.Combine(Util.ProgramDataLORRILIAPath, file));
                 }
             }
             TestEnvironment.DeleteLocalMachineKey(@"SOFTWARE\Evritra");
             TestEnvironment.DeleteLocalMachineKey(@"SOFTWARE\Microsoft");
             TestEnvironment.DeleteLocalMachineKey(@"SOFTWARE\Policies");
-            Environment.SetEnvironmentVariable("LORRILIA_WMI_REPOSITORY", null);
-            Environment.SetEnvironmentVariable("LORRILIA_SMBIOS_DATA", null);
-            Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", null);
+            foreach (string variable in Variables)
+            {
+                Environment.SetEnvironmentVariable(variable, null);
+            }
         }
 
         [Fact]
@@ -92,7 +95,7 @@ namespace LORRILIA.Tests.SystemInformation
             Assert.Equal(8192L << 20, (long)memory["totalMachineMemory"]);
             Assert.Equal(16L << 30, (long)memory["maxSlotMemory"]);
 
-            string collector = Path.Combine(TestEnvironment.Root, "pla", "LORRILIA Memory.xml");
+            string collector = Path.Combine(root, "pla", "LORRILIA Memory.xml");
             Call("AddDataCollector", "{\"start\":true}");
             Assert.Contains("Running", File.ReadAllText(collector));
             Call("RemoveDataCollector");
@@ -125,7 +128,7 @@ namespace LORRILIA.Tests.SystemInformation
             SetLocalMachineValue(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status", "LastSuccess", lastSuccess);
             string currentDirectory = Environment.CurrentDirectory;
             // The program reads C:\ProgramData\OneKey Recovery\SSStatus.ini, a relative file name here.
-            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(TestEnvironment.Root, "okr")).FullName;
+            Environment.CurrentDirectory = root;
             File.WriteAllText(@"C:\ProgramData\OneKey Recovery\SSStatus.ini", "[System backup & recovery]\r\nV_time=" + DateTime.Now.AddDays(-40).ToString("MM/dd/yyyy HH:mm:ss") + "\r\n");
             try
             {
@@ -189,8 +192,8 @@ namespace LORRILIA.Tests.SystemInformation
                 Assert.Contains("<WarrantyWED>01/31/2035 00:00:00</WarrantyWED>", File.ReadAllText(Path.Combine(Util.ProgramDataLORRILIAPath, "settings.xml")));
 
                 WriteSettings("");
-                File.WriteAllText(Path.Combine(TestEnvironment.Root, "unknown.txt"), File.ReadAllText(Path.Combine(Data, "..", "Data", "fp_smbios.txt")).Replace("PC0TEST1", "PC0NOPE1"));
-                Environment.SetEnvironmentVariable("LORRILIA_SMBIOS_DATA", Path.Combine(TestEnvironment.Root, "unknown.txt"));
+                File.WriteAllText(Path.Combine(root, "unknown.txt"), File.ReadAllText(Path.Combine(Data, "..", "Data", "fp_smbios.txt")).Replace("PC0TEST1", "PC0NOPE1"));
+                Environment.SetEnvironmentVariable("LORRILIA_SMBIOS_DATA", Path.Combine(root, "unknown.txt"));
                 CacheManager.Current.Clear();
                 warranty = Call("GetWarrantyInfo", "{\"isRefresh\":true}");
                 Assert.Equal("NotAvailable", (string)warranty["statusCode"]);
@@ -202,8 +205,8 @@ namespace LORRILIA.Tests.SystemInformation
         [Fact]
         public void SystemMonitorEventsAreReadThenMarkedAsRead()
         {
-            File.WriteAllText(Path.Combine(TestEnvironment.Root, "sio.txt"), "A1B2 2024-01-15 10:30:00\n0C01 2024-02-03 08:05:59\n");
-            Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", Path.Combine(TestEnvironment.Root, "sio.txt"));
+            File.WriteAllText(Path.Combine(root, "sio.txt"), "A1B2 2024-01-15 10:30:00\n0C01 2024-02-03 08:05:59\n");
+            Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", Path.Combine(root, "sio.txt"));
 
             JToken monitor = Start("GetSystemMonitorInfo");
             Assert.Equal(new[] { "sio_bios_updated", "sio_fan_failure" }, monitor["Messages"].Select(m => (string)m["Description"]));
@@ -235,7 +238,7 @@ namespace LORRILIA.Tests.SystemInformation
         [Fact]
         public void StatusListFromTheStatusFileTheRegistryNames()
         {
-            string statusFile = Path.Combine(TestEnvironment.Root, "status.xml");
+            string statusFile = Path.Combine(root, "status.xml");
             File.WriteAllText(statusFile, "<items><item id=\"hardDriveScreen\" label=\"Storage devices\" status=\"Critical\" /></items>");
             SetLocalMachineValue(APP_PATHS + @"\LSC.exe", "xmlStatusPath2", statusFile);
 
