@@ -175,7 +175,7 @@ namespace LORRILIA.Tests.Checkup
             string settings = Path.Combine(Util.ProgramDataLORRILIAPath, "settings.xml");
             string original = File.Exists(settings) ? File.ReadAllText(settings) : null;
             Directory.CreateDirectory(Util.ProgramDataLORRILIAPath);
-            File.Copy(Path.Combine(repository, "006_LORRILIAModulesCheckup/settings.xml"), settings, true);
+            File.WriteAllText(settings, "<config></config>");
             try
             {
                 Call("SetSettingsValue", "{\"key\":\"AlertHDFreeSpace\",\"value\":\"1\"}");

@@ -185,9 +185,6 @@ namespace LORRILIA.Tests.Diagnostic
         [Fact]
         public void GetStatusInfoCreatesTheStatusListOfTheValidScreens()
         {
-            string resources = Path.Combine(install.Root, "resources", "locale", "en_US");
-            Directory.CreateDirectory(resources);
-            File.Copy(Path.Combine(Data, "resources.xml"), Path.Combine(resources, "resources.xml"));
             string statusFile = Path.Combine(install.Root, "status.xml");
             WriteSettings("<AlertProductRegistrationPerformance>1</AlertProductRegistrationPerformance><DefaultStatusPath>" + statusFile + "</DefaultStatusPath>");
 

@@ -61,11 +61,16 @@ namespace LORRILIA.Tests.Snapshot
         [Fact]
         public void TheAdminBaselineIsMadeWhenAbsentAndAUserStartsFromIt()
         {
-            Assert.False(Directory.Exists(AdminSnapshot), "An administrator's baseline is there already: " + AdminSnapshot);
+            string baseline = Path.Combine(AdminSnapshot, "baseline.json");
+            string original = File.Exists(baseline) ? File.ReadAllText(baseline) : null;
+            if (original != null)
+            {
+                File.Delete(baseline);
+            }
             try
             {
                 Run("AssertBaselineFileAdminExists");
-                Assert.True(File.Exists(Path.Combine(AdminSnapshot, "baseline.json")));
+                Assert.True(File.Exists(baseline));
 
                 File.WriteAllText(repository, File.ReadAllText(repository).Replace("Standard PS/2 Keyboard", "Evritra Compact Keyboard"));
                 Run("AssertBaselineFileUserExists");
@@ -73,7 +78,7 @@ namespace LORRILIA.Tests.Snapshot
             }
             finally
             {
-                Directory.Delete(AdminSnapshot, true);
+                TestEnvironment.RestoreFile(baseline, original);
             }
         }
 

@@ -26,6 +26,8 @@ namespace LORRILIA.Tests.Support
 
         private static readonly string Settings = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Evritra", "LORRILIA", "settings.xml");
         private static readonly string SioLog = Path.Combine(Path.GetDirectoryName(Settings), "SIOLog.txt");
+        private readonly string settings = File.Exists(Settings) ? File.ReadAllText(Settings) : null;
+        private readonly string sioLog = File.Exists(SioLog) ? File.ReadAllText(SioLog) : null;
         private static readonly string Stubs = Path.Combine(Install.RepositoryRoot, "stubs");
         private static readonly string UnknownSerial = Path.Combine(Install.RepositoryRoot, "tests", "LORRILIA.Tests", "Data", "fp_smbios.txt");
 
@@ -51,8 +53,8 @@ namespace LORRILIA.Tests.Support
         {
             webServices.Kill();
             webServices.Dispose();
-            File.Delete(Settings);
-            File.Delete(SioLog);
+            TestEnvironment.RestoreFile(Settings, settings);
+            TestEnvironment.RestoreFile(SioLog, sioLog);
             TestEnvironment.DeleteLocalMachineKey(POLICIES);
             Environment.SetEnvironmentVariable("LORRILIA_SMBIOS_DATA", null);
             Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", null);
