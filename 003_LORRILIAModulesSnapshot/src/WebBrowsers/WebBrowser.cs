@@ -19,7 +19,7 @@ namespace LORRILIA.Modules.Snapshot.WebBrowsers
         {
             List<Dictionary<string, string>> browsers = new List<Dictionary<string, string>>();
             using (RegistryKey machine = Registry.LocalMachine.OpenSubKey(START_MENU_INTERNET))
-            using (RegistryKey user = Registry.Users.OpenSubKey(Util.GetCurrentUserSIDAsService() + @"\" + START_MENU_INTERNET))
+            using (RegistryKey user = RegistryUtil.GetKeyInCurrentUser(START_MENU_INTERNET))
             {
                 foreach (RegistryKey clients in new[] { machine, user })
                 {
