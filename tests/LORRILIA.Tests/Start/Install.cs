@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 
 namespace LORRILIA.Tests.Start
 {
@@ -46,7 +47,7 @@ namespace LORRILIA.Tests.Start
 
         /// <summary>
         /// Starts the web-services stand-in on a free port with the given data file, and points this install's
-        /// lorriliaUrls.xml at it.
+        /// lorriliaUrls.xml at it (again, when it is started once more).
         /// </summary>
         public Process StartWebServices(string dataFile)
         {
@@ -55,7 +56,7 @@ namespace LORRILIA.Tests.Start
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             string urls = Path.Combine(Root, "lorriliaUrls.xml");
-            File.WriteAllText(urls, File.ReadAllText(urls).Replace(":8765/", ":" + port + "/"));
+            File.WriteAllText(urls, Regex.Replace(File.ReadAllText(urls), @"127\.0\.0\.1:\d+", "127.0.0.1:" + port));
             Process webServices = Process.Start(new ProcessStartInfo("mono", Path.Combine(Root, "App", "LORRILIA.WebServices.exe") + " " + dataFile + " " + port)
             {
                 UseShellExecute = false,

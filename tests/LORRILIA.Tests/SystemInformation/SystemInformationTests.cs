@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using LORRILIA.Core;
 using LORRILIA.Modules.SystemInformation;
 using LORRILIA.Modules.SystemInformation.Business;
@@ -29,6 +27,7 @@ namespace LORRILIA.Tests.SystemInformation
 
         // This test's own folder: the files it keeps aside, its event log store, data collector sets and tasks.
         private readonly string root = Path.Combine(TestEnvironment.Root, "sysinfo-" + Guid.NewGuid().ToString("N"));
+        private Process webServices;
 
         static SystemInformationTests()
         {
@@ -58,6 +57,7 @@ namespace LORRILIA.Tests.SystemInformation
 
         public void Dispose()
         {
+            webServices?.Kill();
             foreach (string file in SharedFiles)
             {
                 File.Delete(Path.Combine(Util.ProgramDataLORRILIAPath, file));
@@ -172,33 +172,31 @@ namespace LORRILIA.Tests.SystemInformation
         [Fact]
         public void ProductRegistrationDateFromTheRegistrationService()
         {
-            using (WebServices())
-            {
-                JToken registration = Call("GetProductRegistrationInfo");
+            webServices = install.StartWebServices(Path.Combine(Data, "webservices.xml"));
 
-                Assert.Equal("05/10/2023 00:00:00", (string)registration["RegistrationDate"]);
-                Assert.Null((object)registration["Alert"].SelectToken("Id"));
-            }
+            JToken registration = Call("GetProductRegistrationInfo");
+
+            Assert.Equal("05/10/2023 00:00:00", (string)registration["RegistrationDate"]);
+            Assert.Null((object)registration["Alert"].SelectToken("Id"));
         }
 
         [Fact]
         public void WarrantyOfAKnownSerialNumberAndOfAnUnknownOne()
         {
-            using (WebServices())
-            {
-                JToken warranty = Call("GetWarrantyInfo");
-                Assert.Equal("01/31/2035 00:00:00", (string)warranty["wed"]);
-                Assert.Equal("1 year depot", (string)warranty["type"]);
-                Assert.Contains("<WarrantyWED>01/31/2035 00:00:00</WarrantyWED>", File.ReadAllText(Path.Combine(Util.ProgramDataLORRILIAPath, "settings.xml")));
+            webServices = install.StartWebServices(Path.Combine(Data, "webservices.xml"));
 
-                WriteSettings("");
-                File.WriteAllText(Path.Combine(root, "unknown.txt"), File.ReadAllText(Path.Combine(Data, "..", "Data", "fp_smbios.txt")).Replace("PC0TEST1", "PC0NOPE1"));
-                Environment.SetEnvironmentVariable("LORRILIA_SMBIOS_DATA", Path.Combine(root, "unknown.txt"));
-                CacheManager.Current.Clear();
-                warranty = Call("GetWarrantyInfo", "{\"isRefresh\":true}");
-                Assert.Equal("NotAvailable", (string)warranty["statusCode"]);
-                Assert.Equal("WarrantyAlertNotFound", (string)warranty["Alert"]["Description"]);
-            }
+            JToken warranty = Call("GetWarrantyInfo");
+            Assert.Equal("01/31/2035 00:00:00", (string)warranty["wed"]);
+            Assert.Equal("1 year depot", (string)warranty["type"]);
+            Assert.Contains("<WarrantyWED>01/31/2035 00:00:00</WarrantyWED>", File.ReadAllText(Path.Combine(Util.ProgramDataLORRILIAPath, "settings.xml")));
+
+            WriteSettings("");
+            File.WriteAllText(Path.Combine(root, "unknown.txt"), File.ReadAllText(Path.Combine(Data, "..", "Data", "fp_smbios.txt")).Replace("PC0TEST1", "PC0NOPE1"));
+            Environment.SetEnvironmentVariable("LORRILIA_SMBIOS_DATA", Path.Combine(root, "unknown.txt"));
+            CacheManager.Current.Clear();
+            warranty = Call("GetWarrantyInfo", "{\"isRefresh\":true}");
+            Assert.Equal("NotAvailable", (string)warranty["statusCode"]);
+            Assert.Equal("WarrantyAlertNotFound", (string)warranty["Alert"]["Description"]);
         }
 
         // The policy table (SystemMonitor/ShowSystemMonitor) is read once per process: the start runs as a process of its own.
@@ -294,42 +292,6 @@ namespace LORRILIA.Tests.SystemInformation
         {
             Directory.CreateDirectory(Util.ProgramDataLORRILIAPath);
             File.WriteAllText(Path.Combine(Util.ProgramDataLORRILIAPath, "settings.xml"), string.Format(SETTINGS, values));
-        }
-
-        // Starts the web-services stand-in on a free port that the install's lorriliaUrls.xml names; disposing stops it.
-        private static IDisposable WebServices()
-        {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string urls = Path.Combine(install.Root, "lorriliaUrls.xml");
-            File.WriteAllText(urls, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(urls), @"127\.0\.0\.1:\d+", "127.0.0.1:" + port));
-            ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(install.Root, "App", "LORRILIA.WebServices.exe") + " " + Path.Combine(Data, "webservices.xml") + " " + port)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            };
-            Process server = Process.Start(start);
-            server.StandardOutput.ReadLine();
-            return new Server(server);
-        }
-
-        private sealed class Server : IDisposable
-        {
-            private readonly Process process;
-
-            public Server(Process process)
-            {
-                this.process = process;
-            }
-
-            public void Dispose()
-            {
-                process.Kill();
-                process.WaitForExit();
-                process.Dispose();
-            }
         }
     }
 }
