@@ -43,15 +43,10 @@ namespace LORRILIA.Tests.Snapshot
             JToken name = Property(snapshot["Keyboards"][1], "Name");
             Assert.Equal("Standard PS/2 Keyboard", (string)name["BaseValue"]);
             Assert.All(snapshot["Keyboards"].SelectMany(k => k["Properties"]), p => Assert.False((bool)p["IsDifferent"]));
-        }
 
-        [Fact]
-        public void AValueChangedAfterTheBaselineShowsAsDifferent()
-        {
-            Run("UpdateBaselineUser");
+            // A value changed after the baseline shows as different.
             File.WriteAllText(repository, File.ReadAllText(repository).Replace("Standard PS/2 Keyboard", "Evritra Compact Keyboard"));
-
-            JToken name = Property(Run("LoadKeyboardsInfo")["Keyboards"][1], "Name");
+            name = Property(Run("LoadKeyboardsInfo")["Keyboards"][1], "Name");
             Assert.Equal("Standard PS/2 Keyboard", (string)name["BaseValue"]);
             Assert.Equal("Evritra Compact Keyboard", (string)name["CurrentValue"]);
             Assert.True((bool)name["IsDifferent"]);
