@@ -91,7 +91,7 @@ namespace LORRILIA.Modules.SystemInformation
         {
             return Run(inputJson, out outputJson, input => new JObject
             {
-                {"Output", BackupData.RunFH((bool?)input["is64BitOS"] ?? new MachineMonitorBusiness(new DataFactory()).Is64Bits())}
+                {"Output", BackupData.RunFH((bool?)input["is64BitOS"] ?? false)}
             });
         }
 
