@@ -56,7 +56,7 @@ namespace LORRILIA.Modules.Snapshot.StartupPrograms
             PopulateListWithFiles(objectList);
 
 
-            bool isWin8 = Core.Windows.Version.OSVersion >= Core.Windows.Version.WinVersion.WIN_8;
+            bool isWin8 = Core.Windows.Version.OSVersion == Core.Windows.Version.WinVersion.WIN_8 || Core.Windows.Version.OSVersion == Core.Windows.Version.WinVersion.WIN_8dot1;
             if (isWin8)
             {
                 var arrayStartupKeys = new[]
