@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management;
+using System.Text;
 
 namespace DiskPartitionInterface
 {
@@ -56,7 +57,7 @@ namespace DiskPartitionInterface
                     Vendor = wmiDisk["Manufacturer"] as string,
                     ProductId = wmiDisk["Model"] as string,
                     ProductRevision = wmiDisk["FirmwareVersion"] as string,
-                    SerialNumber = wmiDisk["SerialNumber"] as string,
+                    SerialNumber = AtaSerialNumber(wmiDisk["SerialNumber"] as string),
                     Partitions = new List<Partition>()
                 };
                 foreach (ManagementBaseObject wmiPartition in Query("SELECT PartitionNumber, Size, MbrType, GptType, IsActive, AccessPaths FROM MSFT_Partition WHERE DiskNumber = " + disk.DiskIndex))
@@ -89,6 +90,23 @@ namespace DiskPartitionInterface
                 disks.Add(disk);
             }
             return disks;
+        }
+
+        // The callers decode the serial as the ATA identify data holds it: characters swapped two by two, hex-encoded
+        // (an odd-length serial is padded with a space, which they trim).
+        private static string AtaSerialNumber(string serialNumber)
+        {
+            if (serialNumber == null)
+            {
+                return null;
+            }
+            byte[] ascii = Encoding.ASCII.GetBytes(serialNumber.Length % 2 == 0 ? serialNumber : serialNumber + " ");
+            StringBuilder ata = new StringBuilder();
+            for (int i = 0; i < ascii.Length; i += 2)
+            {
+                ata.AppendFormat("{0:x2}{1:x2}", ascii[i + 1], ascii[i]);
+            }
+            return ata.ToString();
         }
 
         private static List<ManagementBaseObject> Query(string query)

@@ -1,5 +1,6 @@
 using LORRILIA.Core.Helper;
 using LORRILIA.Core.Interfaces;
+using LORRILIA.Core.Validation;
 using LORRILIA.Modules.Checkup.Business;
 using LORRILIA.Modules.Checkup.Data;
 using Newtonsoft.Json.Linq;
@@ -121,12 +122,12 @@ namespace LORRILIA.Modules.Checkup
 
         public bool GetSettingsInfo(string inputJson, out string outputJson)
         {
-            return Execute(inputJson, out outputJson, input => new SettingsMonitorBusiness(new DataFactory()).GetInformation(ResetCache(input)));
+            return ExecuteIfAllowed("Settings", "ShowSettings", inputJson, out outputJson, input => new SettingsMonitorBusiness(new DataFactory()).GetInformation(ResetCache(input)));
         }
 
         public bool SetSettingsValue(string inputJson, out string outputJson)
         {
-            return Execute(inputJson, out outputJson, input =>
+            return ExecuteIfAllowed("Settings", "ShowSettings", inputJson, out outputJson, input =>
             {
                 new SettingsMonitorBusiness(new DataFactory()).SetSettingsValue((string)input["key"], (string)input["value"]);
                 return null;
@@ -154,6 +155,16 @@ namespace LORRILIA.Modules.Checkup
         private static bool ResetCache(JObject input)
         {
             return (bool?)input["resetCache"] ?? false;
+        }
+
+        private static bool ExecuteIfAllowed(string category, string policy, string inputJson, out string outputJson, Func<JObject, object> method)
+        {
+            if (!ValidationHelper.UserHasAccess(category, policy, new[] { PolicyState.Enabled, PolicyState.Undefined }))
+            {
+                outputJson = new JObject { { "Message", PolicyValidation.MESSAGE_DISABLED } }.ToString();
+                return false;
+            }
+            return Execute(inputJson, out outputJson, method);
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace LORRILIA.Modules.Diagnostic
 
         public bool GetWarrantyInfo(string inputJson, out string outputJson)
         {
-            return Run(inputJson, out outputJson, input => new WarrantyBusiness().GetInformation(Flag(input, "isRefresh")));
+            return RunIfAllowed("Footer", "ShowWarranty", inputJson, out outputJson, input => new WarrantyBusiness().GetInformation(Flag(input, "isRefresh")));
         }
 
         public bool GetStatusInfo(string inputJson, out string outputJson)

@@ -77,14 +77,14 @@ namespace LORRILIA.Modules.Support
 
         public bool GetSettingsInfo(string inputJson, out string outputJson)
         {
-            return Run(null, null, inputJson, out outputJson,
+            return Run("Settings", "ShowSettings", inputJson, out outputJson,
                 input => new SettingsMonitorBusiness(new DataFactory()).GetInformation(ReadBool(input, "resetCache")));
         }
 
         // {"key": "AlertWarrantyPerformance", "value": "1"}
         public bool SetSettingsValue(string inputJson, out string outputJson)
         {
-            return Run(null, null, inputJson, out outputJson, input =>
+            return Run("Settings", "ShowSettings", inputJson, out outputJson, input =>
             {
                 new SettingsMonitorBusiness(new DataFactory()).SetSettingsValue((string)input["key"], (string)input["value"]);
                 return new JObject();

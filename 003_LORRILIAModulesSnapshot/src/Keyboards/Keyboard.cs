@@ -53,7 +53,7 @@ namespace LORRILIA.Modules.Snapshot.Keyboards
                         try
                         {
                             DateTime convertedDateTime = DateTime.ParseExact(StringHelper.GetValue(information["DriverDate"]).Substring(0, 8), "yyyyMMdd", new CultureInfo("en-US"));
-                            properties["DriverVersion"] = StringHelper.GetValue(information["DriverVersion"]) + convertedDateTime.ToString("MM-dd-yyyy");
+                            properties["DriverVersion"] = StringHelper.GetValue(information["DriverVersion"]) + " " + convertedDateTime.ToString("MM-dd-yyyy");
                         }
                         catch (Exception Exception)
                         {

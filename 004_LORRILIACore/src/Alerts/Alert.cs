@@ -12,7 +12,7 @@ namespace LORRILIA.Core.Alerts
         public string TargetPipe { get; set; }
         public string ImgToken { get; set; }
         public string RemindMeDate { get; set; }
-        public int RemindMeType { get; set; }
+        public int RemindMeType { get; set; } = Helper.AlertRemindMe.ALWAYS;
         public bool Visible { get; set; }
         public bool Ignored { get; set; }
         public bool IsNewAlert { get; set; }

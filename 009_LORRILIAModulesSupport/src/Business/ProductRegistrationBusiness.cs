@@ -79,6 +79,7 @@ namespace LORRILIA.Modules.Support.Business {
             ProductRegistrationInfo productRegistrationInfo = new ProductRegistrationInfo();
 
             productRegistrationInfo.Cached = false;
+            productRegistrationInfo.isMetroAppInstalled = data.MetroAppInstaled();
 
             SettingsMonitorBusiness settingsMonitorBusiness = new SettingsMonitorBusiness(new DataFactory());
 

@@ -88,6 +88,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 			InternetConnectionData irtcConnection = new InternetConnectionData();
 			ProductRegistrationInfo info = new ProductRegistrationInfo();
             info.Cached = false;
+            info.isMetroAppInstalled = bs.MetroAppInstaled();
 			SettingsMonitorBusiness settingsMonitor = new SettingsMonitorBusiness(new DataFactory());
 
 			info.RegistrationDate = settingsMonitor.GetInformation().ProductRegistrationDate;

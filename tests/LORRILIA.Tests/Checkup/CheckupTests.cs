@@ -170,7 +170,7 @@ namespace LORRILIA.Tests.Checkup
         }
 
         [Fact]
-        public void SettingsShowTheValueSetAndAcceptAnUnknownName()
+        public void SettingsShowTheValueSetAndAcceptAnUnknownNameUnlessThePolicyDisablesThem()
         {
             string settings = Path.Combine(Util.ProgramDataLORRILIAPath, "settings.xml");
             string original = File.Exists(settings) ? File.ReadAllText(settings) : null;
@@ -184,10 +184,24 @@ namespace LORRILIA.Tests.Checkup
                 // An unknown name is written to settings.xml like any other, and no setting shows it.
                 Assert.Equal("{}", Call("SetSettingsValue", "{\"key\":\"NoSuchSetting\",\"value\":\"1\"}").ToString());
                 Assert.Contains("<NoSuchSetting>1</NoSuchSetting>", File.ReadAllText(settings));
+
+                // The policies are read once per process, so the start runs as a process of its own.
+                using (RegistryKey policy = TestEnvironment.LocalMachineKey(@"SOFTWARE\Policies\Evritra\EvritraSolutionCenter\Settings"))
+                {
+                    policy.SetValue("ShowSettings", 0, RegistryValueKind.DWord);
+                }
+                Install install = new Install();
+                foreach (string method in new[] { "GetSettingsInfo", "SetSettingsValue" })
+                {
+                    string output, error;
+                    Assert.Equal(1, install.Run("Checkup " + method + " {}", out output, out error));
+                    Assert.Equal(new JObject { { "Message", "Disabled by administrator" } }, JObject.Parse(output));
+                }
             }
             finally
             {
                 TestEnvironment.RestoreFile(settings, original);
+                TestEnvironment.DeleteLocalMachineKey(@"SOFTWARE\Policies\Evritra");
             }
         }
 

@@ -90,17 +90,24 @@ namespace LORRILIA.Tests.Diagnostic
         }
 
         [Fact]
-        public void SystemMonitorIsDisabledByItsPolicy()
+        public void SystemMonitorAndWarrantyAreDisabledByTheirPolicies()
         {
             using (RegistryKey policy = TestEnvironment.LocalMachineKey(@"SOFTWARE\Policies\Evritra\EvritraSolutionCenter\SystemMonitor"))
             {
                 policy.SetValue("ShowSystemMonitor", 0, RegistryValueKind.DWord);
             }
+            using (RegistryKey policy = TestEnvironment.LocalMachineKey(@"SOFTWARE\Policies\Evritra\EvritraSolutionCenter\Footer"))
+            {
+                policy.SetValue("ShowWarranty", 0, RegistryValueKind.DWord);
+            }
             try
             {
-                string output, error;
-                Assert.Equal(1, install.Run("Diagnostic GetSystemMonitorInfo {}", out output, out error));
-                Assert.Equal(new JObject { { "Message", "Disabled by administrator" } }, JObject.Parse(output));
+                foreach (string method in new[] { "GetSystemMonitorInfo", "GetWarrantyInfo" })
+                {
+                    string output, error;
+                    Assert.Equal(1, install.Run("Diagnostic " + method + " {}", out output, out error));
+                    Assert.Equal(new JObject { { "Message", "Disabled by administrator" } }, JObject.Parse(output));
+                }
             }
             finally
             {

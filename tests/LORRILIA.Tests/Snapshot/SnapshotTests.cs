@@ -42,6 +42,7 @@ namespace LORRILIA.Tests.Snapshot
             Assert.Equal(2, snapshot["Keyboards"].Count());
             JToken name = Property(snapshot["Keyboards"][1], "Name");
             Assert.Equal("Standard PS/2 Keyboard", (string)name["BaseValue"]);
+            Assert.Equal("10.0.19041.1 06-21-2006", (string)Property(snapshot["Keyboards"][1], "DriverVersion")["BaseValue"]);
             Assert.All(snapshot["Keyboards"].SelectMany(k => k["Properties"]), p => Assert.False((bool)p["IsDifferent"]));
 
             // A value changed after the baseline shows as different.

@@ -102,10 +102,18 @@ namespace LORRILIA.Tests.Support
         }
 
         [Fact]
-        public void SettingsInfoReadsWhatSetSettingsValueWrote()
+        public void SettingsInfoReadsWhatSetSettingsValueWroteUnlessThePolicyDisablesThem()
         {
             Run("SetSettingsValue", "{\"key\":\"AlertWarrantyPerformance\",\"value\":\"0\"}");
             Assert.False((bool)Run("GetSettingsInfo", "{}")["AlertWarrantyPerformance"]);
+
+            using (RegistryKey settings = TestEnvironment.LocalMachineKey(POLICIES + @"\Settings"))
+            {
+                settings.SetValue("ShowSettings", 0, RegistryValueKind.DWord);
+            }
+            Assert.Equal("Disabled by administrator", (string)Run("GetSettingsInfo", "{}", 1)["Message"]);
+            Assert.Equal("Disabled by administrator", (string)Run("SetSettingsValue", "{\"key\":\"AlertWarrantyPerformance\",\"value\":\"1\"}", 1)["Message"]);
+            Assert.Contains("<AlertWarrantyPerformance>0</AlertWarrantyPerformance>", File.ReadAllText(Settings));
         }
 
         [Fact]

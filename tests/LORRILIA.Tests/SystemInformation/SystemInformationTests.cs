@@ -81,6 +81,8 @@ namespace LORRILIA.Tests.SystemInformation
             JArray devices = (JArray)Call("GetStorageDevicesInfo");
 
             Assert.Equal(new[] { "Samsung MZVLB512HAJQ", "WDC WD10SPZX-08Z10" }, devices.Select(d => (string)d["Caption"]));
+            // Serials of even and odd length show as WMI gives them.
+            Assert.Equal(new[] { "WDZ4RK9Q", "ZX9-1234567" }, devices.Select(d => (string)d["SerialNumber"]));
             JToken[] volumes = devices.SelectMany(d => d["LogicalDisks"]).ToArray();
             Assert.Equal(new[] { "SYSTEM", "C:", "D:", "E:" }, volumes.Select(v => (string)v["Caption"]));
             // At most 9.5 % free is critical, at most 15 % is not; a special partition (EFI) gets no alert.
@@ -178,6 +180,20 @@ namespace LORRILIA.Tests.SystemInformation
 
             Assert.Equal("05/10/2023 00:00:00", (string)registration["RegistrationDate"]);
             Assert.Null((object)registration["Alert"].SelectToken("Id"));
+            Assert.False((bool)registration["isMetroAppInstalled"]);
+
+            using (RegistryKey metro = Registry.ClassesRoot.CreateSubKey("evritra-metro-support"))
+            {
+                metro.SetValue("", "URL:evritra-metro-support");
+            }
+            try
+            {
+                Assert.True((bool)Call("GetProductRegistrationInfo")["isMetroAppInstalled"]);
+            }
+            finally
+            {
+                Registry.ClassesRoot.DeleteSubKeyTree("evritra-metro-support", false);
+            }
         }
 
         [Fact]
@@ -247,14 +263,21 @@ namespace LORRILIA.Tests.SystemInformation
         }
 
         [Fact]
-        public void MainAlertsAreWrittenToTheAlertsFile()
+        public void MainAlertsAreWrittenToTheAlertsFileAndShownUntilPutOff()
         {
             WriteSettings("<WarrantyWED>" + DateTime.Now.AddDays(20).ToString("MM/dd/yyyy") + " 00:00:00</WarrantyWED><WarrantyWEDLastServerAcessDate>" + DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss") + "</WarrantyWEDLastServerAcessDate><WarrantySDFDesc>1 year depot</WarrantySDFDesc>");
+            string alerts = Path.Combine(Util.ProgramDataLORRILIAPath, "alerts.xml");
 
             JToken warranty = ((JArray)Call("GetMainAlerts")).Single(a => (string)a["Id"] == "WarrantyPerformance");
 
             Assert.Equal("WarrantyBoxExpires,20", (string)warranty["Description"]);
-            Assert.Contains("<description>WarrantyBoxExpires,20</description>", File.ReadAllText(Path.Combine(Util.ProgramDataLORRILIAPath, "alerts.xml")));
+            Assert.Contains("<description>WarrantyBoxExpires,20</description>", File.ReadAllText(alerts));
+            // With nothing changed, the next starts (which read alerts.xml once) give it again; put off for five days
+            // (remindMeType 2), it is held back.
+            Assert.Contains("WarrantyPerformance", Start("GetMainAlerts").Select(a => (string)a["Id"]));
+            Assert.Contains("WarrantyPerformance", Start("GetMainAlerts").Select(a => (string)a["Id"]));
+            File.WriteAllText(alerts, File.ReadAllText(alerts).Replace("<remindMeType>-1</remindMeType>", "<remindMeType>2</remindMeType>"));
+            Assert.DoesNotContain("WarrantyPerformance", Start("GetMainAlerts").Select(a => (string)a["Id"]));
         }
 
         // The policy table is read once per process, so the start runs as a process of its own.
