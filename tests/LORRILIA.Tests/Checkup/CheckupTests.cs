@@ -16,8 +16,8 @@ using Xunit;
 namespace LORRILIA.Tests.Checkup
 {
     /// <summary>
-    /// The Checkup module's jobs through its ModuleInterface, on a WMI repository, SMBIOS data, debug.xml and
-    /// SuperIOCodes.xml of tests/LORRILIA.Tests/Checkup, in an install root of the test's own.
+    /// The Checkup module's jobs through its ModuleInterface, on a WMI repository, SMBIOS data and debug.xml of
+    /// tests/LORRILIA.Tests/Checkup and the shipped SuperIOCodes.xml, in an install root of the test's own.
     /// </summary>
     public class CheckupTests : IDisposable
     {
@@ -35,7 +35,7 @@ namespace LORRILIA.Tests.Checkup
         {
             Directory.CreateDirectory(Path.Combine(root, "App"));
             File.Copy(Path.Combine(repository, "build/App/fp_smbios.exe"), Path.Combine(root, "App/fp_smbios.exe"), true);
-            File.Copy(Path.Combine(data, "SuperIOCodes.xml"), Path.Combine(root, "App/SuperIOCodes.xml"), true);
+            File.Copy(Path.Combine(repository, "build/App/SuperIOCodes.xml"), Path.Combine(root, "App/SuperIOCodes.xml"), true);
             File.Copy(Path.Combine(data, "debug.xml"), Path.Combine(root, "debug.xml"), true);
             using (RegistryKey appPaths = TestEnvironment.LocalMachineKey(APP_PATHS))
             {

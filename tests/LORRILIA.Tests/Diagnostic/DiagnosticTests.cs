@@ -73,8 +73,7 @@ namespace LORRILIA.Tests.Diagnostic
         [Fact]
         public void SystemMonitorShowsTheSuperIOEventsUntilTheyAreMarkedRead()
         {
-            File.Copy(Path.Combine(Data, "SuperIOCodes.xml"), Path.Combine(install.Root, "App", "SuperIOCodes.xml"));
-            Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", Path.Combine(Data, "sio-events.txt"));
+            Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", Path.Combine(Install.RepositoryRoot, "stubs", "ThinkStationSIOMonitor", "sio-events.txt"));
 
             JToken info = Start("GetSystemMonitorInfo");
             Assert.Equal(new[] { "0C01", "A1B2" }, info["Messages"].Select(m => (string)m["Code"]));

@@ -6,7 +6,7 @@ namespace LORRILIA.Tests.Start
     public class StartTests
     {
         [Fact]
-        public void StartRefusesToRunWhenAListedFileIsMissing()
+        public void StartRefusesToRunWhenAListedFileOrFolderIsMissing()
         {
             Install install = new Install();
             string output, error;
@@ -19,6 +19,11 @@ namespace LORRILIA.Tests.Start
             Assert.Equal(3, install.Run("LargeEnterprise GetLargeEnterprise {}", out output, out error));
             Assert.Equal("", output);
             Assert.Equal("The installation of LORRILIA could not be verified.", error.Trim());
+
+            // The install root's folders are listed too: the status words (resources/).
+            install = new Install();
+            Directory.Delete(Path.Combine(install.Root, "resources"), true);
+            Assert.Equal(3, install.Run("LargeEnterprise GetLargeEnterprise {}", out output, out error));
         }
     }
 }

@@ -38,7 +38,6 @@ namespace LORRILIA.Tests.Support
         {
             webServices = install.StartWebServices(Path.Combine(Stubs, "WebServices", "webservices-data.xml"));
 
-            File.Copy(Path.Combine(Install.RepositoryRoot, "tests", "LORRILIA.Tests", "Support", "SuperIOCodes.xml"), Path.Combine(install.Root, "App", "SuperIOCodes.xml"));
             string repository = Path.Combine(install.Root, "wmi-repository.json");
             File.WriteAllText(repository, REPOSITORY);
             Environment.SetEnvironmentVariable("LORRILIA_WMI_REPOSITORY", repository);
@@ -92,7 +91,7 @@ namespace LORRILIA.Tests.Support
         {
             JToken info = Run("GetSystemMonitorInfo", "{}");
             Assert.Equal(new[] { "0C01", "A1B2" }, info["Messages"].Select(message => (string)message["Code"]));
-            Assert.Equal("CPU fan failure", (string)info["Messages"][1]["Description"]);
+            Assert.Equal("sio_fan_failure", (string)info["Messages"][1]["Description"]);
             Assert.Equal("Critical", (string)info["Alert"]["Type"]);
 
             Run("MarkEventAsRead", "{}");

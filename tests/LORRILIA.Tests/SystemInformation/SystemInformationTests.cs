@@ -14,7 +14,7 @@ namespace LORRILIA.Tests.SystemInformation
 {
     /// <summary>
     /// The SystemInformation module's jobs through its ModuleInterface, over a copy of the install (build/) that the
-    /// registry names as LORRILIA's location, the WMI repository, SMBIOS data and SIO codes of this folder.
+    /// registry names as LORRILIA's location, the WMI repository, SMBIOS data of this folder and the shipped SIO codes.
     /// </summary>
     public class SystemInformationTests : IDisposable
     {
@@ -28,11 +28,6 @@ namespace LORRILIA.Tests.SystemInformation
         // This test's own folder: the files it keeps aside, its event log store, data collector sets and tasks.
         private readonly string root = Path.Combine(TestEnvironment.Root, "sysinfo-" + Guid.NewGuid().ToString("N"));
         private Process webServices;
-
-        static SystemInformationTests()
-        {
-            File.Copy(Path.Combine(Data, "SuperIOCodes.xml"), Path.Combine(install.Root, "App", "SuperIOCodes.xml"));
-        }
 
         // The files the module shares with the machine (ProgramData) are kept aside and put back afterwards.
         public SystemInformationTests()
@@ -219,8 +214,7 @@ namespace LORRILIA.Tests.SystemInformation
         [Fact]
         public void SystemMonitorEventsAreReadThenMarkedAsRead()
         {
-            File.WriteAllText(Path.Combine(root, "sio.txt"), "A1B2 2024-01-15 10:30:00\n0C01 2024-02-03 08:05:59\n");
-            Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", Path.Combine(root, "sio.txt"));
+            Environment.SetEnvironmentVariable("LORRILIA_SIO_DATA", Path.Combine(Install.RepositoryRoot, "stubs", "ThinkStationSIOMonitor", "sio-events.txt"));
 
             JToken monitor = Start("GetSystemMonitorInfo");
             Assert.Equal(new[] { "sio_bios_updated", "sio_fan_failure" }, monitor["Messages"].Select(m => (string)m["Description"]));
