@@ -70,9 +70,8 @@ namespace LORRILIA.Modules.LargeEnterprise
             try
             {
                 // PolicyValidation is not woven in: the method checks the policy as the aspect would.
-                if (!ValidationHelper.UserHasAccess("CustomActions", "ShowCustomActions", new[] { PolicyState.Enabled, PolicyState.Undefined }))
+                if (!PolicyValidation.Allows("CustomActions", "ShowCustomActions", out outputJson))
                 {
-                    outputJson = new JObject { { "Message", PolicyValidation.MESSAGE_DISABLED } }.ToString();
                     return false;
                 }
 

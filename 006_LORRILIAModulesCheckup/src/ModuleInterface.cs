@@ -159,12 +159,7 @@ namespace LORRILIA.Modules.Checkup
 
         private static bool ExecuteIfAllowed(string category, string policy, string inputJson, out string outputJson, Func<JObject, object> method)
         {
-            if (!ValidationHelper.UserHasAccess(category, policy, new[] { PolicyState.Enabled, PolicyState.Undefined }))
-            {
-                outputJson = new JObject { { "Message", PolicyValidation.MESSAGE_DISABLED } }.ToString();
-                return false;
-            }
-            return Execute(inputJson, out outputJson, method);
+            return PolicyValidation.Allows(category, policy, out outputJson) && Execute(inputJson, out outputJson, method);
         }
 
         /// <summary>

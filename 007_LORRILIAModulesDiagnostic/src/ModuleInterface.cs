@@ -149,12 +149,7 @@ namespace LORRILIA.Modules.Diagnostic
 
         private static bool RunIfAllowed(string category, string policy, string inputJson, out string outputJson, Func<JObject, object> job)
         {
-            if (!ValidationHelper.UserHasAccess(category, policy, new[] { PolicyState.Enabled, PolicyState.Undefined }))
-            {
-                outputJson = new JObject { { "Message", PolicyValidation.MESSAGE_DISABLED } }.ToString();
-                return false;
-            }
-            return Run(inputJson, out outputJson, job);
+            return PolicyValidation.Allows(category, policy, out outputJson) && Run(inputJson, out outputJson, job);
         }
 
         private static bool Run(string inputJson, out string outputJson, Func<JObject, object> job)

@@ -131,9 +131,8 @@ namespace LORRILIA.Modules.Support
         {
             try
             {
-                if (category != null && !HasAccess(category, policy))
+                if (category != null && !PolicyValidation.Allows(category, policy, out outputJson))
                 {
-                    outputJson = new JObject { { "Message", PolicyValidation.MESSAGE_DISABLED } }.ToString();
                     return false;
                 }
                 outputJson = JsonHelper.ToJson(job(JObject.Parse(string.IsNullOrEmpty(inputJson) ? "{}" : inputJson)));

@@ -207,12 +207,7 @@ namespace LORRILIA.Modules.SystemInformation
         private static bool Run(string inputJson, out string outputJson, string category, string policy, Func<JObject, object> job)
         {
             // PolicyValidation is not woven in: the method checks the policy as the aspect would.
-            if (!ValidationHelper.UserHasAccess(category, policy, new[] { PolicyState.Enabled, PolicyState.Undefined }))
-            {
-                outputJson = new JObject { { "Message", PolicyValidation.MESSAGE_DISABLED } }.ToString();
-                return false;
-            }
-            return Run(inputJson, out outputJson, job);
+            return PolicyValidation.Allows(category, policy, out outputJson) && Run(inputJson, out outputJson, job);
         }
 
         private static bool Run(string inputJson, out string outputJson, Func<JObject, object> job)

@@ -21,6 +21,21 @@ namespace LORRILIA.Core.Validation
 
         public const string MESSAGE_DISABLED = "Disabled by administrator";
 
+        /// <summary>
+        /// Checks the policy as OnInvoke does, for a method the aspect is not woven into: without access, outputJson
+        /// holds the pre-defined message and the answer is false.
+        /// </summary>
+        public static bool Allows(string category, string policy, out string outputJson)
+        {
+            outputJson = null;
+            if (ValidationHelper.UserHasAccess(category, policy, new PolicyState[] { PolicyState.Enabled, PolicyState.Undefined }))
+            {
+                return true;
+            }
+            outputJson = new JObject { { "Message", MESSAGE_DISABLED } }.ToString();
+            return false;
+        }
+
         public override void OnInvoke(MethodInterceptionArgs args)
         {
             if ( ValidationHelper.UserHasAccess(this.Category, this.Policy, this.AllowedStates))
