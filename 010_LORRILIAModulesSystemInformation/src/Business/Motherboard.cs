@@ -70,9 +70,15 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
                 //Parser Date
                 //Defaul String Date Format yyyyMMdd000000.000000
-                time = DateTime.ParseExact(Core.Util.GetValue(mb["ReleaseDate"]).Substring(0, 8), "yyyyMMdd", new System.Globalization.CultureInfo("en-US"));
-
-                properties["ReleaseDate"] = time.ToString("MM-dd-yyyy");
+                string releaseDate = Core.Util.GetValue(mb["ReleaseDate"]);
+                if (releaseDate.Length >= 8 && DateTime.TryParseExact(releaseDate.Substring(0, 8), "yyyyMMdd", new System.Globalization.CultureInfo("en-US"), DateTimeStyles.None, out time))
+                {
+                    properties["ReleaseDate"] = time.ToString("MM-dd-yyyy");
+                }
+                else
+                {
+                    properties["ReleaseDate"] = Core.Util.GetValue(string.Empty);
+                }
 
                 properties["BIOSVersion"] = Core.Util.GetValue(mb["SMBIOSBIOSVersion"]); 
                 properties["ROMSize"] = Core.Util.GetValue(string.Empty);
