@@ -50,10 +50,13 @@ namespace LORRILIA.Modules.Snapshot.Mouse
 			{
 				foreach (ManagementObject driver in drivers)
 				{
-					var driverDate = System.DateTime.ParseExact(StringHelper.GetValue(driver["DriverDate"]).Substring(0, 8),
-						"yyyyMMdd", new System.Globalization.CultureInfo("en-US"));
+					var driverDateText = StringHelper.GetValue(driver["DriverDate"]);
+					System.DateTime driverDate;
 
-					properties["DriverVersion"] = StringHelper.GetValue(driver["DriverVersion"]) + " " + driverDate.ToString("MM-dd-yyyy");
+					properties["DriverVersion"] = StringHelper.GetValue(driver["DriverVersion"]);
+					if (driverDateText.Length >= 8 && System.DateTime.TryParseExact(driverDateText.Substring(0, 8),
+						"yyyyMMdd", new System.Globalization.CultureInfo("en-US"), System.Globalization.DateTimeStyles.None, out driverDate))
+						properties["DriverVersion"] += " " + driverDate.ToString("MM-dd-yyyy");
 					properties["Driver"] = StringHelper.GetValue(driver["InfName"]);
 					properties["DriverPath"] = StringHelper.GetValue(string.Empty);
 					break;

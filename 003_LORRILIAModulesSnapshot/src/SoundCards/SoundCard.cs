@@ -43,7 +43,12 @@ namespace LORRILIA.Modules.Snapshot.SoundCards
             {
                 foreach (ManagementObject item in instances)
                 {
-                    DateTime dtr = DateTime.ParseExact(Util.GetValue(item["DriverDate"]).Substring(0, 8), "yyyyMMdd", new CultureInfo("en-US"));
+                    string driverDate = Util.GetValue(item["DriverDate"]);
+                    DateTime dtr;
+                    if (driverDate.Length < 8 || !DateTime.TryParseExact(driverDate.Substring(0, 8), "yyyyMMdd", new CultureInfo("en-US"), DateTimeStyles.None, out dtr))
+                    {
+                        return Util.GetValue(item["DriverVersion"]);
+                    }
 
                     driverVersion = Util.GetValue(item["DriverVersion"]) + " " + dtr.ToString("MM-dd-yyyy");
                     return driverVersion;
