@@ -21,7 +21,8 @@ namespace LORRILIA.Core.Helper
                 }
                 lock (requestInfoLock)
                 {
-                    return requestInformation[Thread.CurrentThread];
+                    RequestInformation info;
+                    return requestInformation.TryGetValue(Thread.CurrentThread, out info) ? info : null;
                 }
             }
             set
