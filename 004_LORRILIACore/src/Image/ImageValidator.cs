@@ -59,7 +59,7 @@ namespace LORRILIA.Core.Image
             var xmlDoc = GetImageXml(filePath);
             if (xmlDoc != null && xmlDoc["svg"] != null)
             {
-                var xmlSvg = xmlDoc["svg"].InnerText;
+                var xmlSvg = xmlDoc["svg"].InnerXml;
                 if (!string.IsNullOrEmpty(xmlSvg))
                 {
                     isValidSvg = true;
