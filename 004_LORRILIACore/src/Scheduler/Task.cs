@@ -132,6 +132,10 @@ namespace LORRILIA.Core.Scheduler
                 case ScheduleFrequency.ONCE:
                     triggerType = TaskScheduler._TASK_TRIGGER_TYPE2.TASK_TRIGGER_TIME;
                     break;
+                case ScheduleFrequency.LAST_DAY:
+                    triggerType = TaskScheduler._TASK_TRIGGER_TYPE2.TASK_TRIGGER_MONTHLY;
+                    runOnLastDayOfMonth = true;
+                    break;
                 case ScheduleFrequency.DAILY:
                     triggerType = TaskScheduler._TASK_TRIGGER_TYPE2.TASK_TRIGGER_DAILY;
                     break;
@@ -553,10 +557,13 @@ namespace LORRILIA.Core.Scheduler
 
                 doc["config"][NextRunTime].InnerText = Convert.ToDateTime(Util.GetValue(dictionary["NextRunTime"]), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
                 doc["config"][Enabled].InnerText = "1";
-                doc["config"][FrequencyIndex].InnerText = GetFrequencyIndex(frequency, Type);
-                doc["config"][TimeIndex].InnerText = Date.Hour.ToString();
-                doc["config"][DayOfWeekIndex].InnerText = Convert.ToInt32(Date.DayOfWeek).ToString();
-                doc["config"][DayIndex].InnerText = (Date.Day - 1).ToString();
+                if (Type == ScheduleType.HARDWARESCAN)
+                {
+                    doc["config"][FrequencyIndex].InnerText = GetFrequencyIndex(frequency, Type);
+                    doc["config"][TimeIndex].InnerText = Date.Hour.ToString();
+                    doc["config"][DayOfWeekIndex].InnerText = Convert.ToInt32(Date.DayOfWeek).ToString();
+                    doc["config"][DayIndex].InnerText = (Date.Day - 1).ToString();
+                }
 
                 doc.Save(Path.Combine(Util.ProgramDataLORRILIAPath, "settings.xml"));
 
@@ -628,9 +635,9 @@ namespace LORRILIA.Core.Scheduler
                     currentDate = new DateTime(next.Year, next.Month, dayValue, next.Hour, next.Minute, next.Second);
                     break;
                 case (int)ScheduleFrequency.LAST_DAY:
-                    var currentMonth = new DateTime(currentDate.Year, currentDate.Month, 1);
+                    var currentMonth = new DateTime(currentDate.Year, currentDate.Month, 1, currentDate.Hour, currentDate.Minute, currentDate.Second);
                     var nextMonth = currentMonth.AddMonths(1);
-                    currentDate = nextMonth.AddDays(-1);
+                    currentDate = nextMonth.AddMonths(1).AddDays(-1);
                     break;
             }
 
