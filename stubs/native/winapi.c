@@ -17,6 +17,7 @@
  *     HKCU under $HOME/.mono/registry/CurrentUser.
  */
 #include <ctype.h>
+#include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -111,7 +112,7 @@ static const char *HiveFolder(unsigned long hive, char *buffer, size_t size)
     return buffer;
 }
 
-int RegOpenKeyEx(unsigned long hive, const char *subKey, unsigned int options, int sam, int *result)
+int RegOpenKeyEx(unsigned long hive, const char *subKey, unsigned int options, int sam, intptr_t *result)
 {
     char path[4096];
     size_t length;

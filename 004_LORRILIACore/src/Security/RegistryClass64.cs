@@ -48,15 +48,24 @@ namespace LORRILIA.Core.Security
                                             string lpSubKey,
                                             uint ulOptions,
                                             int samDesired,
-                                            out int phkResult);
+                                            out IntPtr phkResult);
 
         [DllImport("Advapi32.dll")]
         static extern uint RegCloseKey(
-            int hKey);
+            IntPtr hKey);
 
         [DllImport("advapi32.dll")]
         public static extern int RegQueryValueEx(
                                             int hKey,
+                                            string lpValueName,
+                                            int lpReserved,
+                                            ref uint lpType,
+                                            StringBuilder lpData,
+                                            ref uint lpcbData);
+
+        [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
+        static extern int RegQueryValueEx(
+                                            IntPtr hKey,
                                             string lpValueName,
                                             int lpReserved,
                                             ref uint lpType,
@@ -83,7 +92,7 @@ namespace LORRILIA.Core.Security
         // With a HIVE and a KEY, you can get the (default) value
         public static string GetRegKey64(UIntPtr inHive, string inKeyName, RegSAM in32or64key, string inPropertyName)
         {
-            int hkey = 0;
+            IntPtr hkey = IntPtr.Zero;
 
             try
             {
@@ -104,7 +113,7 @@ namespace LORRILIA.Core.Security
 
             finally
             {
-                if (hkey != 0)
+                if (hkey != IntPtr.Zero)
                 {
                     RegCloseKey(hkey);
                 }
