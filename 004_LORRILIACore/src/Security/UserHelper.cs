@@ -20,7 +20,7 @@ namespace LORRILIA.Core.Security
             }
 
             string[] domainAndName = userName.Split('\\');
-            string condition = string.Format("Domain = '{0}' AND Name = '{1}'", domainAndName[0], domainAndName[domainAndName.Length - 1]);
+            string condition = string.Format("Domain = '{0}' AND Name = '{1}'", domainAndName[0].Replace("'", "\\'"), domainAndName[domainAndName.Length - 1].Replace("'", "\\'"));
             List<Dictionary<string, object>> accounts = new WMI("Win32_UserAccount").Query(new[] { "SID" }, condition);
             return accounts.Count > 0 ? accounts[0]["SID"] as string : string.Empty;
         }
