@@ -14,7 +14,13 @@ namespace LORRILIA.Core.Security
 
         public static bool IsEvritraDomain(string url)
         {
-            return EVRITRA_DOMAINS.Any(domain => url.StartsWith(domain));
+            return Uri.TryCreate(url, UriKind.Absolute, out Uri uri)
+                && EVRITRA_DOMAINS.Any(domain =>
+                {
+                    Uri trusted = new Uri(domain);
+                    return uri.Scheme == trusted.Scheme
+                        && string.Equals(uri.Host, trusted.Host, StringComparison.OrdinalIgnoreCase);
+                });
         }
 
         public static bool ValidateCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
