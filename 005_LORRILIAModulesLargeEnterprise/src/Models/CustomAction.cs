@@ -98,7 +98,7 @@ namespace LORRILIA.Modules.LargeEnterprise.Models
         [JsonConstructor]
         public CustomAction(string label, string icon, string command, string type)
         {
-            Id = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+            Id = Guid.NewGuid().ToString("N");
             Label = label.Trim();
             Icon = icon;
             _command = command.Trim();
