@@ -211,7 +211,7 @@ namespace LORRILIA.Modules.Checkup.Business.DataAccess
             String strAccessConnection = "";
             using (RegistryKey registry = RegistryClass.GetRegistry(this.KeyWindowsRegistry))
             {
-                if (registry != null)
+                if (registry != null && registry.GetValue("Path") != null)
                 {
                     String valueRegistry = registry.GetValue("Path").ToString();
                     strAccessConnection = Path.Combine(valueRegistry, "Access Connections.exe");
