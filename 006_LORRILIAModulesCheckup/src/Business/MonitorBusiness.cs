@@ -38,41 +38,47 @@ namespace LORRILIA.Modules.Checkup.Business
 
             T info = default(T);
 
-            Logger.getInstance().info("Requesting lock of " + GetType().Name);
-
-            lock (GetMyLock())
+            try
             {
-                Logger.getInstance().info("Acquired lock of " + GetType().Name);
+                Logger.getInstance().info("Requesting lock of " + GetType().Name);
 
-                if (resetCache)
+                lock (GetMyLock())
                 {
-                    ResetCache();
-                }
-                else
-                {
-                    info = CacheManager.Current.GetAs<T>(cacheKey);
-                }
+                    Logger.getInstance().info("Acquired lock of " + GetType().Name);
 
-                if (info == null)
-                {
-                    Logger.getInstance().info("No cache information for " + GetType().Name + " trying to get from json file for debugging");
-
-                    info = TryGetFromJsonFile();
+                    if (resetCache)
+                    {
+                        ResetCache();
+                    }
+                    else
+                    {
+                        info = CacheManager.Current.GetAs<T>(cacheKey);
+                    }
 
                     if (info == null)
                     {
-                        Logger.getInstance().info("No json file for " + GetType().Name + " calling GetInfo");
+                        Logger.getInstance().info("No cache information for " + GetType().Name + " trying to get from json file for debugging");
 
-                        info = GetInfo();
+                        info = TryGetFromJsonFile();
+
+                        if (info == null)
+                        {
+                            Logger.getInstance().info("No json file for " + GetType().Name + " calling GetInfo");
+
+                            info = GetInfo();
+                        }
+
+                        CacheManager.Current[cacheKey] = info;
                     }
 
-                    CacheManager.Current[cacheKey] = info;
+                    Logger.getInstance().info("Unlocking " + GetType().Name);
                 }
-
-                Logger.getInstance().info("Unlocking " + GetType().Name);
+            }
+            finally
+            {
+                CacheManager.Current.IsResetingCache = wasResetingCache;
             }
 
-            CacheManager.Current.IsResetingCache = wasResetingCache;
             return info;
         }
 
