@@ -199,6 +199,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                 }
 
                 largeEnterprise.customFlags = customFlags;
+                largeEnterprise.policies = policies;
             }
         }
 
