@@ -124,6 +124,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
         public LargeEnterpriseBusiness(ILargeEnterpriseData data)
             :base(data)
         {
+            this.data = data;
         }
         #endregion
 
@@ -248,6 +249,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                 }
                 
                 largeEnterprise.customFlags = customFlags;
+                largeEnterprise.policies = policies;
             }
         }
 
