@@ -16,7 +16,11 @@ namespace LORRILIA.Modules.Diagnostic.Business
 				ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT CommandLine FROM  Win32_Process WHERE Caption = \"" + escapedName + "\"");
 				foreach (ManagementObject managementObject in managementObjectSearcher.Get())
 				{
-					list.Add(managementObject["CommandLine"].ToString());
+					object commandLine = managementObject["CommandLine"];
+					if (commandLine != null)
+					{
+						list.Add(commandLine.ToString());
+					}
 				}
 			}
 			catch (Exception handle)

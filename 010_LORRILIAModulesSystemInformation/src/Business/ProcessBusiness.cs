@@ -17,7 +17,10 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT CommandLine FROM  Win32_Process WHERE Caption = \"" + escapedName + "\"");
                 foreach (ManagementObject obj in searcher.Get())
                 {
-                    commandLine.Add(obj["CommandLine"].ToString());
+                    if (obj["CommandLine"] != null)
+                    {
+                        commandLine.Add(obj["CommandLine"].ToString());
+                    }
                 }
             }
             catch (Exception e)
