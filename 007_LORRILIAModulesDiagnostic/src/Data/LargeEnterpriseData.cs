@@ -258,7 +258,7 @@ namespace LORRILIA.Modules.Diagnostic.Data
                         customMenu.LogoPath = "";
                     }
 
-                    foreach (XmlElement xmlMenu in customXml["menu"])
+                    foreach (XmlElement xmlMenu in customXml["menu"].SelectNodes("*"))
                     {
                         CustomMenuTabInfo tab = new CustomMenuTabInfo();
                         tab.Id = this.GetAttributeValue(xmlMenu, "id");
@@ -268,7 +268,7 @@ namespace LORRILIA.Modules.Diagnostic.Data
                         tab.MenuItems = new List<CustomMenuItemInfo>();
 
                         customMenu.Tabs.Add(tab);
-                        foreach (XmlElement xmlMenuItem in xmlMenu)
+                        foreach (XmlElement xmlMenuItem in xmlMenu.SelectNodes("*"))
                         {
                             CustomMenuItemInfo customMenuItem = new CustomMenuItemInfo();
                             customMenuItem.Id = this.GetAttributeValue(xmlMenuItem, "id");
