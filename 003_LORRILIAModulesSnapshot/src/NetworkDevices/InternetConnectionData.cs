@@ -41,7 +41,7 @@ namespace LORRILIA.Modules.Snapshot.NetworkDevices
                     item.Speed = Util.GetValue(o["Speed"]);
                     item.DeviceId = Util.GetValue(o["DeviceID"]);
 
-                    isConected = IsConnectedToInternet();
+                    isConected = Convert.ToInt32(o["NetConnectionStatus"]) == (int)Loader.NetConnectionStatus.Connected && IsConnectedToInternet();
 
                     if (isConected)
                     {

@@ -58,7 +58,7 @@ namespace LORRILIA.Modules.Diagnostic.Data
                     ic.Status = ((NetConnectionStatus)Convert.ToInt32(adapter["NetConnectionStatus"])).ToString();
                     ic.Speed = LORRILIA.Core.Util.GetValue(adapter["Speed"]);
                     ic.DeviceId = LORRILIA.Core.Util.GetValue(adapter["DeviceID"]);
-                    isConnectedToInternet = this.IsConnectedToInternet();
+                    isConnectedToInternet = Convert.ToInt32(adapter["NetConnectionStatus"]) == (int)NetConnectionStatus.Connected && this.IsConnectedToInternet();
                     if (isConnectedToInternet)
                     {
                         ic.ShowPanel = true;

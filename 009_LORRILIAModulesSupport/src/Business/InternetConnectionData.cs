@@ -59,7 +59,7 @@ namespace LORRILIA.Modules.Support.Business
                     item.Speed = Util.GetValue(o["Speed"]);
                     item.DeviceId = Util.GetValue(o["DeviceID"]);
 
-                    isConected = IsConnectedToInternet();
+                    isConected = Convert.ToInt32(o["NetConnectionStatus"]) == (int)NetConnectionStatus.Connected && IsConnectedToInternet();
 
                     if (isConected)
                     {

@@ -59,7 +59,7 @@ namespace LORRILIA.Modules.Checkup.Business.DataAccess
                     internetConnection.Speed = Util.GetValue(networkAdapter["Speed"]);
                     internetConnection.DeviceId = Util.GetValue(networkAdapter["DeviceID"]);
 
-                    Boolean isConnectedToInternet = this.IsConnectedToInternet();
+                    Boolean isConnectedToInternet = Convert.ToInt32(networkAdapter["NetConnectionStatus"]) == (int)NetConnectionStatus.Connected && this.IsConnectedToInternet();
                     if (isConnectedToInternet)
                         internetConnection.ShowPanel = true;
 

@@ -64,7 +64,7 @@ namespace LORRILIA.Modules.Security.Business.DataAccess
                     item.Speed = Core.Util.GetValue(objNetworkAdapter["Speed"]);
                     item.DeviceId = Core.Util.GetValue(objNetworkAdapter["DeviceID"]);
 
-                    isInternetAvailable = this.IsConnectedToInternet();
+                    isInternetAvailable = Convert.ToInt32(objNetworkAdapter["NetConnectionStatus"]) == (int)NetConnectionStatus.Connected && this.IsConnectedToInternet();
                     if (isInternetAvailable)
                     {
                         item.ShowPanel = true;
