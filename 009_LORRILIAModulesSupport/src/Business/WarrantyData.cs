@@ -49,7 +49,7 @@ namespace LORRILIA.Modules.Support.Business
             settingsXML.XmlResolver = null;
             settingsXML.Load(settingsFilePath);
             settingsXML["config"]["WarrantyWED"].InnerText = Convert.ToDateTime(warranty.wed, new CultureInfo("en-US")).ToString("MM/dd/yyyy HH:mm", new CultureInfo("en-US"));
-            settingsXML["config"]["WarrantysdfDesc"].InnerText = warranty.type;
+            settingsXML["config"]["WarrantySDFDesc"].InnerText = warranty.type;
             settingsXML["config"]["WarrantyWEDLastServerAcessDate"].InnerText = DateTime.Now.ToString("MM/dd/yyyy HH:mm", new CultureInfo("en-US"));
             settingsXML.Save(settingsFilePath);
         }
