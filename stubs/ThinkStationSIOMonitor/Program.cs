@@ -1,4 +1,4 @@
-// Stand-in for the maker's ThinkStationSIOMonitor.exe, which, started with "-sync" (or " –sync"), copies the events
+// Stand-in for the maker's ThinkStationSIOMonitor.exe, which, started with "-sync", copies the events
 // of the ThinkStation Super-I/O chip into the event log "Evritra-ThinkStation SIO", where SystemMonitorData reads them.
 // The chip's events come from the file named by the environment variable LORRILIA_SIO_DATA, one event a line:
 // "<4-character code> <date and time>", e.g. "A1B2 2024-01-15 10:30:00". Each event is written, once, through
@@ -22,7 +22,7 @@ namespace ThinkStationSIOMonitor
         private static int Main(string[] args)
         {
             string dataFile = Environment.GetEnvironmentVariable("LORRILIA_SIO_DATA");
-            if (!args.Any(a => a.Trim().TrimStart('-', '–').Equals("sync", StringComparison.OrdinalIgnoreCase)) || string.IsNullOrEmpty(dataFile))
+            if (!args.Any(a => a.Trim().TrimStart('-').Equals("sync", StringComparison.OrdinalIgnoreCase)) || string.IsNullOrEmpty(dataFile))
             {
                 Console.Error.WriteLine("Usage: LORRILIA_SIO_DATA=<events file> ThinkStationSIOMonitor.exe -sync");
                 return 2;

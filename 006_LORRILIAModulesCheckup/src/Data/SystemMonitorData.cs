@@ -174,7 +174,7 @@ namespace LORRILIA.Modules.Checkup.Data
             string ssioExePath = Path.Combine(Util.LORRILIAAppPath, "ThinkStationSIOMonitor.exe");
             if (File.Exists(ssioExePath))
             {
-                Util.RunApplicationAndWaitForExit(ssioExePath, " –sync", true);
+                Util.RunApplicationAndWaitForExit(ssioExePath, " -sync", true);
             }
         }
 

@@ -167,7 +167,7 @@ namespace LORRILIA.Modules.SystemInformation.Data
             string monitorPath = System.IO.Path.Combine(Util.LORRILIAAppPath, "ThinkStationSIOMonitor.exe");
             if (File.Exists(monitorPath))
             {
-                Util.RunApplicationAndWaitForExit(monitorPath, " –sync", true);
+                Util.RunApplicationAndWaitForExit(monitorPath, " -sync", true);
             }
         }
 
