@@ -551,13 +551,14 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     if (caminhoAplicacao == string.Empty)
                     {
                         int pos = ultimaLigacao.IndexOf("RescueRecovery: Running:");
-                        caminhoAplicacao = ultimaLigacao.Substring(pos + 25, posTrigger - (pos + 25));
+                        if (pos >= 0 && posTrigger >= pos + 25)
+                            caminhoAplicacao = ultimaLigacao.Substring(pos + 25, posTrigger - (pos + 25));
                     }
 
                     // Verifica se algum claculo deu errado
-                    DirectoryInfo testProgram = new DirectoryInfo(caminhoAplicacao);
+                    DirectoryInfo testProgram = caminhoAplicacao.Length > 0 ? new DirectoryInfo(caminhoAplicacao) : null;
 
-                    if (!testProgram.Exists)
+                    if (testProgram == null || !testProgram.Exists)
                     {
                         returnDictionary = new Dictionary<string, string>();
                         returnDictionary.Add("rnrInstalled", "false");
