@@ -60,7 +60,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 // get backup date from task scheduler
                 KeyValuePair<string, string> keyValuePair = dicTask.ElementAtOrDefault(2);
                 DateTime date2 = keyValuePair.Value == null ? DateTime.MinValue : DateTime.ParseExact(keyValuePair.Value, "MM/dd/yyyy HH:mm:ss", ci);
-                DateTime firstBackup = DateTime.ParseExact(firstBackupDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+                DateTime firstBackup = DateTime.ParseExact(firstBackupDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
                 if ((date2 > firstBackup) && (FileHistoryEnabled || !isWin8)) //get the last backup attempt
                 {
