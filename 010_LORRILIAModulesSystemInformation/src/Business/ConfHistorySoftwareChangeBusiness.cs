@@ -165,6 +165,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                         ComparePropertiesChanged(oldSoftwareChange, newSoftwareChange, log);
 
                         log.Command = "Update";
+                        log.Date = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));
                     }
                     else if (lstCurrentSoftwareChange.FirstOrDefault(c => StringHelper.Equals(c.Name, item.Name)) != null)      //atual
                     {
