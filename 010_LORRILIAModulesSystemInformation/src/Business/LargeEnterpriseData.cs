@@ -167,7 +167,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     {
                         customMenuInfo.LogoPath = "";
                     }
-                    foreach (XmlElement tabNode in configurations["menu"])
+                    foreach (XmlElement tabNode in configurations["menu"].SelectNodes("*"))
                     {
                         CustomMenuTabInfo customMenuTabInfo = new CustomMenuTabInfo();
                         customMenuTabInfo.Id = GetAttributeValue(tabNode, "id");
@@ -177,7 +177,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                         customMenuTabInfo.MenuItems = new List<CustomMenuItemInfo>();
                         customMenuInfo.Tabs.Add(customMenuTabInfo);
 
-                        foreach (XmlElement menuItemNode in tabNode)
+                        foreach (XmlElement menuItemNode in tabNode.SelectNodes("*"))
                         {
                             CustomMenuItemInfo customMenuItemInfo = new CustomMenuItemInfo();
                             customMenuItemInfo.Id = GetAttributeValue(menuItemNode, "id");
