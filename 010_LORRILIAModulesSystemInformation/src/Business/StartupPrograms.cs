@@ -219,7 +219,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                                 var wshShell = new WSH.WshShell();
                                 var wshShellItem = (WSH.IWshShortcut)wshShell.CreateShortcut(file);
                                 var name = Path.GetFileNameWithoutExtension(file);
-                                dict.Add("Name", name);
+                                dict.Add("Name", Path.GetFileName(file));
                                 dict.Add("Command", wshShellItem.TargetPath);
                                 dict.Add("Caption", name);
                                 dict.Add("Description", name);
