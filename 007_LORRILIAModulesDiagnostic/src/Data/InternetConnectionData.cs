@@ -210,8 +210,11 @@ namespace LORRILIA.Modules.Diagnostic.Data
                 if (regKey != null)
                 {
                     // Path
-                    var path = regKey.GetValue("Path").ToString();
-                    result = Path.Combine(path, "Access Connections.exe");
+                    var path = regKey.GetValue("Path");
+                    if (path != null)
+                    {
+                        result = Path.Combine(path.ToString(), "Access Connections.exe");
+                    }
                 }
             }
 
