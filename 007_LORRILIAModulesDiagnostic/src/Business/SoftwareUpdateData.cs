@@ -123,7 +123,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
             {
                 if (key != null && key.GetValue("LastSuccessTime") != null)
                 {
-                    lastDateReg = Util.ConvertToDateDefaultCulture(key.GetValue("LastSuccessTime").ToString()).Value;
+                    lastDateReg = Util.ConvertToDateDefaultCulture(key.GetValue("LastSuccessTime").ToString()) ?? DateTime.MinValue;
                 }
             }
             return lastDateReg;

@@ -120,7 +120,11 @@ namespace LORRILIA.Modules.SystemInformation.Data
 
                 if (key != null)
                 {
-                    lastUpdate = Util.ConvertToDateDefaultCulture(key.GetValue("LastSuccessTime").ToString()).Value;
+                    object lastSuccessTime = key.GetValue("LastSuccessTime");
+                    if (lastSuccessTime != null)
+                    {
+                        lastUpdate = Util.ConvertToDateDefaultCulture(lastSuccessTime.ToString()) ?? DateTime.MinValue;
+                    }
                 }
             }
             return lastUpdate;
