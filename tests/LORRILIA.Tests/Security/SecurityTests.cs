@@ -60,6 +60,7 @@ namespace LORRILIA.Tests.Security
             Assert.Equal("WIRELESS", (string)connections[1]["NetworkType"]);
             Assert.True((bool)connections[1]["HardwareRadioState"]);
             Assert.False((bool)connections[1]["SoftwareRadioState"]);
+            Assert.Equal("False", (string)connections[1]["IsConnectedToInternet"]);   // media disconnected
             Assert.Equal((string)connections[0]["IsConnectedToInternet"], (string)JArray.Parse(connectedJson)[0]["IsConnectedToInternet"]);
             TestEnvironment.DeleteLocalMachineKey(ACCESS_CONNECTIONS_KEY);
         }

@@ -10,7 +10,7 @@ using Xunit;
 namespace LORRILIA.Tests.Snapshot
 {
     /// <summary>
-    /// The Snapshot module through its ModuleInterface, on a WMI repository of two keyboards and the logged-on user
+    /// The Snapshot module through its ModuleInterface, on a WMI repository of two keyboards, a virtual machine's board and sound card and the logged-on user
     /// (Snapshot/wmi-repository.json) and the test run's registry. Each test gives the user an app-data folder of its own.
     /// </summary>
     public class SnapshotTests
@@ -99,6 +99,17 @@ namespace LORRILIA.Tests.Snapshot
                 TestEnvironment.DeleteLocalMachineKey(UNINSTALL + "{7C1F}");
                 TestEnvironment.DeleteLocalMachineKey(UNINSTALL + "VLC");
             }
+        }
+
+        // A virtual machine's BIOS gives no release date, and its sound driver no date: both are still listed.
+        [Fact]
+        public void AMotherboardAndASoundCardWithoutDatesAreListed()
+        {
+            Run("UpdateBaselineUser");
+            JToken board = Assert.Single(Run("LoadMotherboardInfo")["Motherboard"]);
+            Assert.Equal("", (string)Property(board, "Snapshot_Motherboard_BIOSReleaseDate")["CurrentValue"]);
+            JToken sound = Assert.Single(Run("LoadSoundCardsInfo")["SoundCards"]);
+            Assert.Equal("6.0.1.8", (string)Property(sound, "Snapshot_Soundcard_DriverVersion")["CurrentValue"]);
         }
 
         // The policies are read once per process (ValidationHelper), so the start runs as a process of its own.

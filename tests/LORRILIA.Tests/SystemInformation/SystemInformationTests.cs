@@ -137,9 +137,15 @@ namespace LORRILIA.Tests.SystemInformation
                 // The newest backup (OneKey's) is 40 days old.
                 Assert.Equal("BackupNoCritical30", (string)backup["Alert"]["Description"]);
                 Assert.Equal("false", (string)Call("RunOKR")["Result"]);
+
+                // Outside UTC the last Windows backup shows at the machine's local time.
+                Environment.SetEnvironmentVariable("TZ", "America/New_York");
+                DateTime newYork = TimeZoneInfo.ConvertTimeFromUtc(DateTime.FromFileTimeUtc(lastSuccess), TimeZoneInfo.FindSystemTimeZoneById("America/New_York"));
+                Assert.Equal(newYork.ToString("MM/dd/yyyy HH:mm:ss"), (string)Start("GetBackupInfo")["winLastBackup"]);
             }
             finally
             {
+                Environment.SetEnvironmentVariable("TZ", null);
                 Environment.CurrentDirectory = currentDirectory;
             }
         }
