@@ -7,7 +7,7 @@ using Microsoft.Win32;
 
 namespace LORRILIA.Modules.Snapshot.InstalledPrograms
 {
-    // From 006_LORRILIAModulesCheckup/src/Business/ConfHistorySoftwareChangeBusiness.cs: its reader of the installed
+    // From LORRILIA.Modules.Checkup/src/Business/ConfHistorySoftwareChangeBusiness.cs: its reader of the installed
     // programs (GetCurrentSoftwareFromRegistry and the methods it calls), without the software-change history.
     internal class ConfHistorySoftwareChangeBusiness
     {

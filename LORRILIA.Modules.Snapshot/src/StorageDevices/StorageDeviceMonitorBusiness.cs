@@ -9,7 +9,7 @@ using DiskPartitionInterface;
 
 namespace LORRILIA.Modules.Snapshot.StorageDevices
 {
-    // From 010_LORRILIAModulesSystemInformation/src/Business/StorageDeviceMonitorBusiness.cs: its reading of the disks
+    // From LORRILIA.Modules.SystemInformation/src/Business/StorageDeviceMonitorBusiness.cs: its reading of the disks
     // (GetInfo and the methods it calls), without the monitor base class, the free-space alerts and the return codes.
     class StorageDeviceMonitorBusiness
     {
