@@ -8,7 +8,7 @@ namespace LORRILIA.Modules.Snapshot
 {
     /// <summary>
     /// The snapshot's baselines: baseline.json files of SnapshotInfo (older form: SnapshotMonitorBusiness and SnapshotData
-    /// of 006/010). The user's baseline lies under the current user's LORRILIA app-data folder; the administrator's,
+    /// of Checkup and SystemInformation). The user's baseline lies under the current user's LORRILIA app-data folder; the administrator's,
     /// for the whole machine, under ProgramData's LORRILIA folder. A baseline is made by reading every category.
     /// The screen compares against the user's baseline; a user without one starts from the administrator's, when
     /// there is one (as the older form took over the baseline of its former ProgramData location).

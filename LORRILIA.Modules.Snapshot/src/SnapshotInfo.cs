@@ -5,7 +5,7 @@ using LORRILIA.Modules.Snapshot.OperatingSystem;
 namespace LORRILIA.Modules.Snapshot
 {
     /// <summary>
-    /// The machine's inventory, one list per category, as the baseline file keeps it (older form: SnapshotInfo of 006/010).
+    /// The machine's inventory, one list per category, as the baseline file keeps it (older form: SnapshotInfo of Checkup and SystemInformation).
     /// </summary>
     internal class SnapshotInfo
     {

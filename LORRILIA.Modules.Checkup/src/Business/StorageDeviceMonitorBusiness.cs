@@ -512,7 +512,7 @@ namespace LORRILIA.Modules.Checkup.Business
 
         private string GetSpecialPartitionDescFromMBR(Partition partition)
         {
-            // 001's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
+            // DiskPartitionInterface's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
             switch (partition.MBRPartitionType)
             {
                 case MBRPartitionType.HibernatePartition:

@@ -4,8 +4,8 @@ using LORRILIA.Modules.Diagnostic.Data;
 namespace LORRILIA.Modules.Diagnostic.Business
 {
     /// <summary>
-    /// The productRegistrationScreen is served by module 009's ProductRegistrationBusiness; the status list here only
-    /// asks whether that screen is valid, which 009 decides as below.
+    /// The productRegistrationScreen is served by module Support's ProductRegistrationBusiness; the status list here only
+    /// asks whether that screen is valid, which Support decides as below.
     /// </summary>
     internal class ProductRegistrationBusiness
     {

@@ -517,7 +517,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
         private String GetSpecialPartitionDescFromMBR(DiskPartitionInterface.Partition partition)
         {
-            // 001's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
+            // DiskPartitionInterface's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
             switch (partition.MBRPartitionType)
             {
                 case MBRPartitionType.HibernatePartition:

@@ -1,8 +1,7 @@
-// The program's client of the maker's warranty web service (in place of the generated web-service proxy, which the
-// first commit lacks). It asks the URL that lorriliaUrls.xml holds under "WarrantyServiceURL":
-// GET <url>?product=<product>&serial=<serial>, answered with an <IBaseInfo> XML document whose elements are the
-// members of IBaseInfo (dates as xsd:date/xsd:dateTime, absent when unknown); ErrorMsg is set when the service
-// knows no warranty for the serial number. Here the local stand-in stubs/WebServices answers it.
+// The program's client of the maker's warranty web service. It asks the URL that lorriliaUrls.xml holds under
+// "WarrantyServiceURL": GET <url>?product=<product>&serial=<serial>, answered with an <IBaseInfo> XML document whose
+// elements are the members of IBaseInfo (dates as xsd:date/xsd:dateTime, absent when unknown); ErrorMsg is set when
+// the service knows no warranty for the serial number. Here the local stand-in stubs/WebServices answers it.
 using System;
 using System.IO;
 using System.Net;

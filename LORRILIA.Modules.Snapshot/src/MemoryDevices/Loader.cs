@@ -12,7 +12,7 @@ namespace LORRILIA.Modules.Snapshot.MemoryDevices
     {
         public void LoadInformation(SnapshotMemoryInfo memory, bool isBaseValue = false)
         {
-            // The memory modules as MemoryMonitorBusiness (006/007/010) takes them from SMBIOS: no ROM or FLASH, only filled slots.
+            // The memory modules as MemoryMonitorBusiness (Checkup, Diagnostic, SystemInformation) takes them from SMBIOS: no ROM or FLASH, only filled slots.
             List<FPSMBiosMemoryDevice> modules = new SmbiosInfo().Load().MemoryDevices
                 .Where(m => (m.MemoryType == null || !Regex.IsMatch(m.MemoryType, "ROM|FLASH")) && m.Size > 0).ToList();
             memory.DeviceTypeName = "SystemInfoMemory";

@@ -5,7 +5,7 @@ using LORRILIA.Core.Windows;
 namespace LORRILIA.Modules.Snapshot.Motherboards
 {
     /// <summary>
-    /// The product name for Motherboard, written from its one call (the older InitialValuesMonitorBusiness of 006/007/009
+    /// The product name for Motherboard, written from its one call (the older InitialValuesMonitorBusiness of Checkup, Diagnostic, Support
     /// drags in their whole monitor layer): as its GetProduct finds it when debug.xml names no product, through
     /// InitialValuesData.GetProductInfo, WMI's Win32_ComputerSystemProduct.Name.
     /// </summary>

@@ -340,7 +340,7 @@ namespace LORRILIA.Modules.Snapshot.StorageDevices
                 case GPTPartitionType.IntelFastFlash:
                     return "Hibernation_Partition";
                 case GPTPartitionType.MicrosoftReserved:
-                    // Could be ExpressCache_partition on Intel Smart Response Technology #734399
+                    // Could be ExpressCache_partition on Intel Smart Response Technology
                     if (partition.PartitionLength >= 200 * 1024 * 1024)
                     {
                         return "ExpressCache_partition";
@@ -362,7 +362,7 @@ namespace LORRILIA.Modules.Snapshot.StorageDevices
 
         private string GetSpecialPartitionDescFromMBR(Partition partition)
         {
-            // 001's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
+            // DiskPartitionInterface's MBRPartitionType names no Evritra factory recovery, Rescue and Recovery or ExpressCache type
             switch (partition.MBRPartitionType)
             {
                 case MBRPartitionType.HibernatePartition:

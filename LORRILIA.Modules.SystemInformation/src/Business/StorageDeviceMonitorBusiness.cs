@@ -492,7 +492,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 case GPTPartitionType.IntelFastFlash:
                     return "Hibernation_Partition";
                 case GPTPartitionType.MicrosoftReserved:
-                    // Could be ExpressCache_partition on Intel Smart Response Technology #734399
+                    // Could be ExpressCache_partition on Intel Smart Response Technology
                     if (partition.PartitionLength >= 200 * 1024 * 1024)
                     {
                         return "ExpressCache_partition";
@@ -550,7 +550,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             if (logicalDisk != null &&
                 logicalDisk.VolumeName != null &&
                 !StringHelper.Equals(logicalDisk.VolumeName, EVRITRA_RECOVERY_PARTITION) &&
-                !StringHelper.Equals(logicalDisk.FileSystem, "RAW")) // Do not alert on RAW partitions #738531
+                !StringHelper.Equals(logicalDisk.FileSystem, "RAW")) // Do not alert on RAW partitions
             {
                 double percent = 100.0 * Convert.ToDouble(logicalDisk.FreeSpace) / Convert.ToDouble(logicalDisk.Size);
                 if (Convert.ToInt32(percent) <= ALMOST_FULL) // We need to convert to int, because this code is working when pct == 9.5. Was generating an issue.
