@@ -42,7 +42,7 @@ namespace LORRILIA.Core
         {
             try
             {
-                appName = Regex.Replace(AppDomain.CurrentDomain.FriendlyName, @"(\.vchost)?\.exe", "");
+                appName = Regex.Replace(AppDomain.CurrentDomain.FriendlyName, @"(\.vshost)?\.exe", "");
 
             }
             catch (Exception)

@@ -30,11 +30,11 @@ namespace LORRILIA.Modules.Checkup.Business.SystemInfo
                 }
             }
 
-            using (RegistryKey wow6433NodeKey = Registry.LocalMachine.OpenSubKey(WINDOWS_CURRENT_VERSION_RUN_WOW6432NODE))
+            using (RegistryKey wow6432NodeKey = Registry.LocalMachine.OpenSubKey(WINDOWS_CURRENT_VERSION_RUN_WOW6432NODE))
             {
-                if (wow6433NodeKey != null)
+                if (wow6432NodeKey != null)
                 {
-                    PopulateListWithRegistry(wow6433NodeKey, objectList);
+                    PopulateListWithRegistry(wow6432NodeKey, objectList);
                 }
             }
             string systemUserSID = Util.GetCurrentUserSIDAsService();
@@ -45,11 +45,11 @@ namespace LORRILIA.Modules.Checkup.Business.SystemInfo
                     PopulateListWithRegistry(usersKey, objectList);
                 }
             }
-            using (RegistryKey usersWow6433NodeKey = Registry.Users.OpenSubKey(systemUserSID + @"\" + WINDOWS_CURRENT_VERSION_RUN_WOW6432NODE))
+            using (RegistryKey usersWow6432NodeKey = Registry.Users.OpenSubKey(systemUserSID + @"\" + WINDOWS_CURRENT_VERSION_RUN_WOW6432NODE))
             {
-                if (usersWow6433NodeKey != null)
+                if (usersWow6432NodeKey != null)
                 {
-                    PopulateListWithRegistry(usersWow6433NodeKey, objectList);
+                    PopulateListWithRegistry(usersWow6432NodeKey, objectList);
                 }
             }
 
