@@ -76,13 +76,13 @@ namespace LORRILIA.Core.Image
         /// <returns>True if it's valid, false if not</returns>
         public static bool IsValidLocalRaster(string filePath)
         {
-            bool validSvg = false;
+            bool isValid = false;
             // Try to open the file as an image
             try
             {
                 using (var img = System.Drawing.Image.FromFile(filePath))
                 {
-                    validSvg = true;
+                    isValid = true;
                 }
             }
             catch (Exception e)
@@ -90,7 +90,7 @@ namespace LORRILIA.Core.Image
                 ErrorHandler.getInstance().Handle(e);
                 // If any error that image is not valid
             }
-            return validSvg;
+            return isValid;
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace LORRILIA.Core.Image
         /// <returns>True if it's valid, false if not</returns>
         public static bool IsValidWebRaster(string url)
         {
-            bool validSvg = false;
+            bool isValid = false;
             try
             {
                 using(var webClient = new WebClient())
@@ -110,7 +110,7 @@ namespace LORRILIA.Core.Image
                     {
                         using (var img = System.Drawing.Image.FromStream(stream))
                         {
-                            validSvg = true;
+                            isValid = true;
                         }
                     }
                 }
@@ -121,7 +121,7 @@ namespace LORRILIA.Core.Image
                 ErrorHandler.getInstance().Handle(e);
                 // If any error that image is not valid
             }
-            return validSvg;
+            return isValid;
         }
 
         /// <summary>

@@ -104,11 +104,10 @@ namespace LORRILIA.Core.Security
 
                 uint lpType = 0;
                 uint lpcbData = 1024;
-                StringBuilder AgeBuffer = new StringBuilder(1024);
-                RegQueryValueEx(hkey, inPropertyName, 0, ref lpType, AgeBuffer, ref lpcbData);
+                StringBuilder valueBuffer = new StringBuilder(1024);
+                RegQueryValueEx(hkey, inPropertyName, 0, ref lpType, valueBuffer, ref lpcbData);
 
-                string Age = AgeBuffer.ToString();
-                return Age;
+                return valueBuffer.ToString();
             }
 
             finally

@@ -20,26 +20,26 @@ namespace LORRILIA.Modules.Checkup.Business
         {
             try
             {
-                var dcFather = new DataCollectorSetClass();
+                var dataCollectorSet = new DataCollectorSetClass();
 
-                var alert = (IAlertDataCollector)dcFather.DataCollectors.CreateDataCollector(DataCollectorType.plaAlert);
+                var alert = (IAlertDataCollector)dataCollectorSet.DataCollectors.CreateDataCollector(DataCollectorType.plaAlert);
                 alert.name = dataCollectorName;
                 alert.EventLog = true;
-                dcFather.DisplayName = alert.name;
-                dcFather.Description = alert.name;
-                dcFather.DataCollectors.Add(alert);
+                dataCollectorSet.DisplayName = alert.name;
+                dataCollectorSet.Description = alert.name;
+                dataCollectorSet.DataCollectors.Add(alert);
                 alert.AlertThresholds = new string[] { threshold };
                 alert.TriggerDataCollectorSet = alert.name;
                 alert.SampleInterval = sampleInterval;
-                dcFather.SubdirectoryFormatPattern = @"yyyyMMdd\-NNNNNN";
-                dcFather.Keywords = new string[] { alert.name };
+                dataCollectorSet.SubdirectoryFormatPattern = @"yyyyMMdd\-NNNNNN";
+                dataCollectorSet.Keywords = new string[] { alert.name };
 
-                dcFather.Security = "O:BAG:S-1-5-21-3157723417-3947728166-1804243203-513D:AI(A;;FA;;;SY)(A;;FA;;;BA)(A;;FR;;;LU)(A;;0x1301ff;;;S-1-5-80-2661322625-712705077-2999183737-3043590567-590698655)(A;ID;FA;;;SY)(A;ID;FA;;;BA)(A;ID;0x1200ab;;;LU)(A;ID;FR;;;AU)(A;ID;FR;;;LS)(A;ID;FR;;;NS)";
+                dataCollectorSet.Security = "O:BAG:S-1-5-21-3157723417-3947728166-1804243203-513D:AI(A;;FA;;;SY)(A;;FA;;;BA)(A;;FR;;;LU)(A;;0x1301ff;;;S-1-5-80-2661322625-712705077-2999183737-3043590567-590698655)(A;ID;FA;;;SY)(A;ID;FA;;;BA)(A;ID;0x1200ab;;;LU)(A;ID;FR;;;AU)(A;ID;FR;;;LS)(A;ID;FR;;;NS)";
 
                 // Validate changes
-                dcFather.Commit("service\\" + alert.name, null, CommitMode.plaValidateOnly);
+                dataCollectorSet.Commit("service\\" + alert.name, null, CommitMode.plaValidateOnly);
                 // Commit changes
-                dcFather.Commit("service\\" + alert.name, null, CommitMode.plaCreateOrModify);
+                dataCollectorSet.Commit("service\\" + alert.name, null, CommitMode.plaCreateOrModify);
 
                 if (start) RunDataCollector(alert.name);
             }
@@ -53,10 +53,10 @@ namespace LORRILIA.Modules.Checkup.Business
         {
             try
             {
-                var dcFather = new DataCollectorSetClass();
-                dcFather.Query(dataCollectorName, null);
+                var dataCollectorSet = new DataCollectorSetClass();
+                dataCollectorSet.Query(dataCollectorName, null);
 
-                if (dcFather.Status == DataCollectorSetStatus.plaStopped)
+                if (dataCollectorSet.Status == DataCollectorSetStatus.plaStopped)
                 {
                     // Lib Documentation: 
                     // https://msdn.microsoft.com/en-us/library/windows/desktop/aa371777(v=vs.85).aspx
@@ -64,7 +64,7 @@ namespace LORRILIA.Modules.Checkup.Business
 
                     // When the triggerData parameter is FALSE the data collector set will start recording data.
 
-                    dcFather.start(false);
+                    dataCollectorSet.start(false);
 
                     new EventLogBusiness(DataFactory).AddEventLog(dataCollectorName);
                 }
@@ -79,12 +79,12 @@ namespace LORRILIA.Modules.Checkup.Business
         {
             try
             {
-                var dcFather = new DataCollectorSetClass();
-                dcFather.Query(dataCollectorName, null);
+                var dataCollectorSet = new DataCollectorSetClass();
+                dataCollectorSet.Query(dataCollectorName, null);
 
-                if (dcFather.Status == DataCollectorSetStatus.plaRunning)
+                if (dataCollectorSet.Status == DataCollectorSetStatus.plaRunning)
                 {
-                    dcFather.Stop(true);
+                    dataCollectorSet.Stop(true);
                 }
             }
             catch (Exception ex)
@@ -97,14 +97,14 @@ namespace LORRILIA.Modules.Checkup.Business
         {
             try
             {
-                var dcFather = new DataCollectorSetClass();
-                dcFather.Query(NameAlert, null);
+                var dataCollectorSet = new DataCollectorSetClass();
+                dataCollectorSet.Query(NameAlert, null);
 
-                if (dcFather.Status == DataCollectorSetStatus.plaRunning)
+                if (dataCollectorSet.Status == DataCollectorSetStatus.plaRunning)
                 {
-                    dcFather.Stop(true);
+                    dataCollectorSet.Stop(true);
                 }
-                dcFather.Delete();
+                dataCollectorSet.Delete();
             }
             // Ignore COMException of not found
             catch (COMException e)

@@ -124,8 +124,8 @@ namespace LORRILIA.Modules.Checkup.Business
 
         public IEnumerable<string> GetEventViewerAlerts(string alertName)
         {
-            var eventId = GetEventViewerProcessesId(alertName);
-            var alertsOccurredEvent = String.Format(ALERTS_OCCURED_EVENT_SPEC1, EVENT_VIEWER_PATH, eventId, this.TimeFromYesterday00h, this.TimeFromToday00h);
+            var processIdFilter = GetEventViewerProcessesId(alertName);
+            var alertsOccurredEvent = String.Format(ALERTS_OCCURED_EVENT_SPEC1, EVENT_VIEWER_PATH, processIdFilter, this.TimeFromYesterday00h, this.TimeFromToday00h);
 
             var eventRecords = GetEventRecords(EVENT_VIEWER_PATH, alertsOccurredEvent);
 

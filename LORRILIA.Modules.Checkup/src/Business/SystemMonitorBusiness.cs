@@ -66,11 +66,11 @@ namespace LORRILIA.Modules.Checkup.Business
             {
                 List<SIOEvent> readEvent = ReadSIOCodeLog();
                 SIOEvent found = null;
-                foreach (SIOCodeInfo _ in result.Messages)
+                foreach (SIOCodeInfo message in result.Messages)
                 {
-                    found = readEvent.Find(m => m.Code == _.Code &&
-                        StringHelper.Equals(Util.GetFormattedDate(m.Timestamp),_.Time));
-                    _.WasRead = found != null;
+                    found = readEvent.Find(m => m.Code == message.Code &&
+                        StringHelper.Equals(Util.GetFormattedDate(m.Timestamp),message.Time));
+                    message.WasRead = found != null;
                 }
             }
 
@@ -141,13 +141,13 @@ namespace LORRILIA.Modules.Checkup.Business
             if (index != null)
             {
                 SIOCodeInfo codeInfo = null;
-                foreach (SIOEvent _ in events)
+                foreach (SIOEvent sioEvent in events)
                 {
-                    codeInfo = systemData.FindSIOCodeInfo(_.Code, index);
+                    codeInfo = systemData.FindSIOCodeInfo(sioEvent.Code, index);
 
                     if (codeInfo != null)
                     {
-                        codeInfo.Time = Util.GetFormattedDate(_.Timestamp);
+                        codeInfo.Time = Util.GetFormattedDate(sioEvent.Timestamp);
                         convertedEvents.Add(codeInfo);
                     }
                 }
@@ -218,8 +218,8 @@ namespace LORRILIA.Modules.Checkup.Business
         
         private static void ClearSystemMonitorAlertRegistry()
         {
-            const string regKeySystem32 = @"SOFTWARE\Evritra\Evritra Solution Center\System Monitor";
-            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(regKeySystem32, true)
+            const string systemMonitorKeyPath = @"SOFTWARE\Evritra\Evritra Solution Center\System Monitor";
+            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(systemMonitorKeyPath, true)
                                     ?? Registry.LocalMachine.OpenSubKey("SOFTWARE", true)
                                     .CreateSubKey("Evritra", RegistryKeyPermissionCheck.ReadWriteSubTree)
                                     .CreateSubKey("Evritra Solution Center", RegistryKeyPermissionCheck.ReadWriteSubTree)   
@@ -240,14 +240,14 @@ namespace LORRILIA.Modules.Checkup.Business
             string finalCode = "";
             using (StreamWriter writer = new StreamWriter(Path.Combine(Util.ProgramDataLORRILIAPath, DummySIOFileName), true))
             {
-                foreach (String _ in codes)
+                foreach (String code in codes)
                 {
                     for (int i = 0; i < random.Next(numberOfEvents) + 1; i++)
                     {
-                        if (_.Contains("_"))
-                            finalCode = _.Replace("_", random.Next(9).ToString());
+                        if (code.Contains("_"))
+                            finalCode = code.Replace("_", random.Next(9).ToString());
                         else
-                            finalCode = _;
+                            finalCode = code;
 
                         try
                         {

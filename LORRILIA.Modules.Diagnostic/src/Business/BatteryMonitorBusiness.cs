@@ -452,7 +452,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
             if (batteryCount > 0)
             {
-                if (isThikBatterySoftwareIsntalled())
+                if (isThinkBatterySoftwareInstalled())
                 {
                     BatteryInfo primaryBattery = LoadFromThinkData(1);
                     BatteryInfo secondaryBattery = LoadFromThinkData(2);
@@ -501,7 +501,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
             return isValid;
         }
 
-        private bool isThikBatterySoftwareIsntalled()
+        private bool isThinkBatterySoftwareInstalled()
         {
             String thinkAppPath = DataFactory.GetThinkBatteryData().GetPwrMgrInstallPath();
             return !(String.IsNullOrEmpty(thinkAppPath));

@@ -177,22 +177,22 @@ namespace LORRILIA.Modules.Diagnostic.Business
                                         processIdQuerySpecification1);
 
             int nAlerts = 0;
-            System.Text.StringBuilder eventId = new System.Text.StringBuilder();
+            System.Text.StringBuilder processIdFilter = new System.Text.StringBuilder();
             foreach (EventRecord record in eventViewerRecords)
             {
                 if (nAlerts <= 20)
                 {
                     if (record.ProcessId != null)
-                        eventId.Append(" or @ProcessID=").Append(record.ProcessId.Value.ToString());
+                        processIdFilter.Append(" or @ProcessID=").Append(record.ProcessId.Value.ToString());
                 }
                 nAlerts++;
             }
 
             // Removing the first "or" of the string
-            if (eventId.Length > 0)
+            if (processIdFilter.Length > 0)
             {
-                eventId.Remove(0, 4);
-                return eventId.ToString();
+                processIdFilter.Remove(0, 4);
+                return processIdFilter.ToString();
             }
 
             return "@ProcessID=0";
@@ -208,12 +208,12 @@ namespace LORRILIA.Modules.Diagnostic.Business
         /// <returns>List of time issued to the alert.</returns>
         public IEnumerable<string> GetEventViewerAlerts(string alertName)
         {
-            string eventId = this.GetEventViewerProcessesId(alertName);
+            string processIdFilter = this.GetEventViewerProcessesId(alertName);
 
             string alertsOccurredEvent =
                 string.Format(EventLogBusiness.ALERTS_OCCURED_EVENT_SPEC1,
                                 EventLogBusiness.EVENT_VIEWER_PATH,
-                                eventId,
+                                processIdFilter,
                                 this.TimeFromYesterday00h,
                                 this.TimeFromToday00h);
 

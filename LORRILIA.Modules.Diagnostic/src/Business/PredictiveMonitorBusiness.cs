@@ -127,7 +127,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
 		public bool CheckPredictiveDisplayRules()
 		{
-			bool Params = false;
+			bool showPredictiveScreen = false;
 			SettingsMonitorBusiness settingsMonitorBusiness = new SettingsMonitorBusiness(base.DataFactory);
 			SettingsInfo information = settingsMonitorBusiness.GetInformation();
 			if (!CacheManager.Current.IsResetingCache)
@@ -160,18 +160,18 @@ namespace LORRILIA.Modules.Diagnostic.Business
 						}
 					}
 					FPSMBiosInfo fp = new FPSMBiosMonitorBusiness(base.DataFactory).GetInformation();
-					Params = whiteList.Any(delegate(string mtm)
+					showPredictiveScreen = whiteList.Any(delegate(string mtm)
 					{
 						return Regex.IsMatch(fp.MTM, "^" + mtm.Replace("*", ".*") + "$");
 					});
-					if (Params)
+					if (showPredictiveScreen)
 					{
-						Params = !blackList.Any(delegate(string mtm)
+						showPredictiveScreen = !blackList.Any(delegate(string mtm)
 						{
 							return Regex.IsMatch(fp.MTM, "^" + mtm.Replace("*", ".*") + "$");
 						});
 					}
-					settingsMonitorBusiness.SetSettingsValue("ShowPredictiveScreen", Params ? "1" : "0");
+					settingsMonitorBusiness.SetSettingsValue("ShowPredictiveScreen", showPredictiveScreen ? "1" : "0");
 					settingsMonitorBusiness.SetSettingsValue("PredictiveRequestDate", Util.GetFormattedDate(DateTime.Now));
 				}
 				catch (HttpRequestException ex)
@@ -179,7 +179,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 					switch (ex.StatusCode)
 					{
 					case 304:
-						Params = information.ShowPredictiveScreen;
+						showPredictiveScreen = information.ShowPredictiveScreen;
 						break;
 					case 404:
 						settingsMonitorBusiness.SetSettingsValue("ShowPredictiveScreen", "0");
@@ -191,20 +191,20 @@ namespace LORRILIA.Modules.Diagnostic.Business
 				{
 					if (!dateTime.HasValue || (DateTime.Now - dateTime.Value).TotalDays > 30.0)
 					{
-						Params = false;
+						showPredictiveScreen = false;
 					}
 					else
 					{
-						Params = information.ShowPredictiveScreen;
+						showPredictiveScreen = information.ShowPredictiveScreen;
 					}
 					ErrorHandler.getInstance().Handle(handle);
 				}
 			}
 			else
 			{
-				Params = information.ShowPredictiveScreen;
+				showPredictiveScreen = information.ShowPredictiveScreen;
 			}
-			return Params;
+			return showPredictiveScreen;
 		}
 
 		protected override PredictiveInfo GetInfo()

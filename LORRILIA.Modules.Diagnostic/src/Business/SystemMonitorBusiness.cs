@@ -163,8 +163,8 @@ namespace LORRILIA.Modules.Diagnostic.Business
             bool foundClass = false;
             try
             {
-                ManagementClass nuvHotKeyClass = new ManagementClass(@"root\WMI", "NuvHsiInterface", null);
-                if (nuvHotKeyClass.Methods != null)
+                ManagementClass nuvHsiClass = new ManagementClass(@"root\WMI", "NuvHsiInterface", null);
+                if (nuvHsiClass.Methods != null)
                 {
                     foundClass = true;
                 }

@@ -48,48 +48,48 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
         public WarrantyInfo GetInformation(bool isRefresh)
         {
-            WarrantyInfo result = null;
-            WarrantyInfo carry = null;
+            WarrantyInfo cached = null;
+            WarrantyInfo warranty = null;
             if (this.data.HasCachedWarranty())
             {
-                result = this.GetFromCache();
+                cached = this.GetFromCache();
             }
-            if (result != null && result.hasValidInfo)
+            if (cached != null && cached.hasValidInfo)
             {
                 if (isRefresh)
                 {
-                    carry = this.GetFromServer();
+                    warranty = this.GetFromServer();
                 }
-                if (carry == null || !carry.hasValidInfo)
+                if (warranty == null || !warranty.hasValidInfo)
                 {
-                    if (string.IsNullOrEmpty(result.statusCode) && carry != null)
+                    if (string.IsNullOrEmpty(cached.statusCode) && warranty != null)
                     {
-                        result.statusCode = carry.statusCode;
-                        result.unableToConnect = true;
+                        cached.statusCode = warranty.statusCode;
+                        cached.unableToConnect = true;
                     }
-                    carry = result;
+                    warranty = cached;
                 }
             }
             else
             {
-                carry = this.GetFromServer();
+                warranty = this.GetFromServer();
             }
 
-            if (!carry.hasValidInfo && !carry.unableToConnect)
+            if (!warranty.hasValidInfo && !warranty.unableToConnect)
             {
-                carry = this.GetNoValidInformation();
+                warranty = this.GetNoValidInformation();
             }
 
-            carry.Alert = this.GetAlert(carry);
+            warranty.Alert = this.GetAlert(warranty);
 
-            if (carry.hasValidInfo && carry.isFromServer)
+            if (warranty.hasValidInfo && warranty.isFromServer)
             {
-                this.SaveOnSettings(carry);
+                this.SaveOnSettings(warranty);
             }
 
-            GetReturnCode(carry);
+            GetReturnCode(warranty);
 
-            return carry;
+            return warranty;
         }
 
         private void GetReturnCode(WarrantyInfo warrantyInfo)

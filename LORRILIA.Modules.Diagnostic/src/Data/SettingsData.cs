@@ -47,11 +47,11 @@ namespace LORRILIA.Modules.Diagnostic.Data
         {
             bool notifyStatus = true;
 
-            using (var keyExplorer = RegistryUtil.GetKeyInCurrentUser(LORRILIA_SOFTWARE_KEY_PATH))
+            using (var lorriliaKey = RegistryUtil.GetKeyInCurrentUser(LORRILIA_SOFTWARE_KEY_PATH))
             {
-                if (keyExplorer != null)
+                if (lorriliaKey != null)
                 {
-                    object keyValue = keyExplorer.GetValue("ShowTrayIcon");
+                    object keyValue = lorriliaKey.GetValue("ShowTrayIcon");
                     if(keyValue != null)
                     {
                         notifyStatus = System.Convert.ToBoolean(keyValue);

@@ -17,7 +17,7 @@ namespace LORRILIA.Modules.Snapshot.StorageDevices
         {
             List<StorageDeviceInfo> storageDevices = new List<StorageDeviceInfo>();
 
-            string windowsDiskLetter = System.Environment.SystemDirectory;
+            string systemDirectory = System.Environment.SystemDirectory;
 
             try
             {
@@ -81,7 +81,7 @@ namespace LORRILIA.Modules.Snapshot.StorageDevices
                                 logicalDisk.FreeSpace = (long)partition.Volume.FreeSpace;
                                 logicalDisk.Size = (long)partition.Volume.Capacity;
                                 logicalDisk.VolumeName = partition.Volume.Label;
-                                if (windowsDiskLetter.Contains(logicalDisk.Caption))
+                                if (systemDirectory.Contains(logicalDisk.Caption))
                                 {
                                     storageDevice.Primary = true;
                                 }

@@ -211,11 +211,11 @@ namespace LORRILIA.Modules.Support.Business
         public string GetAccessConnectionPath()
         {
             string path = "";
-            using (RegistryKey uninstallSubKey = Core.Security.RegistryClass.GetRegistry(KeyWindowsRegistry))
+            using (RegistryKey appPathsKey = Core.Security.RegistryClass.GetRegistry(KeyWindowsRegistry))
             {
-                if (uninstallSubKey != null)
+                if (appPathsKey != null)
                 {
-                    Object o = uninstallSubKey.GetValue("Path");
+                    Object o = appPathsKey.GetValue("Path");
                     if (o != null)
                     {
                         string folder = o.ToString();

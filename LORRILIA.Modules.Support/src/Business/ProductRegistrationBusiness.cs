@@ -148,14 +148,14 @@ namespace LORRILIA.Modules.Support.Business {
                     productRegistrationAlert = null;
                 }
                 else if (!data.IsConnectedToInternet()) {
-                    productRegistrationAlert = CreateNonCritalAlert(NOT_CONNECTED_DESCRIPTION);
+                    productRegistrationAlert = CreateNonCriticalAlert(NOT_CONNECTED_DESCRIPTION);
                 }
                 else {
                     System.Net.HttpStatusCode httpStatusCode = data.GetOnlineRegisterResponseStatus();
                     if (httpStatusCode == System.Net.HttpStatusCode.ServiceUnavailable) {
-                            productRegistrationAlert = CreateNonCritalAlert(SERVER_OUT_DESCRIPTION);
+                            productRegistrationAlert = CreateNonCriticalAlert(SERVER_OUT_DESCRIPTION);
                         } else {
-                            productRegistrationAlert = CreateNonCritalAlert(NOT_REGISTERED_DESCRIPTION);
+                            productRegistrationAlert = CreateNonCriticalAlert(NOT_REGISTERED_DESCRIPTION);
                         }
                 }
             }
@@ -163,7 +163,7 @@ namespace LORRILIA.Modules.Support.Business {
             return productRegistrationAlert;
         }
 
-        private Alert CreateNonCritalAlert(string description) {
+        private Alert CreateNonCriticalAlert(string description) {
             return new Alert() {
                     Id = "ProductRegistrationPerformance",
                     Title = ALERT_TITLE,

@@ -54,7 +54,7 @@ namespace LORRILIA.Modules.Support.Business {
             String serverAddress = "";
             WebResponse serverResponse;
             WebRequest requestForm = null;
-            serverAddress = GetWebAdress();
+            serverAddress = GetWebAddress();
 
             requestForm = WebRequest.Create(String.Format(serverAddress, serialNumber));
             requestForm.Timeout = 30000;
@@ -85,7 +85,7 @@ namespace LORRILIA.Modules.Support.Business {
             return result;
         }
 
-        private String GetWebAdress() {
+        private String GetWebAddress() {
             try {
                 return Util.GetUrl("ProductRegistrationServerAdress");
             } catch (Exception) {

@@ -47,49 +47,49 @@ namespace LORRILIA.Modules.Support.Business
 
         public WarrantyInfo GetInformation(bool isRefresh)
         {
-            WarrantyInfo finalResult = null;
-            WarrantyInfo fromServerResult = null;
+            WarrantyInfo cached = null;
+            WarrantyInfo warranty = null;
 
             if (data.HasCachedWarranty())
             {
-                finalResult = GetFromCache();
+                cached = GetFromCache();
             }
 
-            bool hasCachedWarranty = finalResult != null && finalResult.hasValidInfo;
+            bool hasCachedWarranty = cached != null && cached.hasValidInfo;
             if (hasCachedWarranty)
             {
                 if (isRefresh)
                 {
-                    fromServerResult = GetFromServer();
+                    warranty = GetFromServer();
                 }
 
-                bool hasInvalidServerResult = fromServerResult == null || !fromServerResult.hasValidInfo;
+                bool hasInvalidServerResult = warranty == null || !warranty.hasValidInfo;
                 if (hasInvalidServerResult)
                 {
-                    if (string.IsNullOrEmpty(finalResult.statusCode) && fromServerResult != null)
+                    if (string.IsNullOrEmpty(cached.statusCode) && warranty != null)
                     {
-                        finalResult.statusCode = fromServerResult.statusCode;
-                        finalResult.unableToConnect = true;
+                        cached.statusCode = warranty.statusCode;
+                        cached.unableToConnect = true;
                     }
-                    fromServerResult = finalResult;
+                    warranty = cached;
                 }
             }
             else
             {
-                fromServerResult = GetFromServer();
+                warranty = GetFromServer();
             }
-            bool hasInvalidFromServerResult = !fromServerResult.hasValidInfo && !fromServerResult.unableToConnect;
-            if (hasInvalidFromServerResult)
+            bool hasNoValidInfo = !warranty.hasValidInfo && !warranty.unableToConnect;
+            if (hasNoValidInfo)
             {
-                fromServerResult = GetNoValidInformation();
+                warranty = GetNoValidInformation();
             }
-            fromServerResult.Alert = this.GetAlert(fromServerResult);
-            if (fromServerResult.hasValidInfo && fromServerResult.isFromServer)
+            warranty.Alert = this.GetAlert(warranty);
+            if (warranty.hasValidInfo && warranty.isFromServer)
             {
-                SaveOnSettings( fromServerResult );
+                SaveOnSettings( warranty );
             }
-            GetReturnCode(fromServerResult);
-            return fromServerResult;
+            GetReturnCode(warranty);
+            return warranty;
         }
 
         private void GetReturnCode(WarrantyInfo warrantyInfo)

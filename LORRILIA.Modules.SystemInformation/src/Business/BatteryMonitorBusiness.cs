@@ -537,7 +537,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
             if (batterycount > 0)
             {
-                if (isThikBatterySoftwareIsntalled())
+                if (isThinkBatterySoftwareInstalled())
                 {
                     // Get values for both batteries
                     BatteryInfo battery1 = LoadFromThinkData(1);
@@ -584,10 +584,10 @@ namespace LORRILIA.Modules.SystemInformation.Business
         }
 
         /// <summary>
-        /// Method isThikBatterySoftwareIsntalled
+        /// Method isThinkBatterySoftwareInstalled
         /// </summary>
         /// <returns>bool</returns>
-        private bool isThikBatterySoftwareIsntalled()
+        private bool isThinkBatterySoftwareInstalled()
         {
             string softwarePath = DataFactory.GetThinkBatteryData().GetPwrMgrInstallPath();
             return !string.IsNullOrEmpty(softwarePath);

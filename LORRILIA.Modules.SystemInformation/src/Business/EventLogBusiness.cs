@@ -126,11 +126,11 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public IEnumerable<string> GetEventViewerAlerts(string alertName)
         {
-            string eventId = this.GetEventViewerProcessesId(alertName);
+            string processIdFilter = this.GetEventViewerProcessesId(alertName);
 
             //Getting the event ID
             var alertsOccurredEvent = string.Format(ALERTS_OCCURED_EVENT_SPEC1, 
-                EVENT_VIEWER_PATH, eventId, TimeFromYesterday00h, TimeFromToday00h);
+                EVENT_VIEWER_PATH, processIdFilter, TimeFromYesterday00h, TimeFromToday00h);
             var eventRecords = GetEventRecords(EVENT_VIEWER_PATH, alertsOccurredEvent);
             foreach (EventRecord record in eventRecords)
             {

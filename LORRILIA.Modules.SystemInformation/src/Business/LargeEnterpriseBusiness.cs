@@ -76,7 +76,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         public override LargeEnterpriseInfo GetInformation()
         {
 
-            bool regExists = false;
+            bool isPolicy = false;
             string customFolderPath = string.Empty;
             string useCustomsFolder = string.Empty;
 
@@ -84,13 +84,13 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
             if (data != null)
             {
-                useCustomsFolder = data.ReadFlag(USE_CUSTOM_FOLDER, out regExists);
+                useCustomsFolder = data.ReadFlag(USE_CUSTOM_FOLDER, out isPolicy);
                 
             }
             if(!string.IsNullOrEmpty(useCustomsFolder) && Convert.ToBoolean(Convert.ToInt32(useCustomsFolder)))
             {   
                 
-                customFolderPath = data.GetRegValue(regExists, CUSTOMIZATIONS, CUSTOM_FOLDER);
+                customFolderPath = data.GetRegValue(isPolicy, CUSTOMIZATIONS, CUSTOM_FOLDER);
 
                 if (!string.IsNullOrEmpty(customFolderPath))
                 {
@@ -190,8 +190,8 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 #region UI Flags that depend on the Settings Monitor
                 if (!FlagUtil.IsFlagEnabled(customFlags, (long)CustomFlagsEnum.Security_ShowFingerprint))
                 {
-                    StatusBusiness fingerprintMonitorBus = new StatusBusiness();
-                    fingerprintMonitorBus.Delete();
+                    StatusBusiness statusBusiness = new StatusBusiness();
+                    statusBusiness.Delete();
                 }
                 #endregion
 
@@ -397,15 +397,15 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
         public string GetLEHttpPort()
         {
-            bool regExists          = false;
+            bool isPolicy          = false;
             string leHttpPort       = "0";
             if (data != null)
             {
-                string useLEHttpPort = data.ReadFlag(USE_LE_PORT, out regExists);
+                string useLEHttpPort = data.ReadFlag(USE_LE_PORT, out isPolicy);
 
                 if (!string.IsNullOrEmpty(useLEHttpPort) && Convert.ToBoolean(Convert.ToInt32(useLEHttpPort)))
                 {
-                    leHttpPort = data.GetRegValue(regExists, CUSTOMIZATIONS, LE_PORT);
+                    leHttpPort = data.GetRegValue(isPolicy, CUSTOMIZATIONS, LE_PORT);
 
                     if (string.IsNullOrEmpty(leHttpPort))
                     {

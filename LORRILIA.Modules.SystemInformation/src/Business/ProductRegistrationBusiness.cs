@@ -85,7 +85,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
 		public override ProductRegistrationInfo GetInformation()
 		{
-			InternetConnectionData irtcConnection = new InternetConnectionData();
+			InternetConnectionData internetConnection = new InternetConnectionData();
 			ProductRegistrationInfo info = new ProductRegistrationInfo();
             info.Cached = false;
             info.isMetroAppInstalled = bs.MetroAppInstaled();
@@ -93,7 +93,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
 			info.RegistrationDate = settingsMonitor.GetInformation().ProductRegistrationDate;
 			DateTime? date = Util.ConvertToDateDefaultCulture(info.RegistrationDate);
-			if (irtcConnection.IsConnectedToInternet() && (forced || !date.HasValue))
+			if (internetConnection.IsConnectedToInternet() && (forced || !date.HasValue))
 			{
 				try
 				{
@@ -126,7 +126,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 				}
 			}
 			info.Alert = GetAlert(info);
-			GetReturnCode(info, irtcConnection);
+			GetReturnCode(info, internetConnection);
 			return info;
 		}
 
@@ -173,18 +173,18 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 }
                 else if (!bs.IsConnectedToInternet())
                 {
-                    alert = CreateNonCritalAlert(NOT_CONNECTED_DESCRIPTION);
+                    alert = CreateNonCriticalAlert(NOT_CONNECTED_DESCRIPTION);
                 }
                 else
                 {
                     var response = bs.GetOnlineRegisterResponseStatus();
                     if (response == HttpStatusCode.ServiceUnavailable)
                     {
-                        alert = CreateNonCritalAlert(SERVER_OUT_DESCRIPTION);
+                        alert = CreateNonCriticalAlert(SERVER_OUT_DESCRIPTION);
                     }
                     else
                     {
-                        alert = CreateNonCritalAlert(NOT_REGISTERED_DESCRIPTION);
+                        alert = CreateNonCriticalAlert(NOT_REGISTERED_DESCRIPTION);
                     }
 
                 }
@@ -193,7 +193,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             return alert;
         }
 
-        private Alert CreateNonCritalAlert(string description)
+        private Alert CreateNonCriticalAlert(string description)
         {
             var alert = new Alert
             {

@@ -87,7 +87,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             string webAddress = "";
             WebResponse response;
             WebRequest request = null;
-            webAddress = GetWebAdress();
+            webAddress = GetWebAddress();
             request = WebRequest.Create(String.Format(webAddress, serialNumber));
             request.Timeout = 30000;
             response = request.GetResponse();
@@ -143,7 +143,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         /// Gets the web page address
         /// </summary>
         /// <returns>Web page address</returns>
-        private string GetWebAdress()
+        private string GetWebAddress()
         {
             try
             {

@@ -136,7 +136,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         {
             List<StorageDeviceInfo> storageDevices = new List<StorageDeviceInfo>();
 
-            string windowsDiskLetter = System.Environment.SystemDirectory;
+            string systemDirectory = System.Environment.SystemDirectory;
 
             try
             {
@@ -200,7 +200,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                                 logicalDisk.FreeSpace = (long)partition.Volume.FreeSpace;
                                 logicalDisk.Size = (long)partition.Volume.Capacity;
                                 logicalDisk.VolumeName = partition.Volume.Label;
-                                if (windowsDiskLetter.Contains(logicalDisk.Caption))
+                                if (systemDirectory.Contains(logicalDisk.Caption))
                                 {
                                     storageDevice.Primary = true;
                                 }
