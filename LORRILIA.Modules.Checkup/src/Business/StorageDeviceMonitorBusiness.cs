@@ -105,7 +105,7 @@ namespace LORRILIA.Modules.Checkup.Business
             try
             {
                 decimal aux = Convert.ToDecimal(size);
-                aux = aux / 1073741824;
+                aux = aux / SizeUnit.GB;
                 result = aux.ToString("F" + precision.ToString());
             }
             catch (Exception e)
@@ -193,7 +193,7 @@ namespace LORRILIA.Modules.Checkup.Business
                             }
                             storage.LogicalDisks.Add(logicalDisk);
                         }
-                        if (disk.UnallocatedSpace >= 1024 * 1024 * 1024) // We only flag free space bigger than 1GB
+                        if (disk.UnallocatedSpace >= SizeUnit.GB) // We only flag free space bigger than 1GB
                         {
                             LogicalDiskInfo freeSpace = new LogicalDiskInfo
                             {
@@ -272,7 +272,7 @@ namespace LORRILIA.Modules.Checkup.Business
                 {
                     storageDevice.ReturnCode |= StorageDeviceInfo.StorageDeviceInfoReturnCode.DISABLED_BY_ADMINISTRATOR;
                 }
-                storageDevice.ReturnCode &= (StorageDeviceInfo.StorageDeviceInfoReturnCode)0x7FFFFFFFu;
+                storageDevice.ReturnCode &= (StorageDeviceInfo.StorageDeviceInfoReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
             }
         }
 

@@ -251,7 +251,7 @@ namespace LORRILIA.Modules.Checkup.Business
 
                         try
                         {
-                            writer.WriteLine(finalCode + " " + (epoch.AddSeconds(random.Next(seconds)).Ticks / 10000));
+                            writer.WriteLine(finalCode + " " + (epoch.AddSeconds(random.Next(seconds)).Ticks / TimeSpan.TicksPerMillisecond));
                         }
                         catch (IOException e)
                         {
@@ -278,7 +278,7 @@ namespace LORRILIA.Modules.Checkup.Business
                         {
                             SIOEvent ioInfo = new SIOEvent();
                             ioInfo.Code = splittedLine[0];
-                            ioInfo.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * 10000);
+                            ioInfo.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * TimeSpan.TicksPerMillisecond);
                             siosInfos.Add(ioInfo);
                         }
                     }
@@ -341,7 +341,7 @@ namespace LORRILIA.Modules.Checkup.Business
 
                             try
                             {
-                                writer.WriteLine(codeInfo.Code + " " + timeStamp.Ticks/10000);
+                                writer.WriteLine(codeInfo.Code + " " + timeStamp.Ticks/TimeSpan.TicksPerMillisecond);
                             }
                             catch (IOException e)
                             {
@@ -376,7 +376,7 @@ namespace LORRILIA.Modules.Checkup.Business
                             {
                                 newEvent = new SIOEvent();
                                 newEvent.Code = splittedLine[0];
-                                newEvent.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * 10000);
+                                newEvent.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * TimeSpan.TicksPerMillisecond);
                                 sioEvent.Add(newEvent);
                             }
                         }

@@ -244,7 +244,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                         battery.ReturnCode |= BatteryInfo.BatteryReturnCodesEnum.DISABLED_BY_ADMINISTRATOR;
                     }
 
-                    battery.ReturnCode &= (BatteryInfo.BatteryReturnCodesEnum)0x7fffffff;
+                    battery.ReturnCode &= (BatteryInfo.BatteryReturnCodesEnum)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
 
                     Logger.getInstance().info("Battery ID#", battery.ID, "return  code:", battery.ReturnCode, "condition:", battery.Condition);
                 }

@@ -280,7 +280,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 			{
 				predictiveInfo.ReturnCode |= PredictiveInfo.PredictiveInfoReturnCode.DISABLED_BY_ADMINISTRATOR;
 			}
-			predictiveInfo.ReturnCode &= (PredictiveInfo.PredictiveInfoReturnCode)2147483647u;
+			predictiveInfo.ReturnCode &= (PredictiveInfo.PredictiveInfoReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
 		}
 
 		public Alert GetAlert(PredictiveDeviceInfo predictiveDeviceInfo)

@@ -107,7 +107,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
             try
             {
                 decimal aux = Convert.ToDecimal(size);
-                aux /= 1073741824;
+                aux /= SizeUnit.GB;
                 result = aux.ToString("F" + precision.ToString());
             }
             catch (Exception e)
@@ -201,7 +201,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                             storageDeviceInfo.LogicalDisks.Add(logicalDisk);
                         }
 
-                        if (disk.UnallocatedSpace >= 1073741824)
+                        if (disk.UnallocatedSpace >= SizeUnit.GB)
                         {
                             LogicalDiskInfo unallocatedSpace = new LogicalDiskInfo();
                             unallocatedSpace.DeviceID = storageDeviceInfo.DeviceID + ":::StorageDevices_UnallocatedSpace";
@@ -276,7 +276,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                     storageDevice.ReturnCode |= StorageDeviceInfo.StorageDeviceInfoReturnCode.DISABLED_BY_ADMINISTRATOR;
                 }
 
-                storageDevice.ReturnCode &= (StorageDeviceInfo.StorageDeviceInfoReturnCode)0x7FFFFFFF;
+                storageDevice.ReturnCode &= (StorageDeviceInfo.StorageDeviceInfoReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
             }
         }
 

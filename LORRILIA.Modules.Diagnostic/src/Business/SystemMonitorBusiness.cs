@@ -249,7 +249,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
 
                             try
                             {
-                                sw.WriteLine(ci.Code + " " + eventTimestamp.Ticks / 10000);
+                                sw.WriteLine(ci.Code + " " + eventTimestamp.Ticks / TimeSpan.TicksPerMillisecond);
                             }
                             catch (IOException ex)
                             {
@@ -284,7 +284,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                             {
                                 SIOEvent ev = new SIOEvent();
                                 ev.Code = sioParts[0];
-                                ev.Timestamp = new DateTime(Convert.ToInt64(sioParts[1]) * 10000);
+                                ev.Timestamp = new DateTime(Convert.ToInt64(sioParts[1]) * TimeSpan.TicksPerMillisecond);
                                 events.Add(ev);
                             }
                         }
@@ -349,7 +349,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                         }
                         try
                         {
-                            sw.WriteLine(code + " " + initialDate.AddSeconds(random.Next(totalSeconds)).Ticks / 10000);
+                            sw.WriteLine(code + " " + initialDate.AddSeconds(random.Next(totalSeconds)).Ticks / TimeSpan.TicksPerMillisecond);
                         }
                         catch (IOException ex)
                         {
@@ -376,7 +376,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                         {
                             SIOEvent ev = new SIOEvent();
                             ev.Code = sioParts[0];
-                            ev.Timestamp = new DateTime(Convert.ToInt64(sioParts[1]) * 10000);
+                            ev.Timestamp = new DateTime(Convert.ToInt64(sioParts[1]) * TimeSpan.TicksPerMillisecond);
                             events.Add(ev);
                         }
                     }

@@ -92,7 +92,7 @@ namespace LORRILIA.Modules.Snapshot.StorageDevices
                         }// END PARTITIONS
 
                         // Add unallocated space as a logical disk
-                        if (disk.UnallocatedSpace >= 1073741824) // 1 GB
+                        if (disk.UnallocatedSpace >= SizeUnit.GB)
                         {
                             LogicalDiskInfo logicalDisk = new LogicalDiskInfo();
                             logicalDisk.DeviceID = storageDevice.DeviceID + ":::StorageDevices_UnallocatedSpace";

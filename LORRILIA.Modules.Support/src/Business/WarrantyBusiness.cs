@@ -106,7 +106,7 @@ namespace LORRILIA.Modules.Support.Business
                     warrantyInfo.ReturnCode |= WarrantyInfo.WarrantyCodeEnum.REQUEST_TIMEOUT;
                 }
 
-                warrantyInfo.ReturnCode &= (WarrantyInfo.WarrantyCodeEnum)0x7fffffff;
+                warrantyInfo.ReturnCode &= (WarrantyInfo.WarrantyCodeEnum)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
             }
 
             if (false == new FPSMBiosMonitorBusiness(new DataFactory()).IsEvritraMachine())

@@ -10,6 +10,7 @@ using System.Security.Principal;
 
 using Microsoft.Win32;
 
+using LORRILIA.Core;
 using LORRILIA.Core.Alerts;
 using LORRILIA.Core.Configuration;
 using LORRILIA.Core.Helper;
@@ -317,7 +318,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 info.ReturnCode = BackupInfo.BackupReturnCodesEnum.DISABLED_BY_ADMINISTRATOR;
             }
 
-            info.ReturnCode &= (BackupInfo.BackupReturnCodesEnum)0x7FFFFFFF;
+            info.ReturnCode &= (BackupInfo.BackupReturnCodesEnum)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
         }
 
         /// <summary>

@@ -312,7 +312,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     //Following code removes the sign-bit from the return code
                     //this is because the sign-bit is introducing negative numbers to the
                     //performancecounter device
-                    battery.ReturnCode = (BatteryInfo.BatteryReturnCodesEnum)(2147483647U & (uint)battery.ReturnCode);
+                    battery.ReturnCode = (BatteryInfo.BatteryReturnCodesEnum)(UtilsEnum.LORRILIA_API_REVERSE_INVALID & (uint)battery.ReturnCode);
                     LORRILIA.Core.Logger.getInstance().info("Battery ID#", battery.ID, "return  code:", battery.ReturnCode, "condition:", battery.Condition);
                 }
             }

@@ -81,7 +81,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     listDevice.ReturnCode |= DeviceManagerInfo.DeviceManagerReturnCode.DISABLED_BY_ADMINISTRATOR;
                 }
 
-                listDevice.ReturnCode &= (DeviceManagerInfo.DeviceManagerReturnCode)0x7fffffff;
+                listDevice.ReturnCode &= (DeviceManagerInfo.DeviceManagerReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
             }
         }
 

@@ -215,7 +215,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
             if ( memoryInfo.lstPhysicalMemories.Count > 0 )
             {
-                memoryInfo.ReturnCode &= (MemoryInfo.MemoryInfoReturnCode)0x7FFFFFFF;
+                memoryInfo.ReturnCode &= (MemoryInfo.MemoryInfoReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
             }
         }
 
@@ -264,7 +264,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 info.ReturnCode |= PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode.UNABLE_TO_READ_SPEED;
             }
 
-            info.ReturnCode &= (PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode)0x7FFFFFFF;
+            info.ReturnCode &= (PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
         }
 
         private bool CheckOnboardMemory(FPSMBiosMemoryDevice device)

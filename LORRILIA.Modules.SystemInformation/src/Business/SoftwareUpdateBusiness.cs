@@ -125,7 +125,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             {
                 info.ReturnCode |= SoftwareUpdatesInfo.SoftwareUpdatesCodeEnum.DISABLED_BY_ADMINISTRATOR;
             }
-            info.ReturnCode &= (SoftwareUpdatesInfo.SoftwareUpdatesCodeEnum)0x7FFFFFFF; // Clear the first bit (sign)
+            info.ReturnCode &= (SoftwareUpdatesInfo.SoftwareUpdatesCodeEnum)UtilsEnum.LORRILIA_API_REVERSE_INVALID; // Clear the first bit (sign)
         }
 
         public override SoftwareUpdatesInfo GetInformation()

@@ -116,7 +116,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             try
             {
                 decimal aux = Convert.ToDecimal(size);
-                aux /= 1024 * 1024 * 1024; //Divide by a gigabyte
+                aux /= SizeUnit.GB;
                 result = aux.ToString("F" + precision.ToString());
             }
             catch (Exception ex)
@@ -217,7 +217,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                         }// END PARTITIONS
 
                         // Add unallocated space as a logical disk
-                        if (disk.UnallocatedSpace >= 1073741824) // 1 GB
+                        if (disk.UnallocatedSpace >= SizeUnit.GB)
                         {
                             LogicalDiskInfo logicalDisk = new LogicalDiskInfo();
                             logicalDisk.DeviceID = storageDevice.DeviceID + ":::StorageDevices_UnallocatedSpace";

@@ -253,7 +253,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
                         try
                         {
-                            writer.WriteLine(finalCode + " " + (epoch.AddSeconds(random.Next(seconds)).Ticks / 10000));
+                            writer.WriteLine(finalCode + " " + (epoch.AddSeconds(random.Next(seconds)).Ticks / TimeSpan.TicksPerMillisecond));
                         }
                         catch (IOException e)
                         {
@@ -280,7 +280,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                         {
                             SIOEvent ioInfo = new SIOEvent();
                             ioInfo.Code = splittedLine[0];
-                            ioInfo.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * 10000);
+                            ioInfo.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * TimeSpan.TicksPerMillisecond);
                             siosInfos.Add(ioInfo);
                         }
                     }
@@ -343,7 +343,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
                             try
                             {
-                                writer.WriteLine(codeInfo.Code + " " + timeStamp.Ticks/10000);
+                                writer.WriteLine(codeInfo.Code + " " + timeStamp.Ticks/TimeSpan.TicksPerMillisecond);
                             }
                             catch (IOException e)
                             {
@@ -378,7 +378,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                             {
                                 newEvent = new SIOEvent();
                                 newEvent.Code = splittedLine[0];
-                                newEvent.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * 10000);
+                                newEvent.Timestamp = new DateTime(Convert.ToInt64(splittedLine[1]) * TimeSpan.TicksPerMillisecond);
                                 sioEvent.Add(newEvent);
                             }
                         }

@@ -98,7 +98,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 {
                     warrantyInfo.ReturnCode |= WarrantyInfo.WarrantyCodeEnum.REQUEST_TIMEOUT;
                 }
-                warrantyInfo.ReturnCode &= (WarrantyInfo.WarrantyCodeEnum)0x7FFFFFFF;
+                warrantyInfo.ReturnCode &= (WarrantyInfo.WarrantyCodeEnum)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
             }
             if (!new FPSMBiosMonitorBusiness(new DataFactory()).IsEvritraMachine())
             {
