@@ -177,7 +177,7 @@ namespace LORRILIA.Core
                     {
                         if (arg is string[])
                             foreach (string el in (arg as string[]))
-                                message += " " + Convert.ToString((el == null) ? "" : el);
+                                message += " " + el;
                         else
                             message += " " + Convert.ToString((arg == null) ? "" : arg);
                     }

@@ -87,7 +87,7 @@ namespace LORRILIA.Core.Alerts
                     {
                         XMLValue = "";
                     }
-                    var name = property.Name.Substring(0, 1).ToLower().ToString() + property.Name.Substring(1, property.Name.Length - 1);
+                    var name = property.Name.Substring(0, 1).ToLower() + property.Name.Substring(1, property.Name.Length - 1);
                     var node = xmlDocument.CreateNode(XmlNodeType.Element, name, "");
                     node.InnerText = XMLValue;
                     xmlnode.AppendChild(node);

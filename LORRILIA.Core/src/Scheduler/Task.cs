@@ -636,8 +636,7 @@ namespace LORRILIA.Core.Scheduler
                     break;
                 case (int)ScheduleFrequency.LAST_DAY:
                     var currentMonth = new DateTime(currentDate.Year, currentDate.Month, 1, currentDate.Hour, currentDate.Minute, currentDate.Second);
-                    var nextMonth = currentMonth.AddMonths(1);
-                    currentDate = nextMonth.AddMonths(1).AddDays(-1);
+                    currentDate = currentMonth.AddMonths(2).AddDays(-1);
                     break;
             }
 

@@ -165,22 +165,22 @@ namespace LORRILIA.Modules.Checkup.Business
                         ComparePropertiesChanged(oldSoftwareChange, newSoftwareChange, log);
 
                         log.Command = "Update";
-                        log.Date = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));
+                        log.Date = DateTime.Now;
                     }
                     else if (lstCurrentSoftwareChange.FirstOrDefault(c => StringHelper.Equals(c.Name, item.Name)) != null)      //atual
                     {
                         log.Command = "Add";
-                        log.Date = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));
+                        log.Date = DateTime.Now;
                     }
                     else if (lstLastSoftwareChange.FirstOrDefault(c => StringHelper.Equals(c.Name, item.Name)) != null)         //anterior
                     {
                         log.Command = "Remove";
-                        log.Date = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));  
+                        log.Date = DateTime.Now;  
                     }
                     else
                     {
                         log.Command = "None";
-                        log.Date = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));
+                        log.Date = DateTime.Now;
                     }
 
                     //adiciona no arquivo de log

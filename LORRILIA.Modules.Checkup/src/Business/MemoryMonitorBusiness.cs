@@ -234,7 +234,7 @@ namespace LORRILIA.Modules.Checkup.Business
             if (memoryInfo.lstPhysicalMemories.Count > 0)
             {
 
-                memoryInfo.ReturnCode &= (MemoryInfo.MemoryInfoReturnCode)((uint)0xFFFFFFFF >> 1);
+                memoryInfo.ReturnCode &= (MemoryInfo.MemoryInfoReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
             }
         }
 
@@ -279,7 +279,7 @@ namespace LORRILIA.Modules.Checkup.Business
             }
 
             //remove an eventually left over DISABLED_BY_ADMINISTRATOR flag
-            info.ReturnCode &= (PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode)((uint)0xFFFFFFFF >> 1);
+            info.ReturnCode &= (PhysicalMemoryInfo.PhysicalMemoryInfoReturnCode)UtilsEnum.LORRILIA_API_REVERSE_INVALID;
         }
 
         /// <summary>

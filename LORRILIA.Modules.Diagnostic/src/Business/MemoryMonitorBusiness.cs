@@ -177,7 +177,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                     MemoryType = fpDevice.MemoryType,
                     Speed = fpDevice.Speed ?? 0,
                     Capacity = fpDevice.Size ?? 0,
-                    MaxCapacity = !onboard ? maxSlotMemory : (long)(fpDevice.Size ?? 0),
+                    MaxCapacity = !onboard ? maxSlotMemory : fpDevice.Size ?? 0,
                     SerialNumber = fpDevice.SerialNumber,
                     DeviceLocator = fpDevice.DeviceLocator
                 };
@@ -212,7 +212,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                     MemoryType = fpDevice.MemoryType,
                     Speed = fpDevice.Speed ?? 0,
                     Capacity = fpDevice.Size ?? 0,
-                    MaxCapacity = (long)(fpDevice.Size ?? 0),
+                    MaxCapacity = fpDevice.Size ?? 0,
                     SerialNumber = fpDevice.SerialNumber,
                     DeviceLocator = fpDevice.DeviceLocator
                 };

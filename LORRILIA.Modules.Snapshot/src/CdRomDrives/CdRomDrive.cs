@@ -27,7 +27,7 @@ namespace LORRILIA.Modules.Snapshot.CdRomDrives
                 tempDictionary["DriveSerialNumber"] = StringHelper.GetValue(item["SerialNumber"]);
                 tempDictionary["FirmwareRevision"] = StringHelper.GetValue(item["MfrAssignedRevisionLevel"]);
                 tempDictionary["SupportedStandards"] = string.Empty;
-                tempDictionary["DriveLetter"] = StringHelper.GetValue(StringHelper.GetValue(item["Drive"]));
+                tempDictionary["DriveLetter"] = StringHelper.GetValue(item["Drive"]);
                 tempDictionary["ReadableMedia"] = StringHelper.GetValue(string.Empty);
                 tempDictionary["WritableMedia"] = StringHelper.GetValue(string.Empty);
                 tempDictionary["WriteStrategy"] = StringHelper.GetValue(string.Empty);

@@ -27,7 +27,7 @@ namespace LORRILIA.Modules.Snapshot.Mouse
 				var properties = new Dictionary<string, string>();
 				var deviceId = StringHelper.GetValue(mo["DeviceId"]);
 				properties["DeviceId"] = deviceId;
-				properties["Name"] = StringHelper.GetValue(StringHelper.GetValue(mo["Name"]));
+				properties["Name"] = StringHelper.GetValue(mo["Name"]);
 				properties["Manufacturer"] = StringHelper.GetValue(mo["Manufacturer"]);
 				properties["DeviceVersion"] = StringHelper.GetValue(string.Empty);
 

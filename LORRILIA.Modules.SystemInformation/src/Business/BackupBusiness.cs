@@ -618,7 +618,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                     Dictionary<string, string> taskInformation = Task.GetTaskInformation(BackupBusiness.FolderRnr, BackupBusiness.TaskBackupRnr);
                     DateTime dataTarefa = Convert.ToDateTime(taskInformation.ElementAtOrDefault(1).Value, CultureUSIng);
                     if (taskInformation.ElementAtOrDefault(1).Value != null && dataTarefa.Year > 1950)
-                        returnDictionary.Add("rnrNextBackup", taskInformation.ElementAtOrDefault(1).Value.ToString().Replace("-", "/"));
+                        returnDictionary.Add("rnrNextBackup", taskInformation.ElementAtOrDefault(1).Value.Replace("-", "/"));
                     else
                         returnDictionary.Add("rnrNextBackup", string.Empty);
 

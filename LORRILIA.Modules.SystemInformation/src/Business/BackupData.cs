@@ -75,7 +75,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
             dicTask = Task.GetTaskInformation(FolderWindowsBackup, TaskBackup);
             if (StringHelper.Equals(result.winStatus, true.ToString().ToLower()))
             {
-                result.winNextBackup = dicTask.ElementAt(1).Value.ToString().Replace("-", "/");
+                result.winNextBackup = dicTask.ElementAt(1).Value.Replace("-", "/");
             }
 
             return result;
@@ -304,7 +304,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
 
                     if (dicTask.ElementAtOrDefault(1).Value != null && paramTimeTask.Year > 1950)
                     {
-                        backupInfo.rnrNextBackup = dicTask.ElementAtOrDefault(1).Value.ToString().Replace("-", "/");
+                        backupInfo.rnrNextBackup = dicTask.ElementAtOrDefault(1).Value.Replace("-", "/");
                     }
                     else
                     {

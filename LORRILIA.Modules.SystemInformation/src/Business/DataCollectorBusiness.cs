@@ -33,7 +33,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 alertDataCollector.TriggerDataCollectorSet = alertDataCollector.name;
                 alertDataCollector.SampleInterval = sampleInterval;
                 dataCollectorSet.SubdirectoryFormatPattern = "yyyyMMdd\\-NNNNNN";
-                dataCollectorSet.Keywords = new string[] { (string)alertDataCollector.name };
+                dataCollectorSet.Keywords = new string[] { alertDataCollector.name };
 
                 dataCollectorSet.Security = "O:BAG:S-1-5-21-3157723417-3947728166-1804243203-513D:AI(A;;FA;;;SY)(A;;FA;;;BA)(A;;FR;;;LU)(A;;0x1301ff;;;S-1-5-80-2661322625-712705077-2999183737-3043590567-590698655)(A;ID;FA;;;SY)(A;ID;FA;;;BA)(A;ID;0x1200ab;;;LU)(A;ID;FR;;;AU)(A;ID;FR;;;LS)(A;ID;FR;;;NS)";
                 dataCollectorSet.Commit("service\\" + alertDataCollector.name, null, CommitMode.plaValidateOnly);

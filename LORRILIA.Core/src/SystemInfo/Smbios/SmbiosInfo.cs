@@ -50,7 +50,7 @@ namespace LORRILIA.Core.SystemInfo.Smbios
             String fpSmbiosRawData = ErrorHandler.getInstance().TryExecute(() =>
             {
                 return this.ReadSmbiosRawData();
-            }) as String;
+            });
 
             if (!String.IsNullOrEmpty(fpSmbiosRawData))
             {

@@ -171,7 +171,7 @@ namespace LORRILIA.Modules.Checkup.Business.SystemInfo
                         if (fvi != null && !string.IsNullOrEmpty(fvi.ProductName))
                             dict.Add("Caption", fvi.ProductName);
                         else
-                            dict.Add("Caption", sk.ToString());
+                            dict.Add("Caption", sk);
 
                         dict.Add("Command", skValue.ToString());
                         dict.Add("Description", sk);
