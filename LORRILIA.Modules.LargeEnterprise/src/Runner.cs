@@ -30,25 +30,25 @@ namespace LORRILIA.Modules.LargeEnterprise
 
         public virtual JObject GetCustomLogo()
         {
-            string llogo = RegistryHelper.GetApplicationLogoNormal();
-            string llogohc = RegistryHelper.GetApplicationLogoHighContrastWhite();
-            string llogohcblack = RegistryHelper.GetApplicationLogoHighContrastBlack();
+            string logoNormal = RegistryHelper.GetApplicationLogoNormal();
+            string logoHighContrastWhite = RegistryHelper.GetApplicationLogoHighContrastWhite();
+            string logoHighContrastBlack = RegistryHelper.GetApplicationLogoHighContrastBlack();
 
             JObject jsonLogo = new JObject();
 
-            if (ImageValidator.IsValidImage(llogo))
+            if (ImageValidator.IsValidImage(logoNormal))
             {
-                jsonLogo.Add("Normal", llogo);
+                jsonLogo.Add("Normal", logoNormal);
             }
 
-            if (ImageValidator.IsValidImage(llogohc))
+            if (ImageValidator.IsValidImage(logoHighContrastWhite))
             {
-                jsonLogo.Add("HighContrastWhite", llogohc);
+                jsonLogo.Add("HighContrastWhite", logoHighContrastWhite);
             }
 
-            if (ImageValidator.IsValidImage(llogohcblack))
+            if (ImageValidator.IsValidImage(logoHighContrastBlack))
             {
-                jsonLogo.Add("HighContrastBlack", llogohcblack);
+                jsonLogo.Add("HighContrastBlack", logoHighContrastBlack);
             }
 
             return jsonLogo;
@@ -92,10 +92,10 @@ namespace LORRILIA.Modules.LargeEnterprise
 
         private bool GetLargeEnterpriseActions(out JObject jsonReturn)
         {
-            string lsasPath = LargeEnterpriseHelper.GetCustomActionsFilePath();
+            string customActionsPath = LargeEnterpriseHelper.GetCustomActionsFilePath();
             try
             {
-                jsonReturn = GetActionsFromFile(lsasPath);
+                jsonReturn = GetActionsFromFile(customActionsPath);
                 return true;
             }
             catch

@@ -85,10 +85,10 @@ namespace LORRILIA.Modules.Checkup.Business
 
             try
             {
-                var debugInfo = new DebugMonitorBusiness(dataFactory);
-                var debug = debugInfo.GetInfo();
+                var debugMonitor = new DebugMonitorBusiness(dataFactory);
+                var debugInfo = debugMonitor.GetInfo();
 
-                businessMockPath = debug.BusinessMockPath;
+                businessMockPath = debugInfo.BusinessMockPath;
             }
             catch (Exception e)
             {

@@ -39,13 +39,13 @@ namespace LORRILIA.Modules.Checkup.Business
 
             if (!string.IsNullOrEmpty(returnedContent))
             {
-                string[] separator_fpsmdmp = { ":::" };
+                string[] fieldSeparator = { ":::" };
                 string[] lineSeparator = new[] { System.Environment.NewLine };
 
-                FPSMBiosMemoryDevice narmdinfo = new FPSMBiosMemoryDevice(); // memory keys before the first MemoryDevice line fill no device
+                FPSMBiosMemoryDevice memoryDevice = new FPSMBiosMemoryDevice(); // memory keys before the first MemoryDevice line fill no device
                 foreach (string line in returnedContent.Split(lineSeparator, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    var keyValue = line.Split(separator_fpsmdmp, 2, StringSplitOptions.RemoveEmptyEntries);
+                    var keyValue = line.Split(fieldSeparator, 2, StringSplitOptions.RemoveEmptyEntries);
                     if (keyValue.Length > 1)
                     {
                         switch (keyValue[0])
@@ -76,29 +76,29 @@ namespace LORRILIA.Modules.Checkup.Business
                                 }
                                 break;
                             case "BankLocator":
-                                narmdinfo.BankLocator = keyValue[1];
+                                memoryDevice.BankLocator = keyValue[1];
                                 break;
                             case "FormFactor":
-                                narmdinfo.FormFactor = keyValue[1];
+                                memoryDevice.FormFactor = keyValue[1];
                                 break;
                             case "DeviceLocator":
-                                narmdinfo.DeviceLocator = keyValue[1];
+                                memoryDevice.DeviceLocator = keyValue[1];
                                 break;
                             case "MemoryType":
-                                narmdinfo.MemoryType = keyValue[1];
+                                memoryDevice.MemoryType = keyValue[1];
                                 break;
                             case "MemorySpeed":
                                 int memSpeed;
                                 if (int.TryParse(keyValue[1], out memSpeed))
                                 {
-                                    narmdinfo.Speed = memSpeed;
+                                    memoryDevice.Speed = memSpeed;
                                 }
                                 break;
                             case "MemoryManufacturer":
-                                narmdinfo.MemoryManufacturer = keyValue[1];
+                                memoryDevice.MemoryManufacturer = keyValue[1];
                                 break;
                             case "MemorySerialNumber":
-                                narmdinfo.SerialNumber = keyValue[1];
+                                memoryDevice.SerialNumber = keyValue[1];
                                 break;
                             case "MemorySize":
                                 // example: 2048MB or 512KB. In MB or KB
@@ -108,7 +108,7 @@ namespace LORRILIA.Modules.Checkup.Business
                                     long sizeInMB;
                                     if (long.TryParse(mMemSize.Groups[1].Value, out sizeInMB))
                                     {
-                                        narmdinfo.Size = sizeInMB << 20;
+                                        memoryDevice.Size = sizeInMB << 20;
                                     }
                                 }
                                 else
@@ -119,7 +119,7 @@ namespace LORRILIA.Modules.Checkup.Business
                                         long sizeInKB;
                                         if (long.TryParse(mMemSizeKB.Groups[1].Value, out sizeInKB))
                                         {
-                                            narmdinfo.Size = sizeInKB << 10;
+                                            memoryDevice.Size = sizeInKB << 10;
                                         }
                                     }
                                 }
@@ -131,8 +131,8 @@ namespace LORRILIA.Modules.Checkup.Business
                         // another object
                         if (keyValue.Length == 1 && StringHelper.Equals(keyValue[0], "MemoryDevice"))
                         {
-                            narmdinfo = new FPSMBiosMemoryDevice();
-                            info.MemoryDevices.Add(narmdinfo);
+                            memoryDevice = new FPSMBiosMemoryDevice();
+                            info.MemoryDevices.Add(memoryDevice);
                         }
                     }
                 }

@@ -41,7 +41,7 @@ namespace LORRILIA.Modules.Checkup.Business
         public override Alert GetMainAlert(List<Alert> alerts, List<StorageDeviceInfo> result)
         {
             Alert myAlert = null;
-            Boolean break2 = false;
+            Boolean criticalFound = false;
             if (result != null && result.Count > 0)
             {
                 foreach (var disk in result)
@@ -66,7 +66,7 @@ namespace LORRILIA.Modules.Checkup.Business
                                 if (logicalDisk.Alert.Type == Core.Helper.AlertType.CRITICAL)
                                 {
                                     myAlert = logicalDisk.Alert;
-                                    break2 = true;
+                                    criticalFound = true;
                                     break;
                                 }
                                 else if (myAlert == null)
@@ -76,7 +76,7 @@ namespace LORRILIA.Modules.Checkup.Business
                             }
                         }
                     }
-                    if (break2)
+                    if (criticalFound)
                         break;
                 }
             }

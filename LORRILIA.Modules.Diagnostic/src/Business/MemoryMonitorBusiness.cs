@@ -281,27 +281,27 @@ namespace LORRILIA.Modules.Diagnostic.Business
             Alert alert = null;
             DateTime dtInicio = DateTime.Now;
 
-            int qtsequeciaialertmemoria = 0;
-            Boolean show_us_mem = false;
+            int consecutiveAlerts = 0;
+            Boolean showIntervalAlert = false;
             IEnumerable<string> listAlertMemory = new EventLogBusiness(DataFactory).GetEventViewerAlerts(ALERT_MEMORY_NAME);
-            foreach (String str in listAlertMemory)
+            foreach (String alertTime in listAlertMemory)
             {
                 dtInicio = dtInicio.AddSeconds(SAMPLE_INTERVAL_ALERTS);
-                TimeSpan a = Convert.ToDateTime(str) - dtInicio;
-                if (a.TotalSeconds <= SAMPLE_INTERVAL_ALERTS)
+                TimeSpan gap = Convert.ToDateTime(alertTime) - dtInicio;
+                if (gap.TotalSeconds <= SAMPLE_INTERVAL_ALERTS)
                 {
-                    qtsequeciaialertmemoria = qtsequeciaialertmemoria + 1;
+                    consecutiveAlerts = consecutiveAlerts + 1;
                 }
                 else
                 {
-                    qtsequeciaialertmemoria = 0;
+                    consecutiveAlerts = 0;
                 }
-                if (qtsequeciaialertmemoria >= 12)
+                if (consecutiveAlerts >= 12)
                 {
-                    show_us_mem = true;
+                    showIntervalAlert = true;
                     break;
                 }
-                dtInicio = Convert.ToDateTime(str);
+                dtInicio = Convert.ToDateTime(alertTime);
             }
             if (listAlertMemory.Count() >= 5)
             {
@@ -318,7 +318,7 @@ namespace LORRILIA.Modules.Diagnostic.Business
                 alert.Ignored = false;
                 alert.Visible = true;
                 alert.Description = ALERT_5X;
-                if (show_us_mem == true)
+                if (showIntervalAlert == true)
                 {
                     alert.Description += "," + ALERT_INTERVAL;
                 }

@@ -148,11 +148,11 @@ namespace LORRILIA.Modules.Diagnostic.Data
 
                     try
                     {
-                        ManagementObjectCollection subtryMoc = this.QuerySignedDrivers(pnpDeviceId);
-                        foreach (ManagementObject subtry in subtryMoc)
+                        ManagementObjectCollection drivers = this.QuerySignedDrivers(pnpDeviceId);
+                        foreach (ManagementObject driver in drivers)
                         {
-                            ic.DriverProvider = LORRILIA.Core.Util.GetValue(subtry["DriverProviderName"]);
-                            ic.DriverVersion = LORRILIA.Core.Util.GetValue(subtry["DriverVersion"]);
+                            ic.DriverProvider = LORRILIA.Core.Util.GetValue(driver["DriverProviderName"]);
+                            ic.DriverVersion = LORRILIA.Core.Util.GetValue(driver["DriverVersion"]);
                             break;
                         }
                     }

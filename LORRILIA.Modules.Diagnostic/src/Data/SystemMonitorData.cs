@@ -23,7 +23,7 @@ namespace LORRILIA.Modules.Diagnostic.Data
             XmlDocument doc = new XmlDocument();
             String xmlfile = String.Empty;
             XmlNodeList codesSet = null;
-            SIOCodeInfo newNode = null;
+            SIOCodeInfo codeInfo = null;
 
             try
             {
@@ -44,12 +44,12 @@ namespace LORRILIA.Modules.Diagnostic.Data
                 {
                     try
                     {
-                        newNode = new SIOCodeInfo();
-                        newNode.Code = code.Attributes["code"].Value;
-                        newNode.Description = code["tag"]["description"].InnerText;
-                        newNode.Type = (SIOTypeEnum)Convert.ToInt32(code["type"].InnerText);
-                        newNode.Category = (SIOCategoryEnum)Convert.ToInt32(code["category"].InnerText);
-                        retSet[newNode.Code] = newNode;
+                        codeInfo = new SIOCodeInfo();
+                        codeInfo.Code = code.Attributes["code"].Value;
+                        codeInfo.Description = code["tag"]["description"].InnerText;
+                        codeInfo.Type = (SIOTypeEnum)Convert.ToInt32(code["type"].InnerText);
+                        codeInfo.Category = (SIOCategoryEnum)Convert.ToInt32(code["category"].InnerText);
+                        retSet[codeInfo.Code] = codeInfo;
                     }
                     catch (Exception ex)
                     {
@@ -69,7 +69,7 @@ namespace LORRILIA.Modules.Diagnostic.Data
         /// <returns>SIOCodeInfo of the matching code, or an invalid SIOCodeInfo if none matches</returns>
         public SIOCodeInfo FindSIOCodeInfo(String code, Dictionary<String, SIOCodeInfo> codes)
         {
-            SIOCodeInfo retNode = null;
+            SIOCodeInfo info = null;
             IEnumerable<KeyValuePair<String, SIOCodeInfo>> codesSet = null;
 
             try
@@ -84,28 +84,28 @@ namespace LORRILIA.Modules.Diagnostic.Data
                 {
                     if (DoCodesMatch(code, xmlInfo.Key))
                     {
-                        retNode = xmlInfo.Value.Clone();
-                        retNode.CodeWithWildcards = xmlInfo.Key;
-                        retNode.Code = code;
+                        info = xmlInfo.Value.Clone();
+                        info.CodeWithWildcards = xmlInfo.Key;
+                        info.Code = code;
                     }                        
                 }
 
                 // Set the default values if no code match the given one.
-                if (retNode == null)
+                if (info == null)
                 {
-                    retNode = new SIOCodeInfo();
-                    retNode.Code = code;
-                    retNode.Description = "sio_invalid";
-                    retNode.Type = SIOTypeEnum.NONE;
-                    retNode.Category = SIOCategoryEnum.NONE;
-                    retNode.ReturnCode = SIOCodeInfo.SIOCodeInfoReturnCode.INVALID;
+                    info = new SIOCodeInfo();
+                    info.Code = code;
+                    info.Description = "sio_invalid";
+                    info.Type = SIOTypeEnum.NONE;
+                    info.Category = SIOCategoryEnum.NONE;
+                    info.ReturnCode = SIOCodeInfo.SIOCodeInfoReturnCode.INVALID;
                 }
             }
             catch (Exception ex)
             {
                 Logger.getInstance().error(ex);
             }
-            return retNode;
+            return info;
         }
 
 

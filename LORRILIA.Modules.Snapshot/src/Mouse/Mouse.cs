@@ -17,9 +17,9 @@ namespace LORRILIA.Modules.Snapshot.Mouse
         {
 			List<Dictionary<string, string>> dict = new List<Dictionary<string, string>>();
 
-			string _mOSQuery_ = "SELECT * FROM Win32_PointingDevice";
+			string wmiQuery = "SELECT * FROM Win32_PointingDevice";
 
-			ManagementObjectSearcher query = new ManagementObjectSearcher("root\\CIMV2", _mOSQuery_);
+			ManagementObjectSearcher query = new ManagementObjectSearcher("root\\CIMV2", wmiQuery);
 
 			ManagementObjectCollection queryCollection = query.Get();
 			foreach (ManagementObject mo in queryCollection)

@@ -25,7 +25,7 @@ namespace LORRILIA.Modules.Snapshot.NetworkDevices
             catch { }
 
             List<InternetConnection> result = new List<InternetConnection>();
-            Boolean isConected = false;
+            Boolean isConnected = false;
             var queryResults = QueryNetworkAdapters();
             foreach (ManagementObject o in queryResults)
             {
@@ -41,14 +41,14 @@ namespace LORRILIA.Modules.Snapshot.NetworkDevices
                     item.Speed = Util.GetValue(o["Speed"]);
                     item.DeviceId = Util.GetValue(o["DeviceID"]);
 
-                    isConected = Convert.ToInt32(o["NetConnectionStatus"]) == (int)Loader.NetConnectionStatus.Connected && IsConnectedToInternet();
+                    isConnected = Convert.ToInt32(o["NetConnectionStatus"]) == (int)Loader.NetConnectionStatus.Connected && IsConnectedToInternet();
 
-                    if (isConected)
+                    if (isConnected)
                     {
                         item.ShowPanel = true;
                     }
-                    item.IsConnectedToInternet = isConected.ToString();
-                    if (isConected)
+                    item.IsConnectedToInternet = isConnected.ToString();
+                    if (isConnected)
                     {
                         item.TypeAccess = "Internet";
                     }

@@ -43,7 +43,7 @@ namespace LORRILIA.Modules.Support.Business
             catch { }
 
             List<InternetConnection> result = new List<InternetConnection>();
-            Boolean isConected = false;
+            Boolean isConnected = false;
             var queryResults = QueryNetworkAdapters();
             foreach (ManagementObject o in queryResults)
             {
@@ -59,14 +59,14 @@ namespace LORRILIA.Modules.Support.Business
                     item.Speed = Util.GetValue(o["Speed"]);
                     item.DeviceId = Util.GetValue(o["DeviceID"]);
 
-                    isConected = Convert.ToInt32(o["NetConnectionStatus"]) == (int)NetConnectionStatus.Connected && IsConnectedToInternet();
+                    isConnected = Convert.ToInt32(o["NetConnectionStatus"]) == (int)NetConnectionStatus.Connected && IsConnectedToInternet();
 
-                    if (isConected)
+                    if (isConnected)
                     {
                         item.ShowPanel = true;
                     }
-                    item.IsConnectedToInternet = isConected.ToString();
-                    if (isConected)
+                    item.IsConnectedToInternet = isConnected.ToString();
+                    if (isConnected)
                     {
                         item.TypeAccess = "Internet";
                     }

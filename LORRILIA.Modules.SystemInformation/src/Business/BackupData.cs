@@ -54,21 +54,21 @@ namespace LORRILIA.Modules.SystemInformation.Business
                 result.winStatus = true.ToString().ToLower();
             }
 
-            string firstBackupDate = IsFirstWindowsBackup();
-            if (!string.IsNullOrEmpty(firstBackupDate))
+            string lastSuccessDate = GetLastSuccessfulBackupDate();
+            if (!string.IsNullOrEmpty(lastSuccessDate))
             {
                 // get backup date from task scheduler
                 KeyValuePair<string, string> keyValuePair = dicTask.ElementAtOrDefault(2);
                 DateTime date2 = keyValuePair.Value == null ? DateTime.MinValue : DateTime.ParseExact(keyValuePair.Value, "MM/dd/yyyy HH:mm:ss", ci);
-                DateTime firstBackup = DateTime.ParseExact(firstBackupDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
+                DateTime lastSuccess = DateTime.ParseExact(lastSuccessDate, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
-                if ((date2 > firstBackup) && (FileHistoryEnabled || !isWin8)) //get the last backup attempt
+                if ((date2 > lastSuccess) && (FileHistoryEnabled || !isWin8)) //get the last backup attempt
                 {
                     result.winLastBackup = Util.GetFormattedDate(date2);
                 }
                 else
                 {
-                    result.winLastBackup = Util.GetFormattedDate(firstBackup); //get the last successfull backup
+                    result.winLastBackup = Util.GetFormattedDate(lastSuccess); //get the last successfull backup
                 }
             }
 
@@ -643,7 +643,7 @@ namespace LORRILIA.Modules.SystemInformation.Business
         /// Get last successful backup of Windows Backup
         /// </summary>
         /// <returns>Formatted date of the last successful backup | empty if there is none</returns>
-        private string IsFirstWindowsBackup()
+        private string GetLastSuccessfulBackupDate()
         {
             string retDate = "";
 
@@ -657,8 +657,8 @@ namespace LORRILIA.Modules.SystemInformation.Business
                         if (windowsLastBackup != null)
                         {
                             long ticks = Convert.ToInt64(windowsLastBackup.ToString());
-                            DateTime firstBackup = TimeZoneInfo.ConvertTime(DateTime.FromFileTimeUtc(ticks), TimeZoneInfo.Local);
-                            retDate = Util.GetFormattedDate(firstBackup);
+                            DateTime lastSuccess = TimeZoneInfo.ConvertTime(DateTime.FromFileTimeUtc(ticks), TimeZoneInfo.Local);
+                            retDate = Util.GetFormattedDate(lastSuccess);
                         }
                     }
                 }
