@@ -59,20 +59,20 @@ namespace LORRILIA.Core.LargeEnterprise
                     Name = "ShowManualHardwareScan",
                     Parent = showHardwareScan
                 };
-                var showScheduledHardwareScan = new Feature
+                var enableScheduledHardwareScan = new Feature
                 {
                     Module = hardwareScan,
                     Name = "EnableScheduledHardwareScan",
                     Parent = showHardwareScan,
                     DisableIfEmpty = false
                 };
-                var customizeScheduledHardwareScan = new Feature
+                var showScheduledHardwareScan = new Feature
                 {
                     Module = hardwareScan,
                     Name = "ShowScheduledHardwareScan",
-                    Parent = showScheduledHardwareScan
+                    Parent = enableScheduledHardwareScan
                 };
-                hardwareScan.Features = new List<Feature>() { showHardwareScan, showHardwareScanAlerts, showManualHardwareScan, showScheduledHardwareScan, customizeScheduledHardwareScan};
+                hardwareScan.Features = new List<Feature>() { showHardwareScan, showHardwareScanAlerts, showManualHardwareScan, enableScheduledHardwareScan, showScheduledHardwareScan};
                 #endregion HardwareScan
 
                 #region Settings
@@ -86,17 +86,17 @@ namespace LORRILIA.Core.LargeEnterprise
                     Name = "ShowSettings",
                     DisableIfEmpty = false
                 };
-                var showAutoUpdateApp = new Feature
+                var autoUpdateApp = new Feature
                 {
                     Module = settings,
                     Name = "AutoUpdateApp"
                 };
-                var showLORRILIANotify = new Feature
+                var enableLORRILIANotify = new Feature
                 {
                     Module = settings,
                     Name = "EnableLORRILIANotify"
                 };
-                settings.Features = new List<Feature>() { showSettings, showAutoUpdateApp, showLORRILIANotify };
+                settings.Features = new List<Feature>() { showSettings, autoUpdateApp, enableLORRILIANotify };
                 #endregion Settings
 
                 #region Snapshot
