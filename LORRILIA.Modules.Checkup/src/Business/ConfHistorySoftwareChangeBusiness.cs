@@ -653,6 +653,11 @@ namespace LORRILIA.Modules.Checkup.Business
 
             return result;
         }
+
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.IdentifyingNumber ?? String.Empty) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(this.Version ?? String.Empty);
+        }
     }
 
     [Serializable]

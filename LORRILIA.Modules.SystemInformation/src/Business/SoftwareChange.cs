@@ -35,5 +35,11 @@ namespace LORRILIA.Modules.SystemInformation.Business
             }
             return r;
         }
+
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.IdentifyingNumber ?? string.Empty) ^
+                   StringComparer.OrdinalIgnoreCase.GetHashCode(this.Version ?? string.Empty);
+        }
     }
 }
