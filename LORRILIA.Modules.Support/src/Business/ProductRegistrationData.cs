@@ -34,13 +34,14 @@ namespace LORRILIA.Modules.Support.Business {
                 }
             } catch (Exception e) {
                 dateResult = String.Empty;
+                WebException webException = e as WebException;
 
-                if (e.Message.Contains("404")) {
-                    statusCode = HttpStatusCode.NotFound;
-                } else if (e.Message.Contains("503")) {
-                    statusCode = HttpStatusCode.ServiceUnavailable;
-                } else if (e.Message.Contains("The operation has timed out")) {
+                if (webException != null && webException.Response is HttpWebResponse) {
+                    statusCode = ((HttpWebResponse)webException.Response).StatusCode;
+                } else if (webException != null && webException.Status == WebExceptionStatus.Timeout) {
                     statusCode = HttpStatusCode.RequestTimeout;
+                } else {
+                    statusCode = default(HttpStatusCode);
                 }
             }
 

@@ -60,13 +60,18 @@ namespace LORRILIA.Modules.SystemInformation.Business
 			catch (Exception e)
 			{
 				result = string.Empty;
-				if (e.Message.Contains("404"))
+				WebException webException = e as WebException;
+				if (webException != null && webException.Response is HttpWebResponse)
 				{
-					statusCode = HttpStatusCode.NotFound;
+					statusCode = ((HttpWebResponse) webException.Response).StatusCode;
 				}
-				else if (e.Message.Contains("503") || e.Message.Contains("The operation has timed out"))
+				else if (webException != null && webException.Status == WebExceptionStatus.Timeout)
 				{
 					statusCode = HttpStatusCode.ServiceUnavailable;
+				}
+				else
+				{
+					statusCode = default(HttpStatusCode);
 				}
 			}
 
